@@ -1,0 +1,29 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The 'as' casts give null, not an exception, when the decoded JSON root is of another shape.
+/// </summary>
+public static class MiniJsonExtensions
+{
+	public static string toJson( this Hashtable obj )
+	{
+		return MiniJSON.jsonEncode( obj );
+	}
+
+	public static string toJson( this Dictionary<string,string> obj )
+	{
+		return MiniJSON.jsonEncode( obj );
+	}
+
+	public static ArrayList arrayListFromJson( this string json )
+	{
+		return MiniJSON.jsonDecode( json ) as ArrayList;
+	}
+
+	public static Hashtable hashtableFromJson( this string json )
+	{
+		return MiniJSON.jsonDecode( json ) as Hashtable;
+	}
+}

@@ -1,0 +1,17 @@
+using Cynora.Utils.Extensions;
+using Cynora.GUI.AlertView;
+using Cynora.Behaviours;
+using Cynora.Utils;
+using Cynora.Map;
+using Cynora.OmniCore;
+
+namespace Cynora.ProjectZ {
+	/// <summary>
+	/// App version parsed by AbstractVersionCode. AppInitializer compares it with server versions
+	/// through CompareTo.
+	/// </summary>
+	public class AppVersionCode : AbstractVersionCode<AppVersionCode> {
+		public AppVersionCode (string versionCode) : base(versionCode) {
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Cynora.ProjectZ
+{
+    /// <summary>
+    /// Offline is zero, so an unset GameType reads as Offline.
+    /// </summary>
+    public enum GameType
+    {
+        Offline,
+        Online
+    }
+}

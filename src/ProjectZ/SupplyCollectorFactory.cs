@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Cynora.Behaviours;
+using Cynora.ProjectZ.BobTheBuilder;
+using Cynora.ProjectZ.Browser;
+using Cynora.Utils;
+using Cynora.Rendering;
+
+namespace Cynora.ProjectZ 
+{
+	/// <summary>
+	/// Builds the region's supply collector. The mapping under supply-collector is a single asset
+	/// path, so one prefab serves the whole region.
+	/// </summary>
+	public class SupplyCollectorFactory : CharacterFactoryBase
+	{
+		public SupplyCollectorFactory(IDictionary<string, IDictionary<string, object>> prefabsData) : base(prefabsData)
+		{
+		}
+
+		public GameObject CreateSupplyCollector(RegionData region, Transform t)
+		{
+			GameObject prefab = GetPrefab(region);
+
+			return Object.Instantiate(prefab, t.position, t.rotation) as GameObject;
+		}
+		
+		private GameObject GetPrefab(RegionData region)
+		{
+			// retrieve mappings data for region
+			IDictionary<string, object> data = PrefabsData[region.Id];
+			
+			// retrieve asset
+			var assetBundleReference = Wendy.Instance.GetAssetBundleRef(AssetBundleId.Characters);
+			GameObject prefab = assetBundleReference.LoadAsset<GameObject>(data[CharacterType.SupplyCollector.Id] as string);
+			Wendy.Instance.ReleaseAssetBundleRef(assetBundleReference);
+			
+			return prefab;
+		}
+
+	}
+}
