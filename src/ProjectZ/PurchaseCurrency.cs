@@ -1,0 +1,9 @@
+namespace Cynora.ProjectZ {
+/// <summary>
+/// The two currencies of the Wallet.
+/// </summary>
+public enum PurchaseCurrency {
+    Cash,
+    Gold
+}
+}

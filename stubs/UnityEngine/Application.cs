@@ -1,0 +1,36 @@
+// Stand-in for Unity's Application: the platform is Android, the data folders lie under the
+// folder the host or a test sets, and scene loads go through the host's scene table.
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+
+    public class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static string persistentDataPath { get { return Folder("files"); } }
+        public static string temporaryCachePath { get { return Folder("cache"); } }
+        public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
+        public static string loadedLevelName { get { return Scene.loadedLevelName; } }
+
+        public static AsyncOperation LoadLevelAsync(string name) { return Scene.QueueLoad(name, false); }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true); }
+
+        private static string Folder(string name)
+        {
+            string path = Path.Combine(EngineHost.DataFolder, name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in for Unity's Transform: the parent/child hierarchy and plain position, rotation and
+// scale values (world position is the parent's plus the local one; no rotation maths).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform parentTransform;
+
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Vector3 position
+        {
+            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
+            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+        }
+
+        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            set { SetParent(value); }
+        }
+
+        public void SetParent(Transform newParent)
+        {
+            bool before = owner.activeInHierarchy;
+            SetParentSilently(newParent);
+            if (before != owner.activeInHierarchy) Scene.ActiveChanged(owner, !before);
+        }
+
+        internal void SetParentSilently(Transform newParent)
+        {
+            if (parentTransform != null) parentTransform.children.Remove(this);
+            parentTransform = newParent;
+            if (newParent != null) newParent.children.Add(this);
+        }
+
+        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
+
+        public Transform Find(string name)
+        {
+            Transform current = this;
+            foreach (string part in name.Split('/'))
+            {
+                current = current.children.Find(c => c.name == part);
+                if (current == null) return null;
+            }
+            return current;
+        }
+
+        public Transform FindChild(string name) { return Find(name); }
+
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+    }
+}
