@@ -12,6 +12,12 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // Raised by a non-additive scene load once the old scene's objects are gone (the Messenger
+        // stand-in clears its non-permanent events then).
+        public static event Action SceneUnloaded;
+
+        internal static void RaiseSceneUnloaded() { SceneUnloaded?.Invoke(); }
+
         public static string DataFolder
         {
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }

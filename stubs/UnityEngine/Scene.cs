@@ -278,6 +278,7 @@ namespace UnityEngine
                 foreach (GameObject go in Live().Where(go => go.transform.parent == null && !go.keptOnLoad && (go.hideFlags & HideFlags.DontSave) == 0))
                     DestroyGameObject(go);
                 loadedLevelName = name;
+                EngineHost.RaiseSceneUnloaded();
             }
             if (!EngineHost.Scenes.TryGetValue(name, out Type[] roots))
             {
@@ -294,8 +295,6 @@ namespace UnityEngine
                 built.Add(go);
             }
             foreach (GameObject go in built) Activate(go);
-            int index = EngineHost.Scenes.Keys.ToList().IndexOf(name);
-            foreach (MonoBehaviour mb in Running().Where(mb => mb.awoken)) Call(mb, "OnLevelWasLoaded", new object[] { index });
         }
 
         // As a scene file would: every public field of an engine or UI toolkit type that is still

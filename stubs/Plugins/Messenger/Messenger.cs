@@ -16,14 +16,18 @@ public static class Messenger
 {
     private static readonly Dictionary<string, Delegate> eventTable = new Dictionary<string, Delegate>();
     private static readonly List<string> permanentMessages = new List<string>();
-    private static MessengerHelper helper;
+
+    static Messenger()
+    {
+        EngineHost.SceneUnloaded += Cleanup;
+    }
 
     public static void MarkAsPermanent(string eventType)
     {
         if (!permanentMessages.Contains(eventType)) permanentMessages.Add(eventType);
     }
 
-    // Called on a non-additive scene load.
+    // Called when a non-additive scene load has unloaded the old scene, before the new one wakes.
     internal static void Cleanup()
     {
         var kept = new List<string>();
@@ -35,12 +39,6 @@ public static class Messenger
 
     private static void Add(string eventType, Delegate handler)
     {
-        if (helper == null)
-        {
-            var go = new GameObject("MessengerHelper");
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            helper = go.AddComponent<MessengerHelper>();
-        }
         eventTable.TryGetValue(eventType, out Delegate existing);
         if (existing != null && existing.GetType() != handler.GetType())
             throw new InvalidOperationException("Listener for " + eventType + " has signature " + handler.GetType().Name + ", listeners already there have " + existing.GetType().Name);
@@ -85,11 +83,3 @@ public static class Messenger
     public static void Broadcast<T, U, V, X, Y>(string eventType, T arg1, U arg2, V arg3, X arg4, Y arg5) { Get<Callback<T, U, V, X, Y>>(eventType)?.Invoke(arg1, arg2, arg3, arg4, arg5); }
 }
 
-// Kept across scene loads; clears the messenger's non-permanent events when a scene is loaded.
-public sealed class MessengerHelper : MonoBehaviour
-{
-    void OnLevelWasLoaded(int level)
-    {
-        Messenger.Cleanup();
-    }
-}
