@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Runtime.InteropServices;
 using Cynora.Persistence;
 using Cynora.Behaviours;
-using Cynora.Encryption;
 
 namespace Cynora.ProjectZ {
 	/// <summary>

@@ -4,13 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Cynora.Behaviours;
 using Cynora.Persistence;
-using Cynora.Analytics.Logger;
-using Cynora.Utils.Extensions;
 using Cynora.Coroutines;
 using Cynora.GUI.AlertView;
-using Cynora.Encryption;
-using Cynora.ProjectZ.Database;
-using Cynora.Map;
 using Cynora.ProjectZ.BobTheBuilder;
 
 namespace Cynora.ProjectZ {
@@ -109,7 +104,7 @@ namespace Cynora.ProjectZ {
 			if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
 				// The wrapped coroutine ends with the decoded table or null. Value is read only
 				// after it completes.
-				CoroutineWrapper<Hashtable> updateCoroutine = this.WrapCoroutine(GetUpdateJSON());
+				CoroutineWrapper<Hashtable> updateCoroutine = this.WrapCoroutine<Hashtable>(GetUpdateJSON());
 				yield return updateCoroutine.Coroutine;
 				
 				Hashtable updateJSON = updateCoroutine.Value;

@@ -1,9 +1,6 @@
-using Cynora.Utils.Extensions;
 using Cynora.GUI.AlertView;
 using Cynora.Behaviours;
 using Cynora.Utils;
-using Cynora.Map;
-using Cynora.OmniCore;
 
 namespace Cynora.ProjectZ {
 	/// <summary>

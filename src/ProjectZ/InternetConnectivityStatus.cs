@@ -7,6 +7,7 @@ namespace Cynora.ProjectZ
     {
         Good,
         Bad,
-        Lost
+        Lost,
+        Low
     }
 }

@@ -12,6 +12,21 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // The device's side (AndroidJavaClass): the installed app's version, and every Java call made.
+        public static string AppVersion = "1.0.0";
+        public static readonly List<string> AndroidCalls = new List<string>();
+
+        // Made on the first read and kept in the data folder, as a device keeps its id.
+        public static string DeviceId
+        {
+            get
+            {
+                string file = System.IO.Path.Combine(DataFolder, "device-id");
+                if (!System.IO.File.Exists(file)) System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                return System.IO.File.ReadAllText(file);
+            }
+        }
+
         public static string DataFolder
         {
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }
@@ -22,6 +37,8 @@ namespace UnityEngine
         {
             Scene.Reset();
             Time.Reset();
+            AndroidCalls.Clear();
+            AndroidJavaClass.Reset();
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();

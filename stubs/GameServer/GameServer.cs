@@ -1,0 +1,136 @@
+// Stand-in for the game's server: a small HTTP server on 127.0.0.1 that answers only what the
+// game asks at start-up: the ping, the version check (liveVersion, minimumVersion), the config
+// download, the asset-bundle manifest asset_bundles_manifest_current4.json and the zipped bundles
+// it lists. The bundles are blank files it builds itself (a bundle of scenes lists its scenes, one
+// a line). Any other path answers 404. Every request path is recorded in Requests and printed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace ProjectZ.Server
+{
+    public class GameServer : IDisposable
+    {
+        // The port the game's bundled config names.
+        public const int DefaultPort = 8642;
+
+        // The bundles the game knows; the first eleven are the prerequisites every player needs
+        // (the common ones and the first city). abl_ui_scenes holds UIScene, each *_scene bundle
+        // one scene named after it, the others no scene.
+        private static readonly string[] BundleIds =
+        {
+            "abl_weapons", "abl_zombies", "abl_characters", "abl_props", "abl_ui_scenes", "abl_ui_assets",
+            "abl_city1_bait_scene", "abl_city1_survivor_scene", "abl_city1_supply_collector_scene",
+            "abl_city1_sample_collector_scene", "abl_city1_safehouse_scene",
+            "abl_city2_burger_scene", "abl_city2_computer_shop_scene", "abl_city2_container_scene",
+            "abl_city2_cross_roads_scene", "abl_city2_hotel_scene",
+            "abl_city3_building_trio_scene", "abl_city3_cargo_port_scene", "abl_city3_slum_scene",
+            "abl_city3_slum_dock_scene", "abl_city3_warehouse_scene",
+            "abl_city4_env1_scene",
+        };
+        private const int PrerequisiteCount = 11;
+
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, byte[]> bundles = new Dictionary<string, byte[]>();
+
+        public GameServer(int port = DefaultPort)
+        {
+            Port = port;
+            foreach (string id in BundleIds)
+                bundles[id + ".zip"] = Zip(id, id == "abl_ui_scenes" ? "Assets/Scenes/UIScene.unity" : id.EndsWith("_scene") ? id : "");
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public int Port { get; private set; }
+        public string LiveVersion { get; set; } = "1.0.0";
+        public string MinimumVersion { get; set; } = "1.0.0";
+        public string ConfigVersion { get; set; } = "1.1";
+        public string BundleVersion { get; set; } = "1.0";
+        public List<string> Requests { get; } = new List<string>();
+
+        public GameServer Start()
+        {
+            listener.Start();
+            new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
+            Console.WriteLine("[server] listening on 127.0.0.1:" + Port + " (liveVersion " + LiveVersion + ", minimumVersion " + MinimumVersion + ")");
+            return this;
+        }
+
+        public void Dispose()
+        {
+            if (listener.IsListening) listener.Stop();
+            listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (Exception) { return; }
+                try { Answer(context); }
+                catch (Exception e) { Console.WriteLine("[server] " + e.Message); }
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            string path = context.Request.Url.AbsolutePath;
+            lock (Requests) Requests.Add(path);
+            Console.WriteLine("[server] " + context.Request.HttpMethod + " " + path);
+            byte[] body = null;
+            if (path == "/ping") body = Text("pong");
+            else if (path == "/version_check") body = Text("{\"liveVersion\": \"" + LiveVersion + "\", \"minimumVersion\": \"" + MinimumVersion + "\"}");
+            else if (path == "/general_config_android.json") body = Text(Config());
+            else if (path == "/AssetBundles/Android/asset_bundles_manifest_current4.json") body = Text(Manifest());
+            else if (path.StartsWith("/AssetBundles/Android/")) bundles.TryGetValue(path.Substring("/AssetBundles/Android/".Length), out body);
+            context.Response.StatusCode = body == null ? 404 : 200;
+            body = body ?? Text("not found");
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+
+        private string Config()
+        {
+            string url = "http://127.0.0.1:" + Port;
+            var entries = new[]
+            {
+                "\"version\": \"" + ConfigVersion + "\"",
+                "\"versionCheck2URL\": \"" + url + "/version_check\"", "\"pingURL\": \"" + url + "/ping\"",
+                "\"resourcesURLBase\": \"" + url + "\"", "\"promocodeBaseURL\": \"" + url + "/promocode\"",
+                "\"leaderboardURL\": \"" + url + "/leaderboard/\"", "\"onlineRewadsURL\": \"" + url + "/online_rewards\"",
+                "\"sessionRecordURL\": \"" + url + "/session_record\"", "\"tierDataURL\": \"" + url + "/tier_data\"",
+                "\"timedEventBaseURL\": \"" + url + "/timed_event\"", "\"timedEventsDataURL\": \"" + url + "/timed_events_data\"",
+                "\"gameStatsLoggerURL\": \"" + url + "/game_stats\"",
+                "\"interstitialCooldownSeconds\": 120", "\"maxVideoAdsPerDay\": 10",
+            };
+            return "{" + string.Join(", ", entries) + "}";
+        }
+
+        private string Manifest()
+        {
+            var entries = BundleIds.Select((id, i) => "{\"id\": \"" + id + "\", \"version\": \"" + BundleVersion
+                + "\", \"name\": \"" + id + ".zip\", \"compressedSize\": " + bundles[id + ".zip"].Length
+                + ", \"pinned\": false, \"prerequisite\": " + (i < PrerequisiteCount ? "true" : "false") + "}");
+            return "{\"bundles\": [" + string.Join(", ", entries) + "]}";
+        }
+
+        private static byte[] Zip(string name, string scenes)
+        {
+            var stream = new MemoryStream();
+            using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(zip.CreateEntry(name).Open()))
+                writer.Write(scenes);
+            return stream.ToArray();
+        }
+
+        private static byte[] Text(string text) { return Encoding.UTF8.GetBytes(text); }
+    }
+}
