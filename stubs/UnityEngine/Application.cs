@@ -17,6 +17,7 @@ namespace UnityEngine
         public static string temporaryCachePath { get { return Folder("cache"); } }
         public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
         public static string loadedLevelName { get { return Scene.loadedLevelName; } }
+        public static SystemLanguage systemLanguage { get { return EngineHost.SystemLanguage; } }
 
         public static AsyncOperation LoadLevelAsync(string name) { return Scene.QueueLoad(name, false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true); }

@@ -12,6 +12,9 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // The device's language (Application.systemLanguage).
+        public static SystemLanguage SystemLanguage = SystemLanguage.English;
+
         public static string DataFolder
         {
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }

@@ -1,0 +1,48 @@
+// Stand-in for NGUI's scroll views (UIScrollView, UIDragScrollView, UICenterOnChild,
+// UICenterOnClick): no dragging. UICenterOnChild centres, when enabled, the active child nearest
+// its origin and tells onCenter.
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour
+{
+    // Moves the content back to its start: nothing is scrolled here.
+    public void ResetPosition() { }
+}
+
+public class UIDragScrollView : MonoBehaviour
+{
+    public UIScrollView scrollView;
+}
+
+public class UICenterOnChild : MonoBehaviour
+{
+    public delegate void OnCenterCallback(GameObject centeredObject);
+
+    public OnCenterCallback onCenter;
+
+    public GameObject centeredObject { get; private set; }
+
+    void OnEnable() { Recenter(); }
+
+    public void Recenter()
+    {
+        Transform nearest = null;
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Transform child = transform.GetChild(i);
+            if (!child.gameObject.activeSelf) continue;
+            if (nearest == null || Distance(child) < Distance(nearest)) nearest = child;
+        }
+        if (nearest == null) return;
+        centeredObject = nearest.gameObject;
+        if (onCenter != null) onCenter(centeredObject);
+    }
+
+    private static float Distance(Transform t)
+    {
+        Vector3 p = t.localPosition;
+        return p.x * p.x + p.y * p.y;
+    }
+}
+
+public class UICenterOnClick : MonoBehaviour { }

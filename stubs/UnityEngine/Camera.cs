@@ -1,0 +1,20 @@
+// Stand-in for Unity's Camera component: no rendering; Camera.main is the first enabled camera
+// tagged "MainCamera", as in Unity.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject go in GameObject.FindGameObjectsWithTag("MainCamera"))
+                {
+                    Camera camera = go.GetComponent<Camera>();
+                    if (camera != null && camera.enabled) return camera;
+                }
+                return null;
+            }
+        }
+    }
+}

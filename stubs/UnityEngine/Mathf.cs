@@ -1,0 +1,36 @@
+// Stand-in for Unity's Mathf: the float helpers the game calls, with Unity's results (Lerp and
+// InverseLerp clamp to [0, 1], Sign(0) is 1, Round rounds halves to even).
+using System;
+
+namespace UnityEngine
+{
+    public struct Mathf
+    {
+        public const float PI = (float)Math.PI;
+        public const float Infinity = float.PositiveInfinity;
+        public const float Deg2Rad = PI / 180f;
+
+        public static float Abs(float f) { return Math.Abs(f); }
+        public static bool Approximately(float a, float b)
+        {
+            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+        }
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        public static float Round(float f) { return (float)Math.Round(f); }
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
+        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static int Min(int a, int b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+        public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
+    }
+}

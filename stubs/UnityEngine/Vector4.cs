@@ -1,0 +1,13 @@
+// Stand-in for Unity's Vector4 value type: four plain floats (NGUI keeps a panel's clip region in
+// one).
+namespace UnityEngine
+{
+    public struct Vector4
+    {
+        public float x, y, z, w;
+
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+        public override string ToString() { return "(" + x + ", " + y + ", " + z + ", " + w + ")"; }
+    }
+}
