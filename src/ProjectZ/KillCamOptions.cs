@@ -1,0 +1,11 @@
+namespace Cynora.ProjectZ
+{
+    /// <summary>
+    /// Sent with "KillCamStart", "KillCamArrowHit" and "KillCamEnd": how much the kill cam slows
+    /// the game down (listeners multiply their speed by it on start and divide on end).
+    /// </summary>
+    public class KillCamOptions
+    {
+        public float slowDownFactor;
+    }
+}
