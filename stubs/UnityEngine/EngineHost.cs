@@ -27,6 +27,9 @@ namespace UnityEngine
             }
         }
 
+        // The device's language (Application.systemLanguage).
+        public static SystemLanguage SystemLanguage = SystemLanguage.English;
+
         public static string DataFolder
         {
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }
