@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using Cynora.Behaviours;
 using Cynora.ProjectZ;
 
 namespace ProjectZ.Host
@@ -20,7 +21,9 @@ namespace ProjectZ.Host
             EngineHost.Scenes["AssetBundleStateScene"] = new Type[0];
             EngineHost.Scenes["AppInitializer"] = new Type[0];
             EngineHost.Scenes["MotionComic-Scene1"] = new Type[0];
-            EngineHost.Scenes["UIScene"] = new Type[0];
+            // UIScene: the app-state relay; its screens' panels start hidden until the code shows them.
+            EngineHost.Scenes["UIScene"] = new[] { typeof(AppStateManager) };
+            EngineHost.HiddenBlanks.Add(typeof(UIPanel));
         }
 
         public static int Main(string[] args)

@@ -12,6 +12,14 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // Engine components a scene gives the GameObject of one of its own root components, as the
+        // scene file would (e.g. the AudioSource beside an audio player).
+        public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
+
+        // Types whose blank objects (made for empty fields when a scene is built) start inactive, as
+        // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
+        public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();
+
         // The device's language (Application.systemLanguage).
         public static SystemLanguage SystemLanguage = SystemLanguage.English;
 
@@ -33,6 +41,17 @@ namespace UnityEngine
         public static void LoadFirstScene(string name) { Scene.LoadLevel(name, false); }
 
         public static void Frame() { Scene.Frame(); }
+
+        // What Unity does when the app goes to the background (true) or comes back (false): every
+        // running MonoBehaviour gets OnApplicationPause.
+        public static void ApplicationPause(bool paused) { Scene.ApplicationPause(paused); }
+
+        // UnityPlayer.UnitySendMessage, through which the device's Java side calls the game: the
+        // method is sent to the GameObject of that name, hidden ones included.
+        public static void UnitySendMessage(string objectName, string methodName, string message)
+        {
+            Scene.SendToNamed(objectName, methodName, message);
+        }
 
         public static void RunFor(float seconds)
         {

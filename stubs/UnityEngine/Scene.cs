@@ -260,6 +260,18 @@ namespace UnityEngine
                 .Where(mb => mb.enabled && !mb.destroyed).ToList();
         }
 
+        internal static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Running()) Call(mb, "OnApplicationPause", new object[] { paused });
+        }
+
+        internal static void SendToNamed(string objectName, string methodName, string message)
+        {
+            GameObject target = Live().FirstOrDefault(go => go.name == objectName);
+            if (target == null) Debug.LogError("UnitySendMessage: no GameObject named " + objectName);
+            else target.SendMessage(methodName, message, SendMessageOptions.DontRequireReceiver);
+        }
+
         internal static void Schedule(MonoBehaviour owner, string method, float delay) { invokes.Add((owner, method, Time.time + delay)); }
 
         // ---- scenes ----
@@ -290,6 +302,8 @@ namespace UnityEngine
             {
                 var go = new GameObject(type.Name) { loading = true };
                 Fill(go.AddComponent(type));
+                if (EngineHost.Companions.TryGetValue(type, out Type[] companions))
+                    foreach (Type companion in companions) go.AddComponent(companion);
                 go.loading = false;
                 built.Add(go);
             }
@@ -322,6 +336,7 @@ namespace UnityEngine
             var go = new GameObject(name) { loading = true };
             go.transform.SetParentSilently(parent);
             Object blank = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (Object)go.AddComponent(type);
+            if (EngineHost.HiddenBlanks.Contains(type)) go.SetActive(false);
             go.loading = false;
             return blank;
         }
