@@ -16,6 +16,10 @@ namespace UnityEngine
         // scene file would (e.g. the AudioSource beside an audio player).
         public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
 
+        // Prefabs a scene file links to a GameObject field (component type, field name): the game's
+        // own components on the prefab's root, e.g. the dialog controller of an alert prefab.
+        public static readonly Dictionary<(Type, string), Type[]> Prefabs = new Dictionary<(Type, string), Type[]>();
+
         // Types whose blank objects (made for empty fields when a scene is built) start inactive, as
         // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
         public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();

@@ -321,8 +321,24 @@ namespace UnityEngine
                 Type type = field.FieldType;
                 if (field.IsInitOnly || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) != null) continue;
                 if ((type.Namespace ?? "").StartsWith("Cynora")) continue;
-                field.SetValue(component, Blank(type, field.Name, component.transform));
+                if (type == typeof(GameObject) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
+                    field.SetValue(component, Prefab(field.Name, roots, component.transform));
+                else field.SetValue(component, Blank(type, field.Name, component.transform));
             }
+        }
+
+        // A prefab the scene file links to: a GameObject holding the given components (filled in
+        // turn), kept under an inactive holder so that it never runs itself; its copies do.
+        private static GameObject Prefab(string name, Type[] roots, Transform parent)
+        {
+            var holder = new GameObject(name + " (prefab)") { loading = true };
+            holder.SetActive(false);
+            holder.transform.SetParentSilently(parent);
+            var prefab = new GameObject(name) { loading = true };
+            prefab.transform.SetParentSilently(holder.transform);
+            foreach (Type type in roots) Fill(prefab.AddComponent(type));
+            prefab.loading = holder.loading = false;
+            return prefab;
         }
 
         private static Object Blank(Type type, string name, Transform parent)
