@@ -217,14 +217,14 @@ namespace Cynora.ProjectZ {
                 return;
             }
 
-            // Only bonus videos after a Familiar-series mission give a power-up: missions below 10
+            // Only bonus videos after a hunting-series mission give a power-up: missions below 10
             // give slow time, 10 to 19 radar, 20 and up kill shot. Example: mission 15 gives a
             // radar. Everything else gives gold.
             AdRewardType rewardType = AdRewardType.Gold;
             if (location == AdLocation.BonusVideo)
             {
                 Mission lastMission = GameManager.Instance.lastMission;
-                if(lastMission.Series.Type == HuntingSeriesType.Familiar)
+                if(lastMission.Series.Type == SeriesType.HuntingSeries)
                 {
                     if (lastMission.Number < 10)
                         rewardType = AdRewardType.PowerupSlowTime;

@@ -134,7 +134,7 @@ namespace Cynora.ProjectZ
             
             // A pending tutorial prepares the first tutorial mission of the first region, with the
             // loading screen shown.
-            if(TutorialManager.Instance.CurrentTutorialState == TutorialManager.TutorialState.Pending)
+            if(TutorialManager.Instance.CurrentTutorialState == TutorialState.Pending)
             {
                 
                 Mission nextMission = RegionManager.Instance.GetFirstRegion().TutorialSeries.GetNextMission();
