@@ -163,8 +163,8 @@ namespace Cynora.ProjectZ
 
         private void HandleQuestOutcomeFailure (TargetDeathEventArgs e)
         {
-            // Only a Kill death records the attacker. Other reasons leave killingZombie null.
-            if (e.DeathReason == TargetDeathEventArgs.TargetDeathReason.Kill)
+            // Only a death by a zombie records the attacker. Other reasons leave killingZombie null.
+            if (e.DeathReason == TargetDeathReason.KilledByZombie)
                 killingZombie = ExtractSurvivingZombieInfo(e.Attacker);
         }
 

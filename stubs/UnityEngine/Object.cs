@@ -94,6 +94,14 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            Object copy = Instantiate(original);
+            Transform t = copy is GameObject go ? go.transform : (copy as Component)?.transform;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return copy;
+        }
+
         public static Object Instantiate(Object original)
         {
             if (original is GameObject go) return go.Clone(null);

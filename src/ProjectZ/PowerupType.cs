@@ -1,0 +1,9 @@
+namespace Cynora.ProjectZ
+{
+    public enum PowerupType
+    {
+        Radar,
+        BulletTime,
+        FatalArrow
+    }
+}
