@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Cynora.Behaviours;
 using Cynora.ProjectZ.BobTheBuilder;
-using Cynora.ProjectZ.Browser;
 using Cynora.Utils;
-using Cynora.Rendering;
 
 namespace Cynora.ProjectZ 
 {
