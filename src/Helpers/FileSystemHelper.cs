@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 
 namespace Cynora.Helpers
 {
@@ -15,6 +16,14 @@ namespace Cynora.Helpers
         public static string Combine(params string[] paths)
         {
             return Path.Combine(paths);
+        }
+
+        /// <summary>
+        /// Bytes free for the app on the disk that holds its data folder.
+        /// </summary>
+        public static long GetFreeSpace()
+        {
+            return new DriveInfo(Application.persistentDataPath).AvailableFreeSpace;
         }
 
         /// <summary>
