@@ -4,7 +4,6 @@ using LitJson;
 using System.Collections.Generic;
 using Cynora.GUI.nGUI;
 using Cynora.Behaviours;
-using Cynora.FB;
 using Cynora.PushNotifications;
 using Cynora.ProjectZ.BobTheBuilder;
 

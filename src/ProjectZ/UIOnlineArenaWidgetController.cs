@@ -1,7 +1,6 @@
 namespace Cynora.ProjectZ
 {
     using Behaviours;
-    using FB;
     using GUI.AlertView;
     using GUI.nGUI;
     using LitJson;

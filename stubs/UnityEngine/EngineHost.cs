@@ -17,6 +17,9 @@ namespace UnityEngine
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }
         }
 
+        // Raised by Init: the stand-ins that keep state of their own (the SDKs') start afresh too.
+        public static event Action Started;
+
         // Starts afresh on a data folder: no objects, game time zero, preferences read from there.
         public static void Init(string folder)
         {
@@ -25,6 +28,8 @@ namespace UnityEngine
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();
+            Social.Active = null;
+            if (Started != null) Started();
         }
 
         public static void LoadFirstScene(string name) { Scene.LoadLevel(name, false); }

@@ -1,0 +1,8 @@
+namespace Cynora.Social
+{
+    public enum SocialNetworkType
+    {
+        Facebook,
+        GPlus
+    }
+}

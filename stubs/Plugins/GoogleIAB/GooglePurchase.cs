@@ -1,0 +1,15 @@
+// Stand-in for the Google in-app billing plugin's GooglePurchase and GoogleSkuInfo: a purchase
+// (with the state names the game uses) and a store item.
+public class GooglePurchase
+{
+    public enum GooglePurchaseState { PURCHASED, CANCELLED, REFUNDED }
+
+    public string productId { get; set; }
+    public string orderId { get; set; }
+    public GooglePurchaseState purchaseState { get; set; }
+}
+
+public class GoogleSkuInfo
+{
+    public string productId { get; set; }
+}
