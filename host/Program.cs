@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using Cynora.ProjectZ;
+using GooglePlayGames;
 
 namespace ProjectZ.Host
 {
@@ -26,20 +27,23 @@ namespace ProjectZ.Host
         public static int Main(string[] args)
         {
             double seconds = double.PositiveInfinity;
+            bool acceptSignIn = false;
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--seconds" && i + 1 < args.Length) seconds = double.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture);
                 else if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--sign-in" && i + 1 < args.Length) acceptSignIn = args[++i] == "accept";
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel]");
                     return 2;
                 }
             }
 
             Console.WriteLine("[host] data folder " + data);
             EngineHost.Init(data);
+            FB.AcceptLogin = PlayGamesPlatform.AcceptSignIn = acceptSignIn;
             RegisterScenes();
             EngineHost.LoadFirstScene(FirstScene);
             foreach (string name in new[] { "OnInitialCashDeposited", "OnInitialGoldDeposited" })
