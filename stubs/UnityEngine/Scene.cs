@@ -22,7 +22,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) go.destroyed = true;
+            foreach (GameObject go in objects.ToList())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear();
             loadedLevelName = "";
         }
