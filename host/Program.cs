@@ -7,6 +7,8 @@ using System.Threading;
 using UnityEngine;
 using Cynora.Behaviours;
 using Cynora.ProjectZ;
+using Cynora.GUI.AlertView;
+using ProjectZ.Server;
 
 namespace ProjectZ.Host
 {
@@ -18,9 +20,13 @@ namespace ProjectZ.Host
         public static void RegisterScenes()
         {
             EngineHost.Scenes[FirstScene] = new[] { typeof(AppStarter) };
-            EngineHost.Scenes["AssetBundleStateScene"] = new Type[0];
+            // AssetBundleStateScene: the start-up update, and the alert view with its panel and dialog prefabs.
+            EngineHost.Scenes["AssetBundleStateScene"] = new[] { typeof(AppInitializer), typeof(AlertView) };
+            EngineHost.Companions[typeof(AlertView)] = new[] { typeof(UIPanel) };
+            foreach (string prefab in new[] { "prefabOneBtnAlertView", "prefabTwoBtnAlertView", "prefabThreeBtnAlertView", "prefabTwoBtnAlertViewLarge" })
+                EngineHost.Prefabs[(typeof(AlertView), prefab)] = new[] { typeof(AlertViewController) };
             EngineHost.Scenes["AppInitializer"] = new Type[0];
-            EngineHost.Scenes["MotionComic-Scene1"] = new Type[0];
+            EngineHost.Scenes["MotionComic-Scene1"] = new[] { typeof(TitleSceneController) };
             // UIScene: the app-state relay; its screens' panels start hidden until the code shows them.
             EngineHost.Scenes["UIScene"] = new[] { typeof(AppStateManager) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
@@ -29,19 +35,25 @@ namespace ProjectZ.Host
         public static int Main(string[] args)
         {
             double seconds = double.PositiveInfinity;
+            var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--seconds" && i + 1 < args.Length) seconds = double.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture);
                 else if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--app-version" && i + 1 < args.Length) EngineHost.AppVersion = args[++i];
+                else if (args[i] == "--live-version" && i + 1 < args.Length) server.LiveVersion = args[++i];
+                else if (args[i] == "--minimum-version" && i + 1 < args.Length) server.MinimumVersion = args[++i];
+                else if (args[i] == "--no-server") server = null;
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--app-version V] [--live-version V] [--minimum-version V] [--no-server]");
                     return 2;
                 }
             }
 
             Console.WriteLine("[host] data folder " + data);
+            server?.Start();
             EngineHost.Init(data);
             RegisterScenes();
             EngineHost.LoadFirstScene(FirstScene);
@@ -49,17 +61,31 @@ namespace ProjectZ.Host
                 Messenger.AddListener<uint>(name, amount => Console.WriteLine("[host] heard " + name + " " + amount));
             Messenger.AddListener("FirstTimeGameStarted", () => Console.WriteLine("[host] heard FirstTimeGameStarted"));
 
+            var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var clock = Stopwatch.StartNew();
             for (long frame = 1; frame * Time.FrameStep <= seconds; frame++)
             {
                 EngineHost.Frame();
+                PrintLabels(labels);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
             }
             Console.WriteLine("[host] stopped after " + seconds + " s in scene " + Application.loadedLevelName
                 + "; wallet " + Wallet.Instance.Cash + " cash, " + Wallet.Instance.Gold + " gold; InitialAmountDeposited saved: "
                 + PlayerPrefs.HasKey("InitialAmountDeposited"));
+            server?.Dispose();
             return 0;
+        }
+
+        // What the player would read: each shown label whose text changed since the last frame.
+        private static void PrintLabels(System.Collections.Generic.Dictionary<UILabel, string> shown)
+        {
+            foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+            {
+                if (shown.TryGetValue(label, out string text) && text == label.text) continue;
+                shown[label] = label.text;
+                if (!string.IsNullOrEmpty(label.text)) Console.WriteLine("[screen] " + label.name + ": " + label.text);
+            }
         }
     }
 }

@@ -29,11 +29,17 @@ namespace ProjectZ.Tests
 
         public static void Restart(string dataFolder)
         {
+            string oldFolder = EngineHost.DataFolder;
             EngineHost.Init(dataFolder);
             ProjectZ.Host.Program.RegisterScenes();
             foreach (Type type in typeof(Cynora.ProjectZ.AppStarter).Assembly.GetTypes())
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                {
                     if (field.FieldType == type && !type.IsValueType && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters) field.SetValue(null, null);
+                    // Paths cached under the last data folder (e.g. Wendy's bundle folder).
+                    if (field.FieldType == typeof(string) && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters
+                        && field.GetValue(null) is string path && path.StartsWith(oldFolder)) field.SetValue(null, null);
+                }
             ((IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
     }
