@@ -81,6 +81,29 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
+        public void ANewerBundleVersionIsDownloadedAgainOnlyForTheBundlesThePlayerHas()
+        {
+            string data = Game.NewDataFolder();
+            using (GameServer server = new GameServer().Start())
+            {
+                FirstLaunch(data);
+                server.BundleVersion = "1.0.1";
+                server.Requests.Clear();
+                FirstLaunch(data);
+                Assert.Equal(11, server.Requests.Count(path => path.EndsWith(".zip")));
+                Assert.DoesNotContain("/AssetBundles/Android/abl_city2_hotel_scene.zip", server.Requests);
+            }
+        }
+
+        [Fact]
+        public void VersionsCompareNumberByNumber()
+        {
+            Assert.True(new AppVersionCode("1.0.10").CompareTo(new AppVersionCode("1.0.9")) > 0);
+            Assert.True(new AppVersionCode("1.9").CompareTo(new AppVersionCode("2.0")) < 0);
+            Assert.Equal(0, new AppVersionCode("1.2").CompareTo(new AppVersionCode("1.2.0")));
+        }
+
+        [Fact]
         public void ANewerLiveVersionShowsTheOptionalUpdateAlertAndTheUpdateGoesOn()
         {
             using (GameServer server = new GameServer { LiveVersion = "1.0.1" }.Start())
