@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Cynora.Behaviours;
 using Cynora.GUI.AlertView;
 using Cynora.Persistence;
 using Cynora.ProjectZ;
@@ -46,8 +45,8 @@ namespace ProjectZ.Tests
 
         private static string BundlePath(string id) { return Path.Combine(Application.persistentDataPath, "AssetBundles", id); }
 
-        // A first launch with the server up, to the point where UIScene is loaded.
-        private static void FirstLaunch(string data, List<string> progress = null)
+        // A launch, to the point where UIScene is loaded.
+        private static void LaunchToUIScene(string data, List<string> progress = null)
         {
             Game.Launch(data);
             Assert.True(RunUntil(() =>
@@ -64,7 +63,7 @@ namespace ProjectZ.Tests
             using (GameServer server = new GameServer().Start())
             {
                 var progress = new List<string>();
-                FirstLaunch(data, progress);
+                LaunchToUIScene(data, progress);
 
                 Assert.Contains("(1/11)", progress);
                 Assert.Contains("(11/11)", progress);
@@ -86,10 +85,10 @@ namespace ProjectZ.Tests
             string data = Game.NewDataFolder();
             using (GameServer server = new GameServer().Start())
             {
-                FirstLaunch(data);
+                LaunchToUIScene(data);
                 server.BundleVersion = "1.0.1";
                 server.Requests.Clear();
-                FirstLaunch(data);
+                LaunchToUIScene(data);
                 Assert.Equal(11, server.Requests.Count(path => path.EndsWith(".zip")));
                 Assert.DoesNotContain("/AssetBundles/Android/abl_city2_hotel_scene.zip", server.Requests);
             }
@@ -148,7 +147,7 @@ namespace ProjectZ.Tests
         public void WithTheServerDownAndTheBundlesPresentTheGameGoesOn()
         {
             string data = Game.NewDataFolder();
-            using (new GameServer().Start()) FirstLaunch(data);
+            using (new GameServer().Start()) LaunchToUIScene(data);
             Game.Launch(data);
             Assert.True(RunUntil(() => Application.loadedLevelName == "UIScene"));
         }
