@@ -17,6 +17,12 @@ namespace ProjectZ.Host
     {
         public const string FirstScene = "AppStarter";
 
+        // The config server the game names (GeneralConfig) is answered by the server stand-in here.
+        public static void PointServersHere()
+        {
+            EngineHost.HostAddresses["config.game.example"] = "http://127.0.0.1:" + GameServer.DefaultPort;
+        }
+
         // Scene name -> the game's own root components it holds, as far as the code's flow needs.
         public static void RegisterScenes()
         {
@@ -60,6 +66,7 @@ namespace ProjectZ.Host
             EngineHost.Init(data);
             FB.AcceptLogin = PlayGamesPlatform.AcceptSignIn = acceptSignIn;
             RegisterScenes();
+            PointServersHere();
             EngineHost.LoadFirstScene(FirstScene);
             foreach (string name in new[] { "OnInitialCashDeposited", "OnInitialGoldDeposited" })
                 Messenger.AddListener<uint>(name, amount => Console.WriteLine("[host] heard " + name + " " + amount));

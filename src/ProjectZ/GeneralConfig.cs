@@ -15,7 +15,7 @@ namespace Cynora.ProjectZ
 	/// </summary>
 	public class GeneralConfig : UnityPersistentSingleton<GeneralConfig>
 	{
-		private const string BASE_URL = "http://127.0.0.1:8642";
+		private const string BASE_URL = "https://config.game.example";
 
 		public event Action<Hashtable> ConfigUpdated;
 

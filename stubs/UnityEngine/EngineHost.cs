@@ -32,6 +32,11 @@ namespace UnityEngine
 
         // The device's side (AndroidJavaClass): the installed app's version, and every Java call made.
         public static string AppVersion = "1.0.0";
+
+        // Where the servers the game's code names are reached, as a hosts file and a local proxy
+        // would: server name -> the base URL on this machine that answers for it (WWW sends its
+        // requests there).
+        public static readonly Dictionary<string, string> HostAddresses = new Dictionary<string, string>();
         public static readonly List<string> AndroidCalls = new List<string>();
 
         // Made on the first read and kept in the data folder, as a device keeps its id.

@@ -25,7 +25,7 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            Task.Run(() => Load(form));
+            Task.Run(() => Load(form, Resolve(url)));
         }
 
         public string url { get; private set; }
@@ -39,7 +39,13 @@ namespace UnityEngine
 
         public void Dispose() { cancel.Cancel(); }
 
-        private async Task Load(WWWForm form)
+        private static string Resolve(string url)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !EngineHost.HostAddresses.TryGetValue(uri.Host, out string address)) return url;
+            return address + uri.PathAndQuery;
+        }
+
+        private async Task Load(WWWForm form, string target)
         {
             try
             {
@@ -51,8 +57,8 @@ namespace UnityEngine
                     return;
                 }
                 HttpRequestMessage request = form == null
-                    ? new HttpRequestMessage(HttpMethod.Get, url)
-                    : new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) };
+                    ? new HttpRequestMessage(HttpMethod.Get, target)
+                    : new HttpRequestMessage(HttpMethod.Post, target) { Content = new FormUrlEncodedContent(form.fields) };
                 using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                 {
                     if (!response.IsSuccessStatusCode)

@@ -32,6 +32,7 @@ namespace ProjectZ.Tests
             string oldFolder = EngineHost.DataFolder;
             EngineHost.Init(dataFolder);
             ProjectZ.Host.Program.RegisterScenes();
+            ProjectZ.Host.Program.PointServersHere();
             foreach (Type type in typeof(Cynora.ProjectZ.AppStarter).Assembly.GetTypes())
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 {
