@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Cynora.GUI.nGUI;
+using Cynora.ProjectZ;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,27 @@ namespace ProjectZ.Tests
             EngineHost.ApplicationPause(false);
 
             Assert.Equal(new[] { "AppPausing", "AppPaused", "AppDidEnterBackground", "AppWillEnterForeground", "AppResuming", "AppResumed" }, heard);
+        }
+
+        [Fact]
+        public void TheMusicLoopsUntilMutedAndTheSavedMuteKeepsItSilentAfterARestart()
+        {
+            string data = Game.NewDataFolder();
+            Game.Launch(data, "UIScene");
+            var theme = new AudioClip { name = "mainUIthemeClip" };
+            AudioSource source = AudioManager.Instance.GetComponent<AudioSource>();
+
+            AudioManager.Instance.PlayClip(theme, true);
+            Assert.True(AudioManager.Instance.IsPlaying);
+            Assert.Same(theme, source.clip);
+            Assert.True(source.loop);
+
+            AudioManager.Instance.SetAudioState(true);
+            Assert.False(AudioManager.Instance.IsPlaying);
+
+            Game.Launch(data, "UIScene");
+            AudioManager.Instance.PlayClip(theme, true);
+            Assert.False(AudioManager.Instance.IsPlaying);
         }
 
         [Fact]
