@@ -18,8 +18,6 @@ public abstract class UITweener : MonoBehaviour
     private bool started;
     private float delayLeft;
 
-    void Start() { Update(); }
-
     void Update()
     {
         if (!started)
