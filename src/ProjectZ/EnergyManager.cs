@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using Cynora.Notifications;
-using Cynora.Services.Server;
 using Cynora.Utils;
 
 namespace Cynora.ProjectZ

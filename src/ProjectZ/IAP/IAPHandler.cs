@@ -106,18 +106,18 @@ namespace Cynora.ProjectZ.IAP
             if (currencyPack.CurrencyType == PurchaseCurrency.Cash)
             {
                 // Silent deposits. Any other CurrencyType credits nothing.
-                Wallet.Instance.DepositCash((uint)currencyPack.Units, silent: true);
+                Wallet.Instance.DepositCash((uint)currencyPack.Units, fromIAP: true);
             }
             else if (currencyPack.CurrencyType == PurchaseCurrency.Gold)
             {
-                Wallet.Instance.DepositGold((uint)currencyPack.Units, silent: true);
+                Wallet.Instance.DepositGold((uint)currencyPack.Units, fromIAP: true);
             }
         }
 
         private void OnComboPackPurchase(ComboPack comboPack)
         {
-            Wallet.Instance.DepositCash((uint)comboPack.CashUnits, silent: true);
-            Wallet.Instance.DepositGold((uint)comboPack.GoldUnits, silent: true);
+            Wallet.Instance.DepositCash((uint)comboPack.CashUnits, fromIAP: true);
+            Wallet.Instance.DepositGold((uint)comboPack.GoldUnits, fromIAP: true);
         }
 
         private void OnPowerupsPackPurchase(PowerupsPack powerupsPack)
@@ -128,8 +128,8 @@ namespace Cynora.ProjectZ.IAP
 
         private void OnLimitedDurationPackPurchase(LimitedDurationPack limitedDurationPack)
         {
-            Wallet.Instance.DepositCash(limitedDurationPack.CashUnits, silent: true);
-            Wallet.Instance.DepositGold(limitedDurationPack.GoldUnits, silent: true);
+            Wallet.Instance.DepositCash(limitedDurationPack.CashUnits, fromIAP: true);
+            Wallet.Instance.DepositGold(limitedDurationPack.GoldUnits, fromIAP: true);
 
             // StarterPackManager listens for this message. Other limited packs credit the same way
             // without it.
