@@ -12,6 +12,33 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // Engine components a scene gives the GameObject of one of its own root components, as the
+        // scene file would (e.g. the AudioSource beside an audio player).
+        public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
+
+        // Prefabs a scene file links to a GameObject field (component type, field name): the game's
+        // own components on the prefab's root, e.g. the dialog controller of an alert prefab.
+        public static readonly Dictionary<(Type, string), Type[]> Prefabs = new Dictionary<(Type, string), Type[]>();
+
+        // Types whose blank objects (made for empty fields when a scene is built) start inactive, as
+        // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
+        public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();
+
+        // The device's side (AndroidJavaClass): the installed app's version, and every Java call made.
+        public static string AppVersion = "1.0.0";
+        public static readonly List<string> AndroidCalls = new List<string>();
+
+        // Made on the first read and kept in the data folder, as a device keeps its id.
+        public static string DeviceId
+        {
+            get
+            {
+                string file = System.IO.Path.Combine(DataFolder, "device-id");
+                if (!System.IO.File.Exists(file)) System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                return System.IO.File.ReadAllText(file);
+            }
+        }
+
         // The device's language (Application.systemLanguage).
         public static SystemLanguage SystemLanguage = SystemLanguage.English;
 
@@ -25,6 +52,8 @@ namespace UnityEngine
         {
             Scene.Reset();
             Time.Reset();
+            AndroidCalls.Clear();
+            AndroidJavaClass.Reset();
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();
@@ -33,6 +62,17 @@ namespace UnityEngine
         public static void LoadFirstScene(string name) { Scene.LoadLevel(name, false); }
 
         public static void Frame() { Scene.Frame(); }
+
+        // What Unity does when the app goes to the background (true) or comes back (false): every
+        // running MonoBehaviour gets OnApplicationPause.
+        public static void ApplicationPause(bool paused) { Scene.ApplicationPause(paused); }
+
+        // UnityPlayer.UnitySendMessage, through which the device's Java side calls the game: the
+        // method is sent to the GameObject of that name, hidden ones included.
+        public static void UnitySendMessage(string objectName, string methodName, string message)
+        {
+            Scene.SendToNamed(objectName, methodName, message);
+        }
 
         public static void RunFor(float seconds)
         {

@@ -260,6 +260,18 @@ namespace UnityEngine
                 .Where(mb => mb.enabled && !mb.destroyed).ToList();
         }
 
+        internal static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Running()) Call(mb, "OnApplicationPause", new object[] { paused });
+        }
+
+        internal static void SendToNamed(string objectName, string methodName, string message)
+        {
+            GameObject target = Live().FirstOrDefault(go => go.name == objectName);
+            if (target == null) Debug.LogError("UnitySendMessage: no GameObject named " + objectName);
+            else target.SendMessage(methodName, message, SendMessageOptions.DontRequireReceiver);
+        }
+
         internal static void Schedule(MonoBehaviour owner, string method, float delay) { invokes.Add((owner, method, Time.time + delay)); }
 
         // ---- scenes ----
@@ -290,6 +302,8 @@ namespace UnityEngine
             {
                 var go = new GameObject(type.Name) { loading = true };
                 Fill(go.AddComponent(type));
+                if (EngineHost.Companions.TryGetValue(type, out Type[] companions))
+                    foreach (Type companion in companions) go.AddComponent(companion);
                 go.loading = false;
                 built.Add(go);
             }
@@ -307,8 +321,24 @@ namespace UnityEngine
                 Type type = field.FieldType;
                 if (field.IsInitOnly || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) != null) continue;
                 if ((type.Namespace ?? "").StartsWith("Cynora")) continue;
-                field.SetValue(component, Blank(type, field.Name, component.transform));
+                if (type == typeof(GameObject) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
+                    field.SetValue(component, Prefab(field.Name, roots, component.transform));
+                else field.SetValue(component, Blank(type, field.Name, component.transform));
             }
+        }
+
+        // A prefab the scene file links to: a GameObject holding the given components (filled in
+        // turn), kept under an inactive holder so that it never runs itself; its copies do.
+        private static GameObject Prefab(string name, Type[] roots, Transform parent)
+        {
+            var holder = new GameObject(name + " (prefab)") { loading = true };
+            holder.SetActive(false);
+            holder.transform.SetParentSilently(parent);
+            var prefab = new GameObject(name) { loading = true };
+            prefab.transform.SetParentSilently(holder.transform);
+            foreach (Type type in roots) Fill(prefab.AddComponent(type));
+            prefab.loading = holder.loading = false;
+            return prefab;
         }
 
         private static Object Blank(Type type, string name, Transform parent)
@@ -322,6 +352,7 @@ namespace UnityEngine
             var go = new GameObject(name) { loading = true };
             go.transform.SetParentSilently(parent);
             Object blank = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (Object)go.AddComponent(type);
+            if (EngineHost.HiddenBlanks.Contains(type)) go.SetActive(false);
             go.loading = false;
             return blank;
         }
