@@ -24,6 +24,12 @@ namespace UnityEngine
         // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
         public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();
 
+        // Raised by a non-additive scene load once the old scene's objects are gone (the Messenger
+        // stand-in clears its non-permanent events then).
+        public static event Action SceneUnloaded;
+
+        internal static void RaiseSceneUnloaded() { SceneUnloaded?.Invoke(); }
+
         // The device's side (AndroidJavaClass): the installed app's version, and every Java call made.
         public static string AppVersion = "1.0.0";
         public static readonly List<string> AndroidCalls = new List<string>();
@@ -47,6 +53,9 @@ namespace UnityEngine
             get { return dataFolder ?? (dataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "projectz-data")); }
         }
 
+        // Raised by Init: the stand-ins that keep state of their own (the SDKs') start afresh too.
+        public static event Action Started;
+
         // Starts afresh on a data folder: no objects, game time zero, preferences read from there.
         public static void Init(string folder)
         {
@@ -57,6 +66,8 @@ namespace UnityEngine
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();
+            Social.Active = null;
+            if (Started != null) Started();
         }
 
         public static void LoadFirstScene(string name) { Scene.LoadLevel(name, false); }

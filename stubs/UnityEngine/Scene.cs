@@ -22,7 +22,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) go.destroyed = true;
+            foreach (GameObject go in objects.ToList())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear();
             loadedLevelName = "";
         }
@@ -290,6 +294,7 @@ namespace UnityEngine
                 foreach (GameObject go in Live().Where(go => go.transform.parent == null && !go.keptOnLoad && (go.hideFlags & HideFlags.DontSave) == 0))
                     DestroyGameObject(go);
                 loadedLevelName = name;
+                EngineHost.RaiseSceneUnloaded();
             }
             if (!EngineHost.Scenes.TryGetValue(name, out Type[] roots))
             {
@@ -308,8 +313,6 @@ namespace UnityEngine
                 built.Add(go);
             }
             foreach (GameObject go in built) Activate(go);
-            int index = EngineHost.Scenes.Keys.ToList().IndexOf(name);
-            foreach (MonoBehaviour mb in Running().Where(mb => mb.awoken)) Call(mb, "OnLevelWasLoaded", new object[] { index });
         }
 
         // As a scene file would: every public field of an engine or UI toolkit type that is still
