@@ -133,7 +133,9 @@ namespace Cynora.ProjectZ
             if (CurrentEnergyUnits == MAX_ENERGY_UNITS)
             {
                 // Timer will now be started from current moment, stopping the current one,
-                // which probably was for some time before
+                // which probably was for some time before; the saved baseline moves with it, so
+                // the time spent full is not counted after a restart or resume.
+                LastEnergyUnitGeneratedTime = DateTime.Now;
                 StopCoroutine("EnergyGenerationTimer");
                 StartCoroutine("EnergyGenerationTimer", DELAY_IN_ENERGY_UNITS_GENERATION);
             }
