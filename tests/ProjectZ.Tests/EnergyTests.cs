@@ -95,5 +95,16 @@ namespace ProjectZ.Tests
 
             Assert.Equal(7, energy.CurrentEnergyUnits);
         }
+
+        [Fact]
+        public void ARefillCostsTenGoldAndIsRefusedWithLess()
+        {
+            StartGame(Game.NewDataFolder());
+            Assert.Equal(PurchaseAttemptResult.NotEnoughGold, PurchaseableManager.Instance.PurchaseEnergy());
+            Assert.Equal(5u, Wallet.Instance.Gold);
+            Wallet.Instance.DepositGold(7);
+            Assert.Equal(PurchaseAttemptResult.Success, PurchaseableManager.Instance.PurchaseEnergy());
+            Assert.Equal(2u, Wallet.Instance.Gold);
+        }
     }
 }
