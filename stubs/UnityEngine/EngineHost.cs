@@ -12,6 +12,12 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
+        // Raised by a non-additive scene load once the old scene's objects are gone (the Messenger
+        // stand-in clears its non-permanent events then).
+        public static event Action SceneUnloaded;
+
+        internal static void RaiseSceneUnloaded() { SceneUnloaded?.Invoke(); }
+
         // Engine components a scene gives the GameObject of one of its own root components, as the
         // scene file would (e.g. the AudioSource beside an audio player).
         public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
@@ -24,14 +30,13 @@ namespace UnityEngine
         // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
         public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();
 
-        // Raised by a non-additive scene load once the old scene's objects are gone (the Messenger
-        // stand-in clears its non-permanent events then).
-        public static event Action SceneUnloaded;
-
-        internal static void RaiseSceneUnloaded() { SceneUnloaded?.Invoke(); }
-
         // The device's side (AndroidJavaClass): the installed app's version, and every Java call made.
         public static string AppVersion = "1.0.0";
+
+        // Where the servers the game's code names are reached, as a hosts file and a local proxy
+        // would: server name -> the base URL on this machine that answers for it (WWW sends its
+        // requests there).
+        public static readonly Dictionary<string, string> HostAddresses = new Dictionary<string, string>();
         public static readonly List<string> AndroidCalls = new List<string>();
 
         // Made on the first read and kept in the data folder, as a device keeps its id.
