@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Cynora.Notifications;
 using Cynora.Persistence;
 using Cynora.ProjectZ;
 using UnityEngine;
@@ -105,6 +106,24 @@ namespace ProjectZ.Tests
             Wallet.Instance.DepositGold(7);
             Assert.Equal(PurchaseAttemptResult.Success, PurchaseableManager.Instance.PurchaseEnergy());
             Assert.Equal(2u, Wallet.Instance.Gold);
+        }
+
+        [Fact]
+        public void PausingWithTheBarNotFullSchedulesTheFullBarReminderAndResumingCancelsIt()
+        {
+            Game.Launch(Game.NewDataFolder(), "UIScene");
+            EngineHost.RunFor(0.1f);
+            UserProfile.Instance.Name = "Ann";
+            EnergyManager.Instance.ConsumeEnergy(3);
+
+            EngineHost.ApplicationPause(true);
+            Notification reminder = Assert.Single(NotificationsManager.Instance.ScheduledNotifications);
+            Assert.Equal("Ann, your stamina is now full! Let's hunt some zombies!", reminder.BodyText);
+            Assert.InRange((reminder.FireDate - DateTime.Now).TotalSeconds, 3 * 900 - 1, 3 * 900);
+            Assert.Contains(EngineHost.AndroidCalls, call => call.Contains("scheduleNotifications") && call.Contains("Ann, your stamina"));
+
+            EngineHost.ApplicationPause(false);
+            Assert.Empty(NotificationsManager.Instance.ScheduledNotifications);
         }
     }
 }
