@@ -54,12 +54,12 @@ namespace Cynora.ProjectZ
         }
 
         /// <summary>
-        /// The pause runs after delay seconds (0.25 by default) on the shared scheduler. If
+        /// The pause runs after waitTime seconds (0.25 by default) on the shared scheduler. If
         /// BeginQuest comes within that window, the later pause still applies.
         /// </summary>
-        protected void PauseCharacters(float delay = 0.25f)
+        protected void PauseCharacters(float waitTime = 0.25f)
         {
-            UnityPersistentSingleton<CoroutineScheduler>.Instance.StartCoroutine(this._PauseCharacters(delay));
+            UnityPersistentSingleton<CoroutineScheduler>.Instance.StartCoroutine(this._PauseCharacters(waitTime));
         }
 
         protected void ResumeCharacters()

@@ -10,6 +10,7 @@ namespace Cynora.ProjectZ
         OutOfArrows,
         GoalNotReached,
         ConnectionLost,
+        Quit,
         None
     }
 }

@@ -6,6 +6,7 @@ namespace Cynora.ProjectZ
     public enum GameType
     {
         Offline,
+        Local = Offline,
         Online
     }
 }

@@ -26,6 +26,11 @@ namespace UnityEngine
             Scene.Register(this);
         }
 
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type type in components) AddComponent(type);
+        }
+
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";

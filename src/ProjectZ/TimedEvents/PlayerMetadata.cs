@@ -1,4 +1,3 @@
-using Cynora.Analytics;
 using Cynora.Behaviours;
 using Cynora.ProjectZ.BobTheBuilder;
 using Cynora.Social;
