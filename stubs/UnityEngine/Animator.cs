@@ -1,0 +1,29 @@
+// Stand-in for Unity's Animator component: parameters set by the game are kept, nothing is played.
+// The animator stays in its entry state (hash 0), never in a transition, and moves nothing by root
+// motion.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+
+        // A fixed hash of the name (FNV-1a), the same in every run as Unity's.
+        public static int StringToHash(string name)
+        {
+            uint hash = 2166136261;
+            foreach (char c in name) hash = (hash ^ c) * 16777619;
+            return (int)hash;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        // The value is taken at once: without playback there are no frames to damp it over.
+        public void SetFloat(int id, float value, float dampTime, float deltaTime) { floats[id] = value; }
+
+        public Vector3 deltaPosition { get { return Vector3.zero; } }
+        public Quaternion rootRotation { get { return transform.rotation; } }
+    }
+}
