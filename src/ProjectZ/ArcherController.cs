@@ -5,7 +5,7 @@ namespace Cynora.ProjectZ
 {
 	/// <summary>
 	/// The archer placed at a mission's archer marker: how far it may turn there, the arrows it has
-	/// left, and whether its bow is ready to draw.
+	/// left (a full quiver of the equipped bow to start with), and whether its bow is ready to draw.
 	/// </summary>
 	public class ArcherController : MonoBehaviour
 	{
@@ -16,6 +16,14 @@ namespace Cynora.ProjectZ
 		private ArcherOrientationConfig orientationConfig;
 
 		public bool BowReady { get; private set; }
+
+		/// <summary>
+		/// The archer starts with a full quiver of the equipped bow.
+		/// </summary>
+		void Awake()
+		{
+			arrowsLeft = Loadout.Instance.CurrentBow.Quiver.Capacity.Current;
+		}
 
 		public void SetConfig(ArcherOrientationConfig config)
 		{

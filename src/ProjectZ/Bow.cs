@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Cynora.Types.Generic;
 using Cynora.ProjectZ.BobTheBuilder;
 
 using Wendy = Cynora.ProjectZ.BobTheBuilder.Wendy;
@@ -22,6 +23,7 @@ namespace Cynora.ProjectZ
 			Purchaseable = new Purchaseable(bowData["purchaseable"] as Hashtable);
 			Cost = Cost.CreateFromConfigData(bowData["cost"] as Hashtable);
 			modelPath = bowData["modelPath"] as string;
+			Quiver = new Quiver(bowData["quiver"] as Hashtable);
 		}
 
 		public string Id { get; private set; }
@@ -31,6 +33,8 @@ namespace Cynora.ProjectZ
 		public Purchaseable Purchaseable { get; private set; }
 
 		public Cost Cost { get; private set; }
+
+		public Quiver Quiver { get; private set; }
 
 		public void AcquireAndActivateModel()
 		{
@@ -54,5 +58,18 @@ namespace Cynora.ProjectZ
 				model.SetActive(false);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The arrows a bow holds: its capacity starts at the minimum of its range.
+	/// </summary>
+	public class Quiver
+	{
+		public Quiver(Hashtable quiverData)
+		{
+			Capacity = RangedType<int>.ExtractFromHashtable<int>(quiverData["capacity"] as Hashtable);
+		}
+
+		public RangedType<int> Capacity { get; private set; }
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Cynora.ProjectZ.BobTheBuilder;
+using Cynora.Behaviours;
 
 namespace Cynora.ProjectZ
 {

@@ -21,6 +21,7 @@ namespace UnityEngine
         }
 
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Transform parent
         {
