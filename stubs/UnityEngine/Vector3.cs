@@ -38,6 +38,15 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
+        // Rotation by the given angles in degrees: z first, then x, then y, as in Unity.
+        public static Quaternion Euler(Vector3 euler)
+        {
+            float d = Mathf.Deg2Rad / 2f;
+            float cx = Mathf.Cos(euler.x * d), sx = Mathf.Sin(euler.x * d), cy = Mathf.Cos(euler.y * d), sy = Mathf.Sin(euler.y * d);
+            float cz = Mathf.Cos(euler.z * d), sz = Mathf.Sin(euler.z * d);
+            return new Quaternion(sx * cy * cz + cx * sy * sz, cx * sy * cz - sx * cy * sz, cx * cy * sz - sx * sy * cz, cx * cy * cz + sx * sy * sz);
+        }
+
         // The inverse of a unit rotation is its conjugate.
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 

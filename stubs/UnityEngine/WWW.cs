@@ -34,6 +34,8 @@ namespace UnityEngine
         public string error { get; private set; }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        // Images are not decoded: a blank texture named after the address.
+        public Texture2D texture { get { return new Texture2D { name = url }; } }
 
         bool IWaitable.Done { get { return done; } }
 

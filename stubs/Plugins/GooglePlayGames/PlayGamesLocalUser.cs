@@ -1,6 +1,8 @@
 // Stand-in for Google Play Games' PlayGamesLocalUser: the player of the PlayGamesPlatform
-// stand-in; its id and name are the platform's settings once signed in, empty before.
+// stand-in; its id and name are the platform's settings once signed in, empty before; it has no
+// image.
 using System;
+using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
@@ -14,6 +16,7 @@ namespace GooglePlayGames
         public bool authenticated { get; internal set; }
         public string id { get { return authenticated ? PlayGamesPlatform.UserId : string.Empty; } }
         public string userName { get { return authenticated ? PlayGamesPlatform.UserName : string.Empty; } }
+        public Texture2D image { get { return null; } }
 
         public void Authenticate(Action<bool> callback) { platform.Authenticate(callback); }
     }
