@@ -25,12 +25,12 @@ namespace Cynora.IAP
 		public override void PurchaseItem (IAPItem item, int quantity)
 		{
 			IAPTransaction transaction = IAPTransaction.Build (item, "DUMMY_TRANSACTION_IDENTIFIER", quantity, IAPTransactionState.Purchased);
-			OnPurchaseSucceeded (transaction);
+			RaisePurchaseSucceeded (transaction);
 		}
 		
 		public override void RestoreTransactions ()
 		{
-			OnRestoreTransactionsFailed ("IAPStoreDumbImpl can't keep track of past purchases");
+			RaiseRestoreTransactionsFailed ("IAPStoreDumbImpl can't keep track of past purchases");
 		}
 		
 		#endregion

@@ -1,5 +1,6 @@
 // Stand-in for the Google in-app billing plugin's GooglePurchase and GoogleSkuInfo: a purchase
-// (with the state names the game uses) and a store item.
+// (with the state names the game uses) and a store item (its price as the store shows it; the
+// stand-in's store gives none).
 public class GooglePurchase
 {
     public enum GooglePurchaseState { PURCHASED, CANCELLED, REFUNDED }
@@ -12,4 +13,5 @@ public class GooglePurchase
 public class GoogleSkuInfo
 {
     public string productId { get; set; }
+    public string price { get; set; }
 }

@@ -1,0 +1,9 @@
+namespace Cynora.IAP
+{
+	public enum IAPTransactionState
+	{
+		Purchased,
+		Restored,
+		Failed
+	}
+}
