@@ -34,9 +34,10 @@ namespace ProjectZ.Host
                 EngineHost.Prefabs[(typeof(AlertView), prefab)] = new[] { typeof(AlertViewController) };
             EngineHost.Scenes["AppInitializer"] = new Type[0];
             EngineHost.Scenes["MotionComic-Scene1"] = new[] { typeof(TitleSceneController) };
-            // UIScene: the app-state relay, the music player with its audio source and the language
-            // setting; its screens' panels start hidden until the code shows them.
-            EngineHost.Scenes["UIScene"] = new[] { typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager) };
+            // UIScene: the tutorial state (read in its Start, before the root's Start asks for it), the
+            // root of every panel, the app-state relay, the music player with its audio source and the
+            // language setting; its screens' panels start hidden until the code shows them.
+            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager) };
             EngineHost.Companions[typeof(AudioManager)] = new[] { typeof(AudioSource) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
         }

@@ -119,7 +119,8 @@ namespace ProjectZ.Tests
             EngineHost.ApplicationPause(true);
             Notification reminder = Assert.Single(NotificationsManager.Instance.ScheduledNotifications);
             Assert.Equal("Ann, your stamina is now full! Let's hunt some zombies!", reminder.BodyText);
-            Assert.InRange((reminder.FireDate - DateTime.Now).TotalSeconds, 3 * 900 - 1, 3 * 900);
+            int missing = EnergyManager.MAX_ENERGY_UNITS - EnergyManager.Instance.CurrentEnergyUnits;
+            Assert.InRange((reminder.FireDate - DateTime.Now).TotalSeconds, missing * 900 - 1, missing * 900);
             Assert.Contains(EngineHost.AndroidCalls, call => call.Contains("scheduleNotifications") && call.Contains("Ann, your stamina"));
 
             EngineHost.ApplicationPause(false);
