@@ -1,5 +1,5 @@
-// Stand-in for Unity's RequireComponent attribute: it only records the required component types
-// (the stand-in adds nothing by it).
+// Stand-in for Unity's RequireComponent attribute: a marker naming a component the class needs (the
+// stand-in adds nothing by it).
 using System;
 
 namespace UnityEngine
@@ -7,8 +7,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-        public Type m_Type0;
+        public RequireComponent(Type requiredComponent) { }
     }
 }
