@@ -76,10 +76,15 @@ namespace ProjectZ.Host
             Messenger.AddListener("FirstTimeGameStarted", () => Console.WriteLine("[host] heard FirstTimeGameStarted"));
 
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
+            var panels = new System.Collections.Generic.HashSet<UIPanel>();
+            string scene = Application.loadedLevelName;
             var clock = Stopwatch.StartNew();
             for (long frame = 1; frame * Time.FrameStep <= seconds; frame++)
             {
                 EngineHost.Frame();
+                if (scene != Application.loadedLevelName && (scene = Application.loadedLevelName) == "UIScene")
+                    Messenger.AddListener("AppReady", () => Console.WriteLine("[host] heard AppReady"));
+                PrintPanels(panels);
                 PrintLabels(labels);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
@@ -89,6 +94,17 @@ namespace ProjectZ.Host
                 + PlayerPrefs.HasKey("InitialAmountDeposited"));
             server?.Dispose();
             return 0;
+        }
+
+        // Each panel the player now sees or no longer sees.
+        private static void PrintPanels(System.Collections.Generic.HashSet<UIPanel> shown)
+        {
+            var now = new System.Collections.Generic.HashSet<UIPanel>();
+            foreach (UIPanel panel in UnityEngine.Object.FindObjectsOfType(typeof(UIPanel))) now.Add(panel);
+            foreach (UIPanel panel in now) if (!shown.Contains(panel)) Console.WriteLine("[screen] panel " + panel.name + " shown");
+            foreach (UIPanel panel in shown) if (panel && !now.Contains(panel)) Console.WriteLine("[screen] panel " + panel.name + " hidden");
+            shown.Clear();
+            shown.UnionWith(now);
         }
 
         // What the player would read: each shown label whose text changed since the last frame.
