@@ -40,6 +40,13 @@ namespace ProjectZ.Host
             EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager) };
             EngineHost.Companions[typeof(AudioManager)] = new[] { typeof(AudioSource) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
+            // The economy screens' controllers on the panels the root links (status bar, stamina refill,
+            // out of arrows, with the HUD and the gold pop-up they hand over to).
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStatusBarScreen")] = new[] { typeof(UIStatusBarController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panRefillEnergyScreen")] = new[] { typeof(UIRefillEnergyScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panRanOutOfArrowsScreen")] = new[] { typeof(UIRanOutOfArrowsController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panHUDScreen")] = new[] { typeof(UIHUDScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panIAPPopUpScreen")] = new[] { typeof(UIIAPPopUpScreenController) };
         }
 
         public static int Main(string[] args)

@@ -26,6 +26,10 @@ namespace UnityEngine
         // own components on the prefab's root, e.g. the dialog controller of an alert prefab.
         public static readonly Dictionary<(Type, string), Type[]> Prefabs = new Dictionary<(Type, string), Type[]>();
 
+        // The game's own components a scene file puts on the object it links to a field (component
+        // type, field name), e.g. a screen's controller on the panel the root links as that screen.
+        public static readonly Dictionary<(Type, string), Type[]> FieldComponents = new Dictionary<(Type, string), Type[]>();
+
         // Types whose blank objects (made for empty fields when a scene is built) start inactive, as
         // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
         public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();

@@ -322,7 +322,7 @@ namespace UnityEngine
                 if ((type.Namespace ?? "").StartsWith("Cynora")) continue;
                 if (type == typeof(GameObject) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
                     field.SetValue(component, Prefab(field.Name, roots, component.transform));
-                else field.SetValue(component, Blank(type, field.Name, component.transform));
+                else field.SetValue(component, Blank(type, field.Name, component.transform, component.GetType()));
             }
         }
 
@@ -340,7 +340,7 @@ namespace UnityEngine
             return prefab;
         }
 
-        private static Object Blank(Type type, string name, Transform parent)
+        private static Object Blank(Type type, string name, Transform parent, Type owner)
         {
             if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
             {
@@ -351,6 +351,8 @@ namespace UnityEngine
             var go = new GameObject(name) { loading = true };
             go.transform.SetParentSilently(parent);
             Object blank = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (Object)go.AddComponent(type);
+            if (EngineHost.FieldComponents.TryGetValue((owner, name), out Type[] own))
+                foreach (Type t in own) Fill(go.AddComponent(t));
             if (EngineHost.HiddenBlanks.Contains(type)) go.SetActive(false);
             go.loading = false;
             return blank;

@@ -36,7 +36,8 @@ namespace ProjectZ.Tests
             foreach (Type type in typeof(Cynora.ProjectZ.AppStarter).Assembly.GetTypes())
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 {
-                    if (field.FieldType == type && !type.IsValueType && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters) field.SetValue(null, null);
+                    // (Public fields of a type's own type are its named values, e.g. LimitedPackType.StarterPack, which a new process keeps.)
+                    if (field.FieldType == type && !field.IsPublic && !type.IsValueType && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters) field.SetValue(null, null);
                     // Paths cached under the last data folder (e.g. Wendy's bundle folder).
                     if (field.FieldType == typeof(string) && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters
                         && field.GetValue(null) is string path && path.StartsWith(oldFolder)) field.SetValue(null, null);
