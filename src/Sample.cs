@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Cynora.Promocode;
 using System.Collections.Generic;
-using Cynora.Promocode.Json;
 
 /// <summary>
 /// Test screen for the promocode provider. Each button sends one request for the typed user id, and

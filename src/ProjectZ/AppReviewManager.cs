@@ -1,6 +1,5 @@
 using Cynora.ProjectZ;
 using Cynora.Behaviours;
-using Cynora.Encryption;
 using Cynora.Persistence;
 using Cynora.GUI.AlertView;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Cynora.Behaviours;
-using Cynora.Hierarchy;
 using Cynora.Persistence;
 
 namespace Cynora.ProjectZ

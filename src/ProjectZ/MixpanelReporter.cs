@@ -5,17 +5,13 @@ using Cynora;
 using Cynora.Behaviours;
 using Cynora.Persistence;
 using Cynora.Social;
-using Cynora.Networking.Kamcord;
 using Cynora.IAP;
 using Cynora.ProjectZ;
 using Cynora.PushNotifications;
-using Cynora.Utility;
 using Cynora.ProjectZ.IAP;
 using Cynora.MixpanelBridge;
 using Cynora.Social;
-using Cynora.ProjectZ.Gear;
 using Cynora.Types;
-using ProjectZ;
 using UnityEngine.SocialPlatforms;
 
 namespace Cynora.ProjectZ

@@ -5,8 +5,6 @@ namespace Cynora.ProjectZ
 	using Cynora.GUI.nGUI;
 	using Cynora.ProjectZ.BobTheBuilder;
 	using Cynora.Utils;
-	using Cynora.Analytics;
-	using Cynora.Analytics.Facebook;
 	using UnityEngine;
 	using System.Collections;
 	using System.Collections.Generic;

@@ -5,8 +5,6 @@ namespace Cynora.ProjectZ
 	using Cynora.Types;
 	using Cynora.GUI.nGUI;
 	using Cynora.Utils;
-	using Cynora.Analytics;
-	using Cynora.Analytics.Facebook;
 	using Cynora.ProjectZ.BobTheBuilder;
 	using System.Collections;
 	using System.Collections.Generic;

@@ -2,12 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 using Cynora.Types;
 using Cynora.Behaviours;
-using Cynora.Events;
 using Cynora.GUI.nGUI;
 using Cynora.GUI;
-using Cynora.Types.Interfaces;
 using Cynora.GUI.nGUI;
-using Cynora.GUI.nGUI.Extension;
 
 namespace Cynora.ProjectZ
 {

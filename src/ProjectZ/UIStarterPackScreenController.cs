@@ -2,7 +2,6 @@ using UnityEngine;
 using Cynora.GUI.nGUI;
 using Cynora.Behaviours;
 using Cynora.ProjectZ.IAP;
-using StarterPackUtils = Cynora.ProjectZ.IAP.LimitedDurationPackUtils;
 using Cynora.IAP;
 
 namespace Cynora.ProjectZ {
