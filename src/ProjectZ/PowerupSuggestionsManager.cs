@@ -144,7 +144,7 @@ namespace Cynora.ProjectZ
         // not dead, not zombied damaged, player missed -> radar 
         PowerupType powerupToSuggest = SuggestPowerup(e);
 
-        IsSuggestionAvailable = PowerupsInventory.Instance.Has(powerupToSuggest) ? SuggestionType.Buy : SuggestionType.Equip;
+        IsSuggestionAvailable = PowerupsInventory.Instance.Has(powerupToSuggest) ? SuggestionType.Tip : SuggestionType.Purchase;
         LastSuggestedPowerup = powerupToSuggest;
       }
     }

@@ -70,7 +70,7 @@ namespace Cynora.ProjectZ
 			// Needs at least one owned bow. An empty list throws here.
 			UpdateStatelayout(ownedBows[selectedBowIndex]);
 
-			uiBowWindowPreviewController.SetLabels(lbWeaponName, lbCapacityValue, lbPowerValue, lbStabilityValue, lbSightValue);
+			uiBowWindowPreviewController.SetLabels(lbWeaponName, lbCapacityValue, lbPowerValue, lbSightValue, lbStabilityValue);
 
 			// Assumes the grid already holds a child with UIWeaponShopBowSelectController, and
 			// shows the first one.

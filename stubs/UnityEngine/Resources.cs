@@ -18,6 +18,9 @@ namespace UnityEngine
 
         public static Object Load(string path) { return Load(path, typeof(TextAsset)); }
 
+        // Nothing is held that could be freed: done at once.
+        public static AsyncOperation UnloadUnusedAssets() { var done = new AsyncOperation(); done.Finish(); return done; }
+
         public static Object Load(string path, Type type)
         {
             if (type != typeof(TextAsset) && type != typeof(Object)) return null;
