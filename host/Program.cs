@@ -8,6 +8,7 @@ using UnityEngine;
 using Cynora.Behaviours;
 using Cynora.ProjectZ;
 using Cynora.GUI.AlertView;
+using Cynora.GUI.nGUI;
 using GooglePlayGames;
 using ProjectZ.Server;
 
@@ -37,7 +38,6 @@ namespace ProjectZ.Host
             // UIScene: the tutorial state (read in its Start, before the root's Start asks for it), the
             // root of every panel, the app-state relay, the music player with its audio source and the
             // language setting; its screens' panels start hidden until the code shows them.
-            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager) };
             EngineHost.Companions[typeof(AudioManager)] = new[] { typeof(AudioSource) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
             // The economy screens' controllers on the panels the root links (status bar, stamina refill,
@@ -47,6 +47,99 @@ namespace ProjectZ.Host
             EngineHost.FieldComponents[(typeof(UIRootController), "panRanOutOfArrowsScreen")] = new[] { typeof(UIRanOutOfArrowsController) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panHUDScreen")] = new[] { typeof(UIHUDScreenController) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panIAPPopUpScreen")] = new[] { typeof(UIIAPPopUpScreenController) };
+            // The gear screens: main menu, shop, upgrade (with its layout), upgrade activated, weapon
+            // swap and recommendations not met, each with the bow preview, grids, lists and
+            // buttons its code reaches; the powerup suggestions keep count from UIScene on.
+            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager), typeof(PowerupSuggestionsManager) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panMainMenuScreen")] = new[] { typeof(UIMainMenuController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panShopScreen")] = new[] { typeof(UIShopScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panUpgradeScreen")] = new[] { typeof(UIUpgradeScreenController), typeof(UIUpgradeScreenLayoutController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panUpgradeActivatedScreen")] = new[] { typeof(UIUpgradeActivatedScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panWeaponSwapScreen")] = new[] { typeof(UISwapOutWeaponScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panRecommendationsNotMetScreen")] = new[] { typeof(UIRecommendationNotMetScreenController) };
+            foreach (Type screen in new[] { typeof(UIMainMenuController), typeof(UIShopScreenController), typeof(UIUpgradeScreenLayoutController), typeof(UISwapOutWeaponScreenController) })
+                foreach (string field in new[] { "uiBowWindowPreview", "uiBowWindowPreviewController" })
+                    EngineHost.FieldComponents[(screen, field)] = new[] { typeof(UIBowWindowPreviewController) };
+            foreach (var (screen, field) in new[] { (typeof(UIMainMenuController), "wdtBtnBowShop"), (typeof(UIShopScreenController), "buttonPurchaseByCash"), (typeof(UIShopScreenController), "buttonEquip"), (typeof(UIShopScreenController), "wdtBackButton") })
+                EngineHost.FieldComponents[(screen, field)] = new[] { typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIShopScreenController), "grdBow")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldComponents[(typeof(UIUpgradeScreenController), "grdComponentParent")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.Prefabs[(typeof(UIShopScreenController), "wdtBow")] = new[] { typeof(UIBowHint), typeof(UIButtonMessage), typeof(BoxCollider) };
+            EngineHost.FieldCounts[(typeof(UIUpgradeScreenController), "componentsList")] = 6;
+            EngineHost.FieldComponents[(typeof(UIUpgradeScreenController), "componentsList")] = new[] { typeof(BowComponentHint), typeof(UIButtonMessage) };
+            EngineHost.FieldComponents[(typeof(UIUpgradeScreenController), "recommendedGearValueWidget")] = new[] { typeof(UIRecommendedGearValueWidget) };
+            EngineHost.FieldComponents[(typeof(UIUpgradeScreenController), "wdtRecommendedGear")] = new[] { typeof(UIRecommendedGearHint), typeof(TweenPosition) };
+            foreach (string field in new[] { "wdtRecommendedGear", "sprtRecommendedGearIcon", "sprtRecommendedGearState" })
+                EngineHost.FieldCounts[(typeof(UIUpgradeScreenController), field)] = 4;
+            foreach (string field in new[] { "wdtRecommendedGears", "sprtRecommendedGearIcon", "lbRecommendedValues", "lbCurrentValues", "lbGearName" })
+                EngineHost.FieldCounts[(typeof(UIRecommendationNotMetScreenController), field)] = 5;
+            EngineHost.SceneBuilt -= LinkUIScene;
+            EngineHost.SceneBuilt += LinkUIScene;
+        }
+
+        // What UIScene's file links between its objects: the buttons that lead from screen to
+        // screen (start screen -> main menu -> shop or upgrade screen, shop -> main menu), the bow
+        // button of the shop's list, and the upgrade screen's component buttons in its grid.
+        private static void LinkUIScene(string scene)
+        {
+            if (scene != "UIScene") return;
+            UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+            Navigator(root.panStartScreen.transform, "playButtonWidget", root.panMainMenuScreen);
+            var menu = root.panMainMenuScreen.GetComponent<UIMainMenuController>();
+            Navigator(menu.wdtBtnBowShop.transform, null, root.panShopScreen);
+            Navigator(menu.wdtUpgradeButtons.transform, "btnUpgrade", root.panUpgradeScreen);
+            var shop = root.panShopScreen.GetComponent<UIShopScreenController>();
+            Navigator(shop.wdtBackButton.transform, null, root.panMainMenuScreen);
+            shop.wdtBow.GetComponent<UIButtonMessage>().functionName = "OnBowButtonPress";
+            foreach (string child in new[] { "Label - Name", "Label - Region Number" })
+                NGUITools.AddChild(shop.wdtBow).AddComponent<UILabel>().name = child;
+            NGUITools.AddChild(shop.wdtBow).AddComponent<UISprite>().name = "Sprite - Yellow Circle";
+            var upgrade = root.panUpgradeScreen.GetComponent<UIUpgradeScreenController>();
+            upgrade.GetComponent<UIUpgradeScreenLayoutController>().grdParent = upgrade.grdComponentParent;
+            string[] components = { "bowSight", "bowString", "drawWeights", "grip", "nock", "quiver" };
+            for (int i = 0; i < components.Length; i++)
+            {
+                GameObject button = upgrade.componentsList[i];
+                button.name = button.GetComponent<BowComponentHint>().bowComponentId = components[i];
+                button.transform.parent = upgrade.grdComponentParent.transform;
+                button.GetComponent<UIButtonMessage>().target = upgrade.gameObject;
+                button.GetComponent<UIButtonMessage>().functionName = "OnComponentButtonClick";
+                NGUITools.AddChild(button).AddComponent<UILabel>().name = "Label - " + components[i];
+            }
+        }
+
+        private static void Navigator(Transform button, string child, UIPanel window)
+        {
+            GameObject go = child == null ? button.gameObject : NGUITools.AddChild(button.gameObject);
+            if (child != null) go.name = child;
+            go.AddComponent<UIWindowNavigator>().window = window;
+        }
+
+        // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
+        // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
+        // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
+        // name (as the copies in a list). Returns what was done.
+        public static string Touch(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length < 3 || (words[0] != "press" && words[0] != "type"))
+                return "unknown command '" + line.Trim() + "' (press OBJECT METHOD, type OBJECT TEXT)";
+            string[] name = words[1].Split('#');
+            int index = name.Length > 1 && int.TryParse(name[1], out int n) ? n - 1 : 0;
+            var found = new System.Collections.Generic.List<GameObject>();
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+                if (go.name == name[0]) found.Add(go);
+            if (index < 0 || index >= found.Count) return "no active object named " + words[1];
+            GameObject target = found[index];
+            if (words[0] == "press")
+            {
+                target.SendMessage(words[2], null, SendMessageOptions.DontRequireReceiver);
+                return "pressed " + words[1] + " " + words[2] + (found.Count > 1 ? " (" + found.Count + " named " + name[0] + ")" : "");
+            }
+            UILabel label = target.GetComponent<UILabel>();
+            if (label == null) return words[1] + " has no label to type into";
+            label.text = words[2];
+            return "typed '" + words[2] + "' into " + words[1];
         }
 
         public static int Main(string[] args)
@@ -85,9 +178,13 @@ namespace ProjectZ.Host
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var panels = new System.Collections.Generic.HashSet<UIPanel>();
             string scene = Application.loadedLevelName;
+            var touches = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) touches.Enqueue(line); }) { IsBackground = true }.Start();
             var clock = Stopwatch.StartNew();
             for (long frame = 1; frame * Time.FrameStep <= seconds; frame++)
             {
+                while (touches.TryDequeue(out string touch))
+                    if (touch.Trim().Length > 0) Console.WriteLine("[host] " + Touch(touch));
                 EngineHost.Frame();
                 if (scene != Application.loadedLevelName && (scene = Application.loadedLevelName) == "UIScene")
                     Messenger.AddListener("AppReady", () => Console.WriteLine("[host] heard AppReady"));

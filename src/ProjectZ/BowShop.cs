@@ -65,6 +65,22 @@ namespace Cynora.ProjectZ
 		}
 
 		/// <summary>
+		/// The bow played with most; the first in the shop's order on a tie.
+		/// </summary>
+		public Bow GetMostUsedBow()
+		{
+			Bow mostUsed = bows[0];
+			foreach (Bow bow in bows)
+			{
+				if (bow.UseCount > mostUsed.UseCount)
+				{
+					mostUsed = bow;
+				}
+			}
+			return mostUsed;
+		}
+
+		/// <summary>
 		/// Pays for the bow from the wallet; once paid it is among the Loadout's owned bows.
 		/// </summary>
 		public void PurchaseBow(Bow bow, PurchaseCurrency currency)

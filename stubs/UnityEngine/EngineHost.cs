@@ -30,6 +30,16 @@ namespace UnityEngine
         // type, field name), e.g. a screen's controller on the panel the root links as that screen.
         public static readonly Dictionary<(Type, string), Type[]> FieldComponents = new Dictionary<(Type, string), Type[]>();
 
+        // How many blank objects a scene file holds in an array or list field of an engine or UI
+        // toolkit type (component type, field name); each carries that field's FieldComponents.
+        public static readonly Dictionary<(Type, string), int> FieldCounts = new Dictionary<(Type, string), int>();
+
+        // The links a scene file makes beyond blank fields (e.g. a button's target window): called
+        // with the scene's name once its objects are built, before any of them wakes.
+        public static event Action<string> SceneBuilt;
+
+        internal static void RaiseSceneBuilt(string name) { SceneBuilt?.Invoke(name); }
+
         // Types whose blank objects (made for empty fields when a scene is built) start inactive, as
         // the scene file keeps them hidden until the code shows them (e.g. the screens' panels).
         public static readonly HashSet<Type> HiddenBlanks = new HashSet<Type>();

@@ -305,21 +305,36 @@ namespace UnityEngine
                 Fill(go.AddComponent(type));
                 if (EngineHost.Companions.TryGetValue(type, out Type[] companions))
                     foreach (Type companion in companions) go.AddComponent(companion);
-                go.loading = false;
                 built.Add(go);
             }
+            EngineHost.RaiseSceneBuilt(name);
+            foreach (GameObject go in built) go.loading = false;
             foreach (GameObject go in built) Activate(go);
         }
 
         // As a scene file would: every public field of an engine or UI toolkit type that is still
-        // null gets a blank object; fields of the game's own types stay null.
+        // null gets a blank object; fields of the game's own types stay null unless the host names
+        // the components their object holds (FieldComponents), and arrays and lists of engine types
+        // get the number of blanks FieldCounts gives.
         internal static void Fill(Component component)
         {
             foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 Type type = field.FieldType;
+                if (EngineHost.FieldCounts.TryGetValue((component.GetType(), field.Name), out int count))
+                {
+                    Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                    var items = type.IsArray ? Array.CreateInstance(element, count) : (System.Collections.IList)Activator.CreateInstance(type);
+                    for (int i = 0; i < count; i++)
+                    {
+                        Object item = Blank(element, field.Name + i, component.transform, component.GetType(), field.Name);
+                        if (type.IsArray) items[i] = item; else items.Add(item);
+                    }
+                    field.SetValue(component, items);
+                    continue;
+                }
                 if (field.IsInitOnly || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) != null) continue;
-                if ((type.Namespace ?? "").StartsWith("Cynora")) continue;
+                if ((type.Namespace ?? "").StartsWith("Cynora") && !EngineHost.FieldComponents.ContainsKey((component.GetType(), field.Name))) continue;
                 if (type == typeof(GameObject) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
                     field.SetValue(component, Prefab(field.Name, roots, component.transform));
                 else field.SetValue(component, Blank(type, field.Name, component.transform, component.GetType()));
@@ -340,7 +355,7 @@ namespace UnityEngine
             return prefab;
         }
 
-        private static Object Blank(Type type, string name, Transform parent, Type owner)
+        private static Object Blank(Type type, string name, Transform parent, Type owner, string field = null)
         {
             if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
             {
@@ -350,9 +365,11 @@ namespace UnityEngine
             }
             var go = new GameObject(name) { loading = true };
             go.transform.SetParentSilently(parent);
-            Object blank = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (Object)go.AddComponent(type);
-            if (EngineHost.FieldComponents.TryGetValue((owner, name), out Type[] own))
+            bool ownType = (type.Namespace ?? "").StartsWith("Cynora");
+            Object blank = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : ownType ? null : (Object)go.AddComponent(type);
+            if (EngineHost.FieldComponents.TryGetValue((owner, field ?? name), out Type[] own))
                 foreach (Type t in own) Fill(go.AddComponent(t));
+            if (ownType) blank = go.GetComponent(type);
             if (EngineHost.HiddenBlanks.Contains(type)) go.SetActive(false);
             go.loading = false;
             return blank;
