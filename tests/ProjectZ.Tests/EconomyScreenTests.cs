@@ -9,24 +9,9 @@ namespace ProjectZ.Tests
 {
     public class EconomyScreenTests
     {
-        // A first launch with the tutorial done, from the start scene to UIScene (the start screen and
-        // the status bar shown; the first launch's 100 cash and 5 gold in the wallet).
         private static UIRootController LaunchToUIScene()
         {
-            using (new GameServer().Start())
-            {
-                Game.Restart(Game.NewDataFolder());
-                PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
-                EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
-                var clock = Stopwatch.StartNew();
-                while (Application.loadedLevelName != "UIScene" && clock.Elapsed.TotalSeconds < 20)
-                {
-                    EngineHost.Frame();
-                    Thread.Sleep(2);
-                }
-            }
-            EngineHost.RunFor(0.5f);
-            return UIRootController.Instance;
+            return Game.LaunchToUIScene();
         }
 
         [Fact]

@@ -2,8 +2,12 @@
 // the game would (the game's plain static singletons are dropped, the messenger emptied).
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using Cynora.ProjectZ;
+using ProjectZ.Server;
 using UnityEngine;
 using Xunit;
 
@@ -43,6 +47,39 @@ namespace ProjectZ.Tests
                         && field.GetValue(null) is string path && path.StartsWith(oldFolder)) field.SetValue(null, null);
                 }
             ((IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            // The purchase manager is made once a process: a new launch reads the new folder's purchases.
+            ((IDictionary)typeof(PurchaseableManager).GetField("purchaseStates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(PurchaseableManager.Instance)).Clear();
+            typeof(PurchaseableManager).GetMethod("LoadPurchases", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PurchaseableManager.Instance, null);
+        }
+
+        // A first launch on a fresh data folder at the given tutorial step, from the start scene to
+        // UIScene (the start screen shown; the first launch's 100 cash and 5 gold in the wallet).
+        public static UIRootController LaunchToUIScene(TutorialState tutorial = TutorialState.Done)
+        {
+            using (new GameServer().Start())
+            {
+                Restart(NewDataFolder());
+                PlayerPrefs.SetInt("currentTutorial", (int)tutorial);
+                EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
+                var clock = Stopwatch.StartNew();
+                while (Application.loadedLevelName != "UIScene" && clock.Elapsed.TotalSeconds < 20)
+                {
+                    EngineHost.Frame();
+                    Thread.Sleep(2);
+                }
+            }
+            EngineHost.RunFor(0.5f);
+            return UIRootController.Instance;
+        }
+
+        // The player's typed touches, as the host applies them, each followed by a few frames.
+        public static void Touch(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Assert.StartsWith("pressed", ProjectZ.Host.Program.Touch(line));
+                EngineHost.RunFor(0.2f);
+            }
         }
     }
 }
