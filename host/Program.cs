@@ -37,7 +37,9 @@ namespace ProjectZ.Host
             EngineHost.Scenes["MotionComic-Scene1"] = new[] { typeof(TitleSceneController) };
             // UIScene: the tutorial state (read in its Start, before the root's Start asks for it), the
             // root of every panel, the app-state relay, the music player with its audio source and the
-            // language setting; its screens' panels start hidden until the code shows them.
+            // language setting, the powerup suggestions' count of lost missions; its screens' panels
+            // start hidden until the code shows them.
+            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager), typeof(PowerupSuggestionsManager) };
             EngineHost.Companions[typeof(AudioManager)] = new[] { typeof(AudioSource) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
             // The economy screens' controllers on the panels the root links (status bar, stamina refill,
@@ -49,8 +51,7 @@ namespace ProjectZ.Host
             EngineHost.FieldComponents[(typeof(UIRootController), "panIAPPopUpScreen")] = new[] { typeof(UIIAPPopUpScreenController) };
             // The gear screens: main menu, shop, upgrade (with its layout), upgrade activated, weapon
             // swap and recommendations not met, each with the bow preview, grids, lists and
-            // buttons its code reaches; the powerup suggestions keep count from UIScene on.
-            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager), typeof(PowerupSuggestionsManager) };
+            // buttons its code reaches.
             EngineHost.FieldComponents[(typeof(UIRootController), "panMainMenuScreen")] = new[] { typeof(UIMainMenuController) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panShopScreen")] = new[] { typeof(UIShopScreenController) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panUpgradeScreen")] = new[] { typeof(UIUpgradeScreenController), typeof(UIUpgradeScreenLayoutController) };

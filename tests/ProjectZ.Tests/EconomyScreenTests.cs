@@ -1,7 +1,4 @@
-using System.Diagnostics;
-using System.Threading;
 using Cynora.ProjectZ;
-using ProjectZ.Server;
 using UnityEngine;
 using Xunit;
 
@@ -9,15 +6,10 @@ namespace ProjectZ.Tests
 {
     public class EconomyScreenTests
     {
-        private static UIRootController LaunchToUIScene()
-        {
-            return Game.LaunchToUIScene();
-        }
-
         [Fact]
         public void TheStatusBarShowsTheWalletAndEnergyFromTheStartAndFollowsASpend()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             var bar = root.panStatusBarScreen.GetComponent<UIStatusBarController>();
 
             Assert.True(root.panStatusBarScreen.gameObject.activeSelf);
@@ -34,7 +26,7 @@ namespace ProjectZ.Tests
         [Fact]
         public void AMissionStartConsumesItsEnergyAndTheBarShowsWhatIsLeft()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             Mission mission = RegionManager.Instance.GetFirstRegion().HuntingSeries.GetNextMission();
             Assert.True(mission.Energy > 0);
 
@@ -47,7 +39,7 @@ namespace ProjectZ.Tests
         [Fact]
         public void TheEnergyButtonOpensTheRefillScreenWithItsHeaderAndItsGoldRefillFillsTheBar()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             EnergyManager.Instance.ConsumeEnergy(7);
             Wallet.Instance.DepositGold(10);
 
@@ -65,7 +57,7 @@ namespace ProjectZ.Tests
         [Fact]
         public void WithTooLittleGoldTheRefillButtonOpensTheGoldPopUpAndChangesNothing()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             EnergyManager.Instance.ConsumeEnergy(7);
             root.panStatusBarScreen.gameObject.SendMessage("OnButtonEnergyPress");
 
@@ -91,7 +83,7 @@ namespace ProjectZ.Tests
         [Fact]
         public void BuyingTheArrowRefillAddsItsArrowsToTheArcherAndTakesItsGold()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             ArcherController archer = ArcherOutOfArrows(root);
             CapacityIncrement refill = VirtualGoodManager.Instance.CapacityRefill;
 
@@ -106,7 +98,7 @@ namespace ProjectZ.Tests
         [Fact]
         public void WithTooLittleGoldTheArrowRefillIsRefusedAndNothingChanges()
         {
-            UIRootController root = LaunchToUIScene();
+            UIRootController root = Game.LaunchToUIScene();
             Wallet.Instance.WithdrawGold(5);
             ArcherController archer = ArcherOutOfArrows(root);
 

@@ -52,14 +52,14 @@ namespace ProjectZ.Tests
             typeof(PurchaseableManager).GetMethod("LoadPurchases", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PurchaseableManager.Instance, null);
         }
 
-        // A first launch on a fresh data folder at the given tutorial step, from the start scene to
+        // A first launch on a fresh data folder with the tutorial done, from the start scene to
         // UIScene (the start screen shown; the first launch's 100 cash and 5 gold in the wallet).
-        public static UIRootController LaunchToUIScene(TutorialState tutorial = TutorialState.Done)
+        public static UIRootController LaunchToUIScene()
         {
             using (new GameServer().Start())
             {
                 Restart(NewDataFolder());
-                PlayerPrefs.SetInt("currentTutorial", (int)tutorial);
+                PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
                 EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
                 var clock = Stopwatch.StartNew();
                 while (Application.loadedLevelName != "UIScene" && clock.Elapsed.TotalSeconds < 20)
