@@ -14,7 +14,7 @@ using ProjectZ.Server;
 
 namespace ProjectZ.Host
 {
-    public static class Program
+    public static partial class Program
     {
         public const string FirstScene = "AppStarter";
 
@@ -37,9 +37,10 @@ namespace ProjectZ.Host
             EngineHost.Scenes["MotionComic-Scene1"] = new[] { typeof(TitleSceneController) };
             // UIScene: the tutorial state (read in its Start, before the root's Start asks for it), the
             // root of every panel, the app-state relay, the music player with its audio source and the
-            // language setting, the powerup suggestions' count of lost missions; its screens' panels
-            // start hidden until the code shows them.
-            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager), typeof(PowerupSuggestionsManager) };
+            // language setting, the powerup suggestions' count of lost missions, the missions' manager
+            // with its prefabs and the quality manager; its screens' panels start hidden until the
+            // code shows them.
+            EngineHost.Scenes["UIScene"] = new[] { typeof(TutorialManager), typeof(UIRootController), typeof(AppStateManager), typeof(AudioManager), typeof(LocalizationManager), typeof(PowerupSuggestionsManager), typeof(GameManager), typeof(GameQualityManager) };
             EngineHost.Companions[typeof(AudioManager)] = new[] { typeof(AudioSource) };
             EngineHost.HiddenBlanks.Add(typeof(UIPanel));
             // The economy screens' controllers on the panels the root links (status bar, stamina refill,
@@ -76,6 +77,7 @@ namespace ProjectZ.Host
                 EngineHost.FieldCounts[(typeof(UIRecommendationNotMetScreenController), field)] = 5;
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
+            RegisterMissionScenes();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -89,6 +91,12 @@ namespace ProjectZ.Host
             var menu = root.panMainMenuScreen.GetComponent<UIMainMenuController>();
             Navigator(menu.wdtBtnBowShop.transform, null, root.panShopScreen);
             Navigator(menu.wdtUpgradeButtons.transform, "btnUpgrade", root.panUpgradeScreen);
+            // The begin-mission screen's button starts the prepared mission and shows the HUD.
+            Navigator(root.panBeginMissionScreen.transform, "btnBeginMission", root.panHUDScreen);
+            var begin = root.panBeginMissionScreen.transform.Find("btnBeginMission").gameObject.AddComponent<UIButtonMessage>();
+            begin.target = UnityEngine.Object.FindObjectOfType<GameManager>().gameObject;
+            begin.functionName = "StartPreparedMission";
+            LinkMissionPrefabs(begin.target.GetComponent<GameManager>());
             var shop = root.panShopScreen.GetComponent<UIShopScreenController>();
             Navigator(shop.wdtBackButton.transform, null, root.panMainMenuScreen);
             shop.wdtBow.GetComponent<UIButtonMessage>().functionName = "OnBowButtonPress";
@@ -119,12 +127,18 @@ namespace ProjectZ.Host
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
         // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
         // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
-        // name (as the copies in a list). Returns what was done.
+        // name (as the copies in a list). "hold NAME" and "release NAME" press and let go the input
+        // button the code reads through CrossPlatformInput (e.g. Shoot). Returns what was done.
         public static string Touch(string line)
         {
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 2 && (words[0] == "hold" || words[0] == "release"))
+            {
+                if (words[0] == "hold") CrossPlatformInput.Held.Add(words[1]); else CrossPlatformInput.Held.Remove(words[1]);
+                return (words[0] == "hold" ? "holding " : "released ") + words[1];
+            }
             if (words.Length < 3 || (words[0] != "press" && words[0] != "type"))
-                return "unknown command '" + line.Trim() + "' (press OBJECT METHOD, type OBJECT TEXT)";
+                return "unknown command '" + line.Trim() + "' (press OBJECT METHOD, type OBJECT TEXT, hold NAME, release NAME)";
             string[] name = words[1].Split('#');
             int index = name.Length > 1 && int.TryParse(name[1], out int n) ? n - 1 : 0;
             var found = new System.Collections.Generic.List<GameObject>();
@@ -178,7 +192,7 @@ namespace ProjectZ.Host
 
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var panels = new System.Collections.Generic.HashSet<UIPanel>();
-            string scene = Application.loadedLevelName;
+            string scene = Application.loadedLevelName, heard = null;
             var touches = new System.Collections.Concurrent.ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) touches.Enqueue(line); }) { IsBackground = true }.Start();
             var clock = Stopwatch.StartNew();
@@ -189,6 +203,8 @@ namespace ProjectZ.Host
                 EngineHost.Frame();
                 if (scene != Application.loadedLevelName && (scene = Application.loadedLevelName) == "UIScene")
                     Messenger.AddListener("AppReady", () => Console.WriteLine("[host] heard AppReady"));
+                else if (scene == Application.loadedLevelName && EngineHost.Scenes.ContainsKey(scene) && EngineHost.Scenes[scene].Length == 0 && heard != scene)
+                    HearMission(heard = scene);
                 PrintPanels(panels);
                 PrintLabels(labels);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);

@@ -329,7 +329,8 @@ namespace Cynora.ProjectZ
 				slowedTime += adjustForSlowDown ? adjustedDeltaTime : deltaTime;
 
 				// Move iterator forward for proper trajectory segment
-				while (!(slowedTime >= currentTrajectoryPoint.time) || !(slowedTime <= nextTrajectoryPoint.time))
+				// Before the first sample the arrow stays at it, as InverseLerp clamps below.
+				while (slowedTime > nextTrajectoryPoint.time)
 				{
 					// A large frame step can advance past several samples here.
 					currentTrajectoryPoint = nextTrajectoryPoint;

@@ -22,6 +22,13 @@ namespace UnityEngine
 
         // The value is taken at once: without playback there are no frames to damp it over.
         public void SetFloat(int id, float value, float dampTime, float deltaTime) { floats[id] = value; }
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) { floats[StringToHash(name)] = value; }
+
+        // Bools and triggers the game set (a trigger stays set: no state machine consumes it).
+        public readonly HashSet<int> Set = new HashSet<int>();
+        public void SetBool(int id, bool value) { if (value) Set.Add(id); else Set.Remove(id); }
+        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+        public void SetTrigger(int id) { Set.Add(id); }
 
         public Vector3 deltaPosition { get { return Vector3.zero; } }
         public Quaternion rootRotation { get { return transform.rotation; } }

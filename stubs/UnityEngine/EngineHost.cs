@@ -26,6 +26,12 @@ namespace UnityEngine
         // own components on the prefab's root, e.g. the dialog controller of an alert prefab.
         public static readonly Dictionary<(Type, string), Type[]> Prefabs = new Dictionary<(Type, string), Type[]>();
 
+        // What a prefab an asset bundle hands out holds, by the asset's name (the host builds the
+        // blank GameObject's components, children and tags as the bundle's prefab would).
+        public static event Action<GameObject> AssetPrefabLoaded;
+
+        internal static void RaiseAssetPrefabLoaded(GameObject prefab) { AssetPrefabLoaded?.Invoke(prefab); }
+
         // The game's own components a scene file puts on the object it links to a field (component
         // type, field name), e.g. a screen's controller on the panel the root links as that screen.
         public static readonly Dictionary<(Type, string), Type[]> FieldComponents = new Dictionary<(Type, string), Type[]>();

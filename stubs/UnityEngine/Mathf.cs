@@ -9,6 +9,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static bool Approximately(float a, float b)

@@ -25,6 +25,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear();
             loadedLevelName = "";
+            Physics.Reset();
         }
 
         internal static void Register(GameObject go) { objects.Add(go); }
@@ -217,6 +218,7 @@ namespace UnityEngine
         {
             Time.Advance();
             RunStarts();
+            Physics.Step();
             foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "Update");
             foreach (var invoke in invokes.Where(i => i.time <= Time.time).ToList())
             {
@@ -335,8 +337,11 @@ namespace UnityEngine
                 }
                 if (field.IsInitOnly || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) != null) continue;
                 if ((type.Namespace ?? "").StartsWith("Cynora") && !EngineHost.FieldComponents.ContainsKey((component.GetType(), field.Name))) continue;
-                if (type == typeof(GameObject) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
-                    field.SetValue(component, Prefab(field.Name, roots, component.transform));
+                if ((type == typeof(GameObject) || type == typeof(Transform)) && EngineHost.Prefabs.TryGetValue((component.GetType(), field.Name), out Type[] roots))
+                {
+                    GameObject prefab = Prefab(field.Name, roots, component.transform);
+                    field.SetValue(component, type == typeof(Transform) ? (object)prefab.transform : prefab);
+                }
                 else field.SetValue(component, Blank(type, field.Name, component.transform, component.GetType()));
             }
         }
@@ -377,9 +382,12 @@ namespace UnityEngine
 
         internal static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+            // The engine's own components keep their values too (a collider's size, a body's mass),
+            // each copy with its own collections.
+            for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (field.IsInitOnly && t.Assembly == typeof(Component).Assembly) continue;
                     object value = field.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
                     field.SetValue(to, value);

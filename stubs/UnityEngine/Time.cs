@@ -7,6 +7,7 @@ namespace UnityEngine
         public const float FrameStep = 1f / 30f;
         private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
         public static float deltaTime { get { return FrameStep * timeScale; } }
         public static float unscaledDeltaTime { get { return FrameStep; } }

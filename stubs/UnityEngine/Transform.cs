@@ -1,5 +1,6 @@
 // Stand-in for Unity's Transform: the parent/child hierarchy and plain position, rotation and
-// scale values (world position is the parent's plus the local one; no rotation maths).
+// scale values (world position is the parent's plus the local one; a rotation is the object's own,
+// not composed with its parent's; scale plays no part in the point and direction maths).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -21,7 +22,15 @@ namespace UnityEngine
         }
 
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+        public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(new Vector3(x, y, z)); }
+
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+        public Vector3 TransformPoint(Vector3 point) { return position + rotation * point; }
+        public Vector3 InverseTransformPoint(Vector3 point) { return Quaternion.Inverse(rotation) * (point - position); }
 
         public Transform parent
         {

@@ -1,0 +1,166 @@
+// The host's table for the missions: what the mission scenes and the characters' prefabs hold, as
+// far as the game's code looks them up (by name, tag and component). The scenes are built for the
+// mission GameManager is loading; places are in metres: the archer stands raised at the origin
+// looking along +z, the human to protect behind it, the zombies' spawn locations 40 m ahead.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Cynora.Assets.Behaviours;
+using Cynora.ProjectZ;
+
+namespace ProjectZ.Host
+{
+    public static partial class Program
+    {
+        private static readonly Vector3 ArcherPlace = new Vector3(0f, 1.2f, 0f);
+        private static readonly Vector3 HumanPlace = new Vector3(0f, 0f, -3f);
+        private const float SpawnDistance = 40f, SpawnSpacing = 4f;
+
+        private static void RegisterMissionScenes()
+        {
+            // GameManager's prefabs: the archer (with the bow it holds), its arrow, the controls and
+            // the zombie spawner.
+            EngineHost.Prefabs[(typeof(GameManager), "archerPrefab")] = new[] { typeof(ArcherController), typeof(BowController), typeof(Animation), typeof(AudioSource) };
+            EngineHost.Prefabs[(typeof(GameManager), "controlsPrefab")] = new Type[0];
+            EngineHost.Prefabs[(typeof(GameManager), "zombieSpawnManager")] = new[] { typeof(ZombieSpawnManager) };
+            EngineHost.FieldCounts[(typeof(BowController), "bowSightPins")] = 3;
+            // The root's own audio source, which the HUD stops when a kill cam ends, and the pause
+            // screen the HUD's pause button opens.
+            EngineHost.Companions[typeof(UIRootController)] = new[] { typeof(AudioSource) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panGamePauseScreen")] = new[] { typeof(UIPauseScreenController) };
+            // The HUD's controls introduction, which the HUD switches on in the tutorial, and the
+            // prefabs of its head-shot text and zombie health bar.
+            EngineHost.FieldComponents[(typeof(UIHUDScreenController), "controlsIntroduction")] = new[] { typeof(UIControlsIntroduction) };
+            EngineHost.Prefabs[(typeof(UIHUDScreenController), "prefabHUDText")] = new[] { typeof(HUDText), typeof(UIFollowTarget) };
+            EngineHost.Prefabs[(typeof(UIHUDScreenController), "prefabHealthHUD")] = new[] { typeof(HUDHealth) };
+            EngineHost.Prefabs[(typeof(ArcherController), "arrowPrefab")] = new[] { typeof(ArrowController), typeof(ArrowDragSimulator), typeof(Rigidbody), typeof(MeshRenderer), typeof(TrailRenderer), typeof(BoxCollider) };
+            // Each mission scene a region names (regions.json) is built for the mission loaded.
+            var regions = (ArrayList)MiniJSON.jsonDecode(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "Regions", "regions.json")));
+            foreach (Hashtable region in regions)
+                foreach (Hashtable scene in (ArrayList)region["scenes"])
+                    EngineHost.Scenes[(string)scene["name"]] = new Type[0];
+            EngineHost.SceneBuilt -= BuildMissionScene;
+            EngineHost.SceneBuilt += BuildMissionScene;
+            EngineHost.AssetPrefabLoaded -= BuildCharacter;
+            EngineHost.AssetPrefabLoaded += BuildCharacter;
+        }
+
+        // The prefabs' tags and values, once UIScene's GameManager is built.
+        private static void LinkMissionPrefabs(GameManager game)
+        {
+            GameObject archer = game.archerPrefab.gameObject;
+            archer.tag = Tags.Player;
+            archer.GetComponent<BowController>().bowId = BowShop.Instance.DefaultBow.Id;
+            game.controlsPrefab.gameObject.tag = Tags.Controls;
+            GameObject arrow = archer.GetComponent<ArcherController>().arrowPrefab.gameObject;
+            arrow.tag = Tags.Arrow;
+            Rigidbody body = arrow.GetComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.mass = 2f;
+            BoxCollider shaft = arrow.GetComponent<BoxCollider>();
+            shaft.isTrigger = true;
+            shaft.size = new Vector3(0.05f, 0.05f, 0.8f);
+        }
+
+        private static void BuildMissionScene(string scene)
+        {
+            GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+            Mission mission = game == null ? null : game.lastMission;
+            if (mission == null || mission.Scene.Name != scene) return;
+            new GameObject("Mission Parent");
+            string camera = mission.MissionSpecifics.ContainsKey("camera") ? (string)mission.MissionSpecifics["camera"] : "Scene Camera";
+            Place(new GameObject("Cameras"), camera, ArcherPlace).AddComponent<Camera>();
+            var markers = new GameObject((string)mission.MissionSpecifics["markerParent"]);
+            GameObject archerMarker = Place(markers, "Archer Marker", ArcherPlace, Tags.ArcherMarker);
+            archerMarker.AddComponent<ArcherConfig>().orientationConfig = new ArcherOrientationConfig();
+            foreach (string marker in new[] { Tags.SurvivorMarker, Tags.BaitMarker, Tags.ScientistMarker, Tags.SupplyCollectorMarker, Tags.SafehouseMarker })
+                Place(markers, marker, HumanPlace, marker);
+            string[] spawns = mission.SpawnLocationInfos.Select(s => s.LocationId).Distinct().ToArray();
+            for (int i = 0; i < spawns.Length; i++)
+                Place(markers, spawns[i], new Vector3((i - (spawns.Length - 1) / 2f) * SpawnSpacing, 0f, SpawnDistance)).transform.rotation = Quaternion.Euler(new Vector3(0f, 180f, 0f));
+        }
+
+        // What the host prints of a mission as it plays (the messenger forgets its listeners at
+        // each scene load, so they are added after each).
+        private static void HearMission(string scene)
+        {
+            foreach (string name in new[] { "ArrowReleased", "OutOfArrows", "GamePaused", "GameResumed" })
+                Messenger.AddListener(name, () => Console.WriteLine("[host] heard " + name));
+            Messenger.AddListener<ArcherState>("ArcherStateChanged", state => Console.WriteLine("[host] heard ArcherStateChanged " + state));
+            foreach (string name in new[] { "KillCamStart", "KillCamArrowHit", "KillCamEnd" })
+                Messenger.AddListener<KillCamOptions>(name, options => Console.WriteLine("[host] heard " + name + " (" + options.simResult.Zombie.name + ", " + options.simResult.DamageInfo.damagedPart + ")"));
+            Messenger.AddListener<GameObject>("ZombieSpawned", zombie => Console.WriteLine("[host] heard ZombieSpawned " + zombie.name + " at " + zombie.transform.position));
+            Messenger.AddListener<GameObject, ZombieType, ZombiePart>("ZombieDead", (zombie, type, part) => Console.WriteLine("[host] heard ZombieDead " + type.Id + " " + part + " at " + zombie.transform.position));
+            Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => Console.WriteLine("[host] heard TargetKilled " + e.DeathReason));
+        }
+
+        private static GameObject Place(GameObject parent, string name, Vector3 position, string tag = "Untagged")
+        {
+            var go = new GameObject(name) { tag = tag };
+            go.transform.parent = parent.transform;
+            go.transform.position = position;
+            return go;
+        }
+
+        // A character prefab from the bundles, by its asset name: a zombie (its brain, walk,
+        // animation, and hit parts), or a human to protect. No survivor controller is in the
+        // code: the survivor, a human that stays where it is placed, holds the bait's.
+        private static void BuildCharacter(GameObject prefab)
+        {
+            if (prefab.name.Contains("zombie"))
+                BuildZombie(prefab, ZombieType.GetZombieType(Regex.Replace(prefab.name, "-city\\d+$", "")));
+            else if (prefab.name.StartsWith("survivor"))
+                BuildHuman(prefab, Tags.Survivor, typeof(BaitController));
+            else if (prefab.name.StartsWith("bait"))
+                BuildHuman(prefab, Tags.Bait, typeof(BaitController));
+            else if (prefab.name.StartsWith("scientist"))
+                BuildHuman(prefab, Tags.Scientist, typeof(ScientistLocomotionController), typeof(ScientistController));
+        }
+
+        private static void BuildZombie(GameObject prefab, ZombieType type)
+        {
+            prefab.tag = Tags.Zombie;
+            CapsuleCollider body = prefab.AddComponent<CapsuleCollider>();
+            body.isTrigger = true;
+            body.center = new Vector3(0f, 0.9f, 0f);
+            body.height = 1.8f;
+            body.radius = 0.4f;
+            prefab.AddComponent<Rigidbody>().isKinematic = true;
+            prefab.AddComponent<Animation>();
+            prefab.AddComponent<AudioSource>();
+            var mappings = prefab.AddComponent<ZombieLegacyAnimationMappings>();
+            mappings.singleMappings = Enum.GetValues(typeof(ZombieAnimationState)).Cast<ZombieAnimationState>().Skip(1)
+                .Select(state => new ZombieLegacyAnimationSingleMapping { state = state, animation = state.ToString() }).ToArray();
+            mappings.multipleMappings = new ZombieLegacyAnimationMultipleMapping[0];
+            prefab.AddComponent<ZombieLegacyLocomotionController>();
+            prefab.AddComponent<ZombieLegacyAnimationSystem>();
+            prefab.AddComponent<ZombieLegacyController>().ZombieType = type;
+            HitPart(prefab, "Head", ZombiePart.Head, new Vector3(0f, 1.7f, 0f), new Vector3(0.4f, 0.4f, 0.4f));
+            HitPart(prefab, "Body", ZombiePart.None, new Vector3(0f, 0.75f, 0f), new Vector3(0.6f, 1.5f, 0.4f));
+        }
+
+        private static void HitPart(GameObject zombie, string name, ZombiePart part, Vector3 center, Vector3 size)
+        {
+            GameObject go = Place(zombie, name, zombie.transform.position, Tags.ZombiePart);
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = center;
+            box.size = size;
+            go.AddComponent<ZombieHitDetector>().part = part;
+        }
+
+        private static void BuildHuman(GameObject prefab, string tag, params Type[] controllers)
+        {
+            prefab.tag = tag;
+            prefab.AddComponent<Animator>();
+            prefab.AddComponent<CapsuleCollider>().isTrigger = true;
+            foreach (Type controller in controllers) prefab.AddComponent(controller);
+            GameObject detector = Place(prefab, "Arrow Hit Detector", prefab.transform.position);
+            detector.AddComponent<CapsuleCollider>().isTrigger = true;
+            detector.AddComponent<ArrowHitDetector>();
+        }
+    }
+}

@@ -1,0 +1,161 @@
+// The characters of a mission scene, from a fresh data folder's start to the tutorial mission:
+// the archer, its bow and arrows, the zombies and the survivor, through the player's typed lines.
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Cynora.Behaviours;
+using Cynora.ProjectZ;
+using ProjectZ.Server;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectZ.Tests
+{
+    public class MissionCharacterTests
+    {
+        private readonly List<string> heard = new List<string>();
+
+        // A first launch (the tutorial pending) up to the begin-mission screen's button, pressed.
+        private ArcherController StartTutorialMission()
+        {
+            using (new GameServer().Start())
+            {
+                Game.Launch(Game.NewDataFolder());
+                var clock = Stopwatch.StartNew();
+                UIRootController root = null;
+                while (!(root && root.panBeginMissionScreen.gameObject.activeSelf) && clock.Elapsed.TotalSeconds < 30)
+                {
+                    EngineHost.Frame();
+                    root = Object.FindObjectOfType<UIRootController>();
+                    Thread.Sleep(1);
+                }
+            }
+            Assert.Equal("city1_survivor", Application.loadedLevelName);
+            foreach (string name in new[] { "ArrowReleased", "OutOfArrows", "KillCamStart", "KillCamEnd" })
+                if (name.StartsWith("KillCam")) Messenger.AddListener<KillCamOptions>(name, o => heard.Add(name + " " + o.simResult.DamageInfo.damagedPart));
+                else Messenger.AddListener(name, () => heard.Add(name));
+            Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => heard.Add("TargetKilled " + e.DeathReason));
+            Game.Touch("press btnBeginMission OnClick");
+            EngineHost.RunFor(1.5f);
+            return Object.FindObjectOfType<ArcherController>();
+        }
+
+        private static List<ZombieLegacyController> Zombies()
+        {
+            return UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies.Select(z => z.GetComponent<ZombieLegacyController>()).ToList();
+        }
+
+        private static void Shoot()
+        {
+            Assert.StartsWith("holding", ProjectZ.Host.Program.Touch("hold Shoot"));
+            EngineHost.RunFor(0.3f);
+            Assert.StartsWith("released", ProjectZ.Host.Program.Touch("release Shoot"));
+            EngineHost.RunFor(0.1f);
+        }
+
+        [Fact]
+        public void TheTutorialMissionPlacesTheArcherWithAFullQuiverAndItsZombiesSpawnAndWalk()
+        {
+            ArcherController archer = StartTutorialMission();
+            Assert.Equal(GameObject.FindGameObjectWithTag(Tags.ArcherMarker).transform.position, archer.transform.position);
+            Assert.Equal(Loadout.Instance.CurrentBow.Quiver.Capacity.Current, archer.arrowsLeft);
+            List<ZombieLegacyController> zombies = Zombies();
+            Assert.Equal(2, zombies.Count);
+            float before = zombies[0].transform.position.z;
+            EngineHost.RunFor(1f);
+            Assert.True(zombies[0].transform.position.z < before - 1f);
+            EngineHost.RunFor(5f);
+            Assert.Equal(3, Zombies().Count);
+        }
+
+        [Fact]
+        public void DrawingAndReleasingShootsAnArrowUntilTheQuiverIsEmpty()
+        {
+            ArcherController archer = StartTutorialMission();
+            int arrows = archer.arrowsLeft;
+            Shoot();
+            Assert.Equal(arrows - 1, archer.arrowsLeft);
+            Assert.Contains("ArrowReleased", heard);
+            Assert.DoesNotContain("OutOfArrows", heard);
+            archer.arrowsLeft = 1;
+            Shoot();
+            Assert.Equal(0, archer.arrowsLeft);
+            Assert.Contains("OutOfArrows", heard);
+            heard.Clear();
+            Shoot();
+            Assert.DoesNotContain("ArrowReleased", heard);
+        }
+
+        // Far off, the level shot meets a zombie's head: the kill cam follows it to the kill. Close
+        // by, it meets the body: the zombie only loses the arrow's damage, without a kill cam.
+        [Fact]
+        public void AHeadShotKillsWithTheKillCamAndABodyHitOnlyDamages()
+        {
+            StartTutorialMission();
+            ZombieLegacyController far = Zombies()[0];
+            Shoot();
+            Assert.Equal("KillCamStart Head", heard.Last());
+            EngineHost.RunFor(4f);
+            Assert.False(far.Alive);
+            Assert.Contains("KillCamEnd Head", heard);
+
+            ZombieLegacyController near = Zombies()[0];
+            near.transform.position = new Vector3(0f, 0f, 6f);
+            heard.Clear();
+            Shoot();
+            EngineHost.RunFor(0.5f);
+            Assert.DoesNotContain("KillCamStart None", heard);
+            Assert.Equal(near.InitialHealth - Loadout.Instance.CurrentBow.Power.Current, near.Health);
+            Assert.True(near.Alive);
+
+            // A dead zombie takes no more hits; a fatal body hit kills it.
+            near.Hit(new ZombieHitInfo { damage = near.Health, damagedPart = ZombiePart.None });
+            Assert.False(near.Alive);
+            near.Hit(new ZombieHitInfo { damage = 1f, damagedPart = ZombiePart.Head });
+            Assert.Equal(0f, near.Health);
+        }
+
+        [Fact]
+        public void AZombieThatReachesTheSurvivorKillsIt()
+        {
+            StartTutorialMission();
+            ZombieLegacyController zombie = Zombies()[0];
+            zombie.transform.position = GameObject.FindGameObjectWithTag(Tags.Survivor).transform.position + new Vector3(0f, 0f, 1.5f);
+            EngineHost.RunFor(3f);
+            Assert.Equal(new[] { "TargetKilled KilledByZombie" }, heard.Where(h => h.StartsWith("Target")));
+        }
+
+        [Fact]
+        public void PausingStopsTheCharactersAndResumingGoesOn()
+        {
+            ArcherController archer = StartTutorialMission();
+            ZombieLegacyController zombie = Zombies()[0];
+            Game.Touch("press panHUDScreen OnPauseButtonPress");
+            Vector3 paused = zombie.transform.position;
+            EngineHost.RunFor(2f);
+            Assert.Equal(paused, zombie.transform.position);
+            Shoot();
+            Assert.DoesNotContain("ArrowReleased", heard);
+            Game.Touch("press panGamePauseScreen OnButtonResumePress");
+            EngineHost.RunFor(1f);
+            Assert.True(zombie.transform.position.z < paused.z);
+            Shoot();
+            Assert.Contains("ArrowReleased", heard);
+        }
+
+        // The device is judged high end (shadows, effects, alpha, 2x anti-aliasing); a level saved
+        // by an earlier tutorial is applied at once.
+        [Fact]
+        public void TheQualityManagerTakesItsSettingsFromTheDeviceClassAndTheSavedLevel()
+        {
+            Game.Restart(Game.NewDataFolder());
+            PlayerPrefs.SetInt("GameQualityManager.QualityLevel", 2);
+            var quality = new GameObject("quality").AddComponent<GameQualityManager>();
+            Assert.Equal(CoarseDeviceCapabilityModel.HighEnd, quality.CoarseDeviceCapabilityModel);
+            Assert.True(quality.ShadowSupported && quality.FXSuppported && quality.AlphaSupported);
+            Assert.Equal(2, QualitySettings.antiAliasing);
+            Assert.Equal(2, QualitySettings.GetQualityLevel());
+        }
+    }
+}
