@@ -48,9 +48,11 @@ namespace ProjectZ.Host
             EngineHost.AssetPrefabLoaded += BuildCharacter;
         }
 
-        // The prefabs' tags and values, once UIScene's GameManager is built.
+        // The prefabs' tags and values, once UIScene's GameManager is built, and the root of the
+        // HUD's texts under the UI root.
         private static void LinkMissionPrefabs(GameManager game)
         {
+            NGUITools.AddChild(UnityEngine.Object.FindObjectOfType<UIRootController>().gameObject).AddComponent<HUDRoot>().name = "HUD Root";
             GameObject archer = game.archerPrefab.gameObject;
             archer.tag = Tags.Player;
             archer.GetComponent<BowController>().bowId = BowShop.Instance.DefaultBow.Id;
@@ -94,6 +96,7 @@ namespace ProjectZ.Host
                 Messenger.AddListener<KillCamOptions>(name, options => Console.WriteLine("[host] heard " + name + " (" + options.simResult.Zombie.name + ", " + options.simResult.DamageInfo.damagedPart + ")"));
             Messenger.AddListener<GameObject>("ZombieSpawned", zombie => Console.WriteLine("[host] heard ZombieSpawned " + zombie.name + " at " + zombie.transform.position));
             Messenger.AddListener<GameObject, ZombieType, ZombiePart>("ZombieDead", (zombie, type, part) => Console.WriteLine("[host] heard ZombieDead " + type.Id + " " + part + " at " + zombie.transform.position));
+            Messenger.AddListener<Transform, float, ZombiePart>("OnZombieHit", (part, health, kind) => Console.WriteLine("[host] heard OnZombieHit " + part.parent.name + " " + kind + ", health left " + health));
             Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => Console.WriteLine("[host] heard TargetKilled " + e.DeathReason));
         }
 

@@ -9,7 +9,8 @@ namespace Cynora.ProjectZ
     /// the health it started with. A mission sets the health of its kind of zombie. It goes after
     /// the nearest targetable human or safehouse, else the archer; once it reaches its target it
     /// strikes it every ATTACK_INTERVAL seconds while the target stays targetable. A head shot
-    /// kills it; any other hit takes the arrow's damage from its health.
+    /// kills it; any other hit takes the arrow's damage from its health. Each hit is sent with
+    /// "OnZombieHit" (the part hit, the health left), a death with "ZombieDead".
     /// </summary>
     public class ZombieLegacyController : CharacterControllerBase
     {
@@ -164,6 +165,7 @@ namespace Cynora.ProjectZ
 
             bool fatal = IsFatal(hit);
             Health = fatal ? 0f : Health - hit.damage;
+            Messenger.Broadcast<Transform, float, ZombiePart>("OnZombieHit", HitPart(hit.damagedPart), Health, hit.damagedPart);
 
             if (!fatal)
             {
@@ -176,6 +178,19 @@ namespace Cynora.ProjectZ
             locomotion.Target = null;
             animationSystem.DieTrigger = true;
             Messenger.Broadcast<GameObject, ZombieType, ZombiePart>("ZombieDead", gameObject, ZombieType, hit.damagedPart);
+        }
+
+        /// <summary>
+        /// The zombie's child that took the hit: the first of its hit parts of that kind.
+        /// </summary>
+        private Transform HitPart(ZombiePart part)
+        {
+            foreach (ZombieHitDetector detector in GetComponentsInChildren<ZombieHitDetector>())
+            {
+                if (detector.part == part)
+                    return detector.transform;
+            }
+            return transform.GetChild(0);
         }
 
         private void OnKillCamArrowHit(KillCamOptions options)
