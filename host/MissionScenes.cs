@@ -85,9 +85,8 @@ namespace ProjectZ.Host
                 Place(markers, spawns[i], new Vector3((i - (spawns.Length - 1) / 2f) * SpawnSpacing, 0f, SpawnDistance)).transform.rotation = Quaternion.Euler(new Vector3(0f, 180f, 0f));
         }
 
-        // What the host prints of a mission as it plays (the messenger forgets its listeners at
-        // each scene load, so they are added after each).
-        private static void HearMission(string scene)
+        // What the host prints of a mission as it plays.
+        private static void HearMission()
         {
             foreach (string name in new[] { "ArrowReleased", "OutOfArrows", "GamePaused", "GameResumed" })
                 Messenger.AddListener(name, () => Console.WriteLine("[host] heard " + name));

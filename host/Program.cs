@@ -189,10 +189,11 @@ namespace ProjectZ.Host
             foreach (string name in new[] { "OnInitialCashDeposited", "OnInitialGoldDeposited" })
                 Messenger.AddListener<uint>(name, amount => Console.WriteLine("[host] heard " + name + " " + amount));
             Messenger.AddListener("FirstTimeGameStarted", () => Console.WriteLine("[host] heard FirstTimeGameStarted"));
+            HearMission();
 
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var panels = new System.Collections.Generic.HashSet<UIPanel>();
-            string scene = Application.loadedLevelName, heard = null;
+            string scene = Application.loadedLevelName;
             var touches = new System.Collections.Concurrent.ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) touches.Enqueue(line); }) { IsBackground = true }.Start();
             var clock = Stopwatch.StartNew();
@@ -203,8 +204,7 @@ namespace ProjectZ.Host
                 EngineHost.Frame();
                 if (scene != Application.loadedLevelName && (scene = Application.loadedLevelName) == "UIScene")
                     Messenger.AddListener("AppReady", () => Console.WriteLine("[host] heard AppReady"));
-                else if (scene == Application.loadedLevelName && EngineHost.Scenes.ContainsKey(scene) && EngineHost.Scenes[scene].Length == 0 && heard != scene)
-                    HearMission(heard = scene);
+
                 PrintPanels(panels);
                 PrintLabels(labels);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);

@@ -425,6 +425,7 @@ namespace Cynora.ProjectZ
 
             archerInstance =
                 ((Transform) Instantiate(archerPrefab, archerMarker.position, archerMarker.rotation)).gameObject;
+            archerInstance.transform.parent = archerMarker;
             ArcherController archerController = archerInstance.GetComponent <ArcherController> ();
             archerController.SetConfig(archerMarker.GetComponent<ArcherConfig>().orientationConfig);
             // The archer stays inactive until StartPreparedMission, and every child of the

@@ -12,12 +12,6 @@ namespace UnityEngine
         // Scene name -> the game's own root components that the scene holds, a GameObject each.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 
-        // Raised by a non-additive scene load once the old scene's objects are gone (the Messenger
-        // stand-in clears its non-permanent events then).
-        public static event Action SceneUnloaded;
-
-        internal static void RaiseSceneUnloaded() { SceneUnloaded?.Invoke(); }
-
         // Engine components a scene gives the GameObject of one of its own root components, as the
         // scene file would (e.g. the AudioSource beside an audio player).
         public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();

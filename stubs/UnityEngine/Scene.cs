@@ -292,7 +292,6 @@ namespace UnityEngine
                 foreach (GameObject go in Live().Where(go => go.transform.parent == null && !go.keptOnLoad && (go.hideFlags & HideFlags.DontSave) == 0))
                     DestroyGameObject(go);
                 loadedLevelName = name;
-                EngineHost.RaiseSceneUnloaded();
             }
             if (!EngineHost.Scenes.TryGetValue(name, out Type[] roots))
             {

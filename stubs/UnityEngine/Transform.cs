@@ -38,10 +38,13 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
+        // As in Unity, the object keeps its place in the world under its new parent.
         public void SetParent(Transform newParent)
         {
             bool before = owner.activeInHierarchy;
+            Vector3 world = position;
             SetParentSilently(newParent);
+            position = world;
             if (before != owner.activeInHierarchy) Scene.ActiveChanged(owner, !before);
         }
 

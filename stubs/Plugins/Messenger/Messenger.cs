@@ -1,6 +1,8 @@
 // Stand-in for the global event bus (Messenger) the game broadcasts through: typed listeners with
-// 0 to 5 arguments. A broadcast with no listener and the removal of an absent listener do nothing;
-// a non-additive scene load clears every event that is not marked permanent.
+// 0 to 5 arguments. A broadcast with no listener and the removal of an absent listener do nothing.
+// Listeners stay across scene loads (the game's persistent managers add theirs once, e.g.
+// GameManager's for the end of a mission's spawns, and a mission scene is loaded non-additively);
+// marking an event permanent changes nothing here.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,24 +19,9 @@ public static class Messenger
     private static readonly Dictionary<string, Delegate> eventTable = new Dictionary<string, Delegate>();
     private static readonly List<string> permanentMessages = new List<string>();
 
-    static Messenger()
-    {
-        EngineHost.SceneUnloaded += Cleanup;
-    }
-
     public static void MarkAsPermanent(string eventType)
     {
         if (!permanentMessages.Contains(eventType)) permanentMessages.Add(eventType);
-    }
-
-    // Called when a non-additive scene load has unloaded the old scene, before the new one wakes.
-    internal static void Cleanup()
-    {
-        var kept = new List<string>();
-        foreach (string eventType in eventTable.Keys)
-            if (permanentMessages.Contains(eventType)) kept.Add(eventType);
-        foreach (string eventType in new List<string>(eventTable.Keys))
-            if (!kept.Contains(eventType)) eventTable.Remove(eventType);
     }
 
     private static void Add(string eventType, Delegate handler)
