@@ -3,10 +3,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Cynora.Behaviours;
 using Cynora.ProjectZ;
+using Cynora.ProjectZ.IAP;
 using Cynora.GUI.AlertView;
 using Cynora.GUI.nGUI;
 using GooglePlayGames;
@@ -76,6 +78,7 @@ namespace ProjectZ.Host
                 EngineHost.FieldCounts[(typeof(UIRecommendationNotMetScreenController), field)] = 5;
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
+            RegisterStoreAndAds();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -116,6 +119,50 @@ namespace ProjectZ.Host
             go.AddComponent<UIWindowNavigator>().window = window;
         }
 
+        // The store and the ads: the analytics reporter beside AppStarter (its Start hears the first
+        // launch's broadcasts), the purchase handler and the ad manager in UIScene (the ad manager's
+        // listeners outlive no scene load); the IAP screen with its cash, gold and combo lists and
+        // their item prefabs, the combo offer and the starter pack screens.
+        private static void RegisterStoreAndAds()
+        {
+            foreach (var (scene, type) in new[] { (FirstScene, typeof(MixpanelReporter)), ("UIScene", typeof(IAPHandler)), ("UIScene", typeof(AdManager)) })
+                EngineHost.Scenes[scene] = EngineHost.Scenes[scene].Append(type).ToArray();
+            EngineHost.FieldComponents[(typeof(UIRootController), "panIAPScreen")] = new[] { typeof(UIIAPScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panComboOffferScreen")] = new[] { typeof(UIComboOfferScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStarterPackScreen")] = new[] { typeof(UIStarterPackScreenController), typeof(UIStarterPackTimeRemaining) };
+            foreach (string list in new[] { "cashScrollView", "goldScrollView" })
+                EngineHost.FieldComponents[(typeof(UIIAPScreenController), list)] = new[] { typeof(UICurrencyPackLoader), typeof(UIScrollView) };
+            EngineHost.FieldComponents[(typeof(UIIAPScreenController), "comboOfferScrollView")] = new[] { typeof(UIComboPackLoader) };
+            EngineHost.Prefabs[(typeof(UICurrencyPackLoader), "currecyPackPrefab")] = new[] { typeof(UIWidget), typeof(UIDragScrollView) };
+            EngineHost.Prefabs[(typeof(UIComboPackLoader), "comboPackButtonPrefab")] = new[] { typeof(UIWidget), typeof(UIButtonMessage) };
+            EngineHost.SceneBuilt -= LinkStoreAndAds;
+            EngineHost.SceneBuilt += LinkStoreAndAds;
+        }
+
+        // UIScene's links for the store: the UI camera's tag, the gold list's currency, and the
+        // children the list items' code looks up (a pack's labels, icon and buy button).
+        private static void LinkStoreAndAds(string scene)
+        {
+            if (scene != "UIScene") return;
+            UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+            root.UICamera.gameObject.tag = "UICamera";
+            var iap = root.panIAPScreen.GetComponent<UIIAPScreenController>();
+            iap.goldScrollView.GetComponent<UICurrencyPackLoader>().currencyType = PurchaseCurrency.Gold;
+            foreach (UIPanel list in new[] { iap.cashScrollView, iap.goldScrollView })
+            {
+                GameObject pack = list.GetComponent<UICurrencyPackLoader>().currecyPackPrefab;
+                foreach (string child in new[] { "Label - Units", "Label - Discount", "Label - Title" })
+                    NGUITools.AddChild(pack).AddComponent<UILabel>().name = child;
+                NGUITools.AddChild(pack).AddComponent<UITexture>().name = "Texture - Icon";
+                GameObject cost = NGUITools.AddChild(pack);
+                cost.name = "Container - Cost";
+                cost.AddComponent<UIWidget>();
+                cost.AddComponent<UIButtonMessage>();
+                NGUITools.AddChild(cost).AddComponent<UILabel>().name = "Label - Cost";
+            }
+            NGUITools.AddChild(iap.comboOfferScrollView.GetComponent<UIComboPackLoader>().comboPackButtonPrefab).AddComponent<UILabel>().name = "Label - Name";
+        }
+
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
         // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
         // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
@@ -125,6 +172,9 @@ namespace ProjectZ.Host
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 3 || (words[0] != "press" && words[0] != "type"))
                 return "unknown command '" + line.Trim() + "' (press OBJECT METHOD, type OBJECT TEXT)";
+            // A pressed object's name may hold spaces (e.g. "Container - Cost"): the method is the last word.
+            string text = line.Trim();
+            if (words[0] == "press") words = new[] { "press", text.Substring(6, text.LastIndexOf(' ') - 6).Trim(), text.Substring(text.LastIndexOf(' ') + 1) };
             string[] name = words[1].Split('#');
             int index = name.Length > 1 && int.TryParse(name[1], out int n) ? n - 1 : 0;
             var found = new System.Collections.Generic.List<GameObject>();

@@ -42,6 +42,11 @@ namespace Cynora.IAP
 			public string TransactionIdentifier { get; protected set; }
 			public int Quantity { get; protected set; }
 			public IAPTransactionState State { get; protected set; }
+			/// <summary>
+			/// The store's signed purchase data and its signature, checked by the receipt verifier.
+			/// </summary>
+			public string Receipt { get; protected set; }
+			public string ReceiptSignature { get; protected set; }
 	
 			public IAPTransaction ()
 			{
@@ -67,7 +72,9 @@ namespace Cynora.IAP
 					Item = item,
 					TransactionIdentifier = purchase.orderId,
 					Quantity = 1,
-					State = FromGooglePurchaseState (purchase.purchaseState)
+					State = FromGooglePurchaseState (purchase.purchaseState),
+					Receipt = purchase.originalJson,
+					ReceiptSignature = purchase.signature
 				};
 			}
 	

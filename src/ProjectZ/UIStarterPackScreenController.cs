@@ -7,7 +7,7 @@ using Cynora.IAP;
 namespace Cynora.ProjectZ {
 	/// <summary>
 	/// Starter pack offer screen. It fills the pack contents, price and dialogue on each enable,
-	/// and starts the pack the first time it is closed while still Disabled.
+	/// and starts the pack the first time it is closed while still InActive.
 	/// </summary>
 	public class UIStarterPackScreenController : MonoBehaviour {
         private const string KATE_DIALOGUE_TEXT = "Pete & Dr. Gray have great things to say about you so General has authorised me to open this special pack for you for limited time. Use it before it expires.";
@@ -29,11 +29,11 @@ namespace Cynora.ProjectZ {
         private IAPItem item;
 
         /// <summary>
-        /// The countdown and its labels appear only once the pack is no longer Disabled. On the
+        /// The countdown and its labels appear only once the pack is no longer InActive. On the
         /// first showing there is no running timer to display.
         /// </summary>
         private void OnEnable() {
-            if (StarterPackManager.Instance.State == StarterPackState.Disabled) {
+            if (StarterPackManager.Instance.State == StarterPackState.InActive) {
                 GetComponent<UIStarterPackTimeRemaining>().enabled = false;
                 lbTimeLeft.gameObject.SetActive(false);
                 lbLimitedTime.gameObject.SetActive(false);
@@ -93,9 +93,9 @@ namespace Cynora.ProjectZ {
         }
 
         private void OnDisable() {
-            // Closing the offer while it is Disabled is what starts the limited-time pack. The
+            // Closing the offer while it is InActive is what starts the limited-time pack. The
             // level selection screen is toggled before activation.
-            if (StarterPackManager.Instance.State == StarterPackState.Disabled) {
+            if (StarterPackManager.Instance.State == StarterPackState.InActive) {
                 // Set true and shows a color animation on the button
                 UnityPersistentSingleton<UIRootController>.Instance.panLevelSelectionScreen.gameObject.SetActive(false);
                 UnityPersistentSingleton<UIRootController>.Instance.panLevelSelectionScreen.gameObject.SetActive(true);

@@ -110,6 +110,8 @@ namespace ProjectZ.Server
                 "\"timedEventBaseURL\": \"" + url + "/timed_event\"", "\"timedEventsDataURL\": \"" + url + "/timed_events_data\"",
                 "\"gameStatsLoggerURL\": \"" + url + "/game_stats\"",
                 "\"interstitialCooldownSeconds\": 120", "\"maxVideoAdsPerDay\": 10",
+                "\"adPriorities\": {\"interstitials\": {\"adMob\": 1, \"heyzap\": 2, \"chartboost\": 3, \"fbAudienceNetwork\": 4, \"mMedia\": 5}, "
+                    + "\"rewardAdVideos\": {\"chartboost\": 1, \"unityAds\": 2}}",
             };
             return "{" + string.Join(", ", entries) + "}";
         }

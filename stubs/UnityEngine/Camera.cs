@@ -1,5 +1,5 @@
 // Stand-in for Unity's Camera component: no rendering; Camera.main is the first enabled camera
-// tagged "MainCamera", as in Unity.
+// tagged "MainCamera", as in Unity. With no display, pixelWidth is what the host sets (0 unless set).
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -16,5 +16,7 @@ namespace UnityEngine
                 return null;
             }
         }
+
+        public int pixelWidth { get; set; }
     }
 }

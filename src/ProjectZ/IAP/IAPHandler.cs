@@ -118,6 +118,10 @@ namespace Cynora.ProjectZ.IAP
         {
             Wallet.Instance.DepositCash((uint)comboPack.CashUnits, fromIAP: true);
             Wallet.Instance.DepositGold((uint)comboPack.GoldUnits, fromIAP: true);
+            if (comboPack.Bow != null)
+            {
+                PurchaseableManager.Instance.PurchaseForFree(comboPack.Bow.Purchaseable);
+            }
         }
 
         private void OnPowerupsPackPurchase(PowerupsPack powerupsPack)

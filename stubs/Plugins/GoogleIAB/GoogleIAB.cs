@@ -46,7 +46,8 @@ public static class GoogleIAB
             GoogleIABManager.RaisePurchaseFailed("User canceled", UserCanceledResponse);
             return;
         }
-        var purchase = new GooglePurchase { productId = sku, orderId = "stand-in-order-" + (++orders), purchaseState = GooglePurchase.GooglePurchaseState.PURCHASED };
+        var purchase = new GooglePurchase { productId = sku, orderId = "stand-in-order-" + (++orders), purchaseState = GooglePurchase.GooglePurchaseState.PURCHASED, signature = "" };
+        purchase.originalJson = "{\"orderId\":\"" + purchase.orderId + "\",\"productId\":\"" + sku + "\",\"purchaseState\":0}";
         owned[sku] = purchase;
         GoogleIABManager.RaisePurchaseSucceeded(purchase);
     }

@@ -81,7 +81,7 @@ public static class MiniJSON
                 writer.WriteEndArray();
                 break;
             case Enum e: writer.WriteStringValue(e.ToString()); break;
-            case IConvertible number when !(value is char):
+            case IConvertible number when !(value is char) && !(value is DateTime):
                 writer.WriteNumberValue(number.ToDecimal(CultureInfo.InvariantCulture)); break;
             default: writer.WriteStringValue(value.ToString()); break;
         }
