@@ -52,13 +52,14 @@ namespace ProjectZ.Tests
             typeof(PurchaseableManager).GetMethod("LoadPurchases", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PurchaseableManager.Instance, null);
         }
 
-        // A first launch on a fresh data folder with the tutorial done, from the start scene to
-        // UIScene (the start screen shown; the first launch's 100 cash and 5 gold in the wallet).
-        public static UIRootController LaunchToUIScene()
+        // A first launch on a fresh data folder (or a new launch on the given one) with the tutorial
+        // done, from the start scene to UIScene (the start screen shown; the first launch's 100 cash
+        // and 5 gold in the wallet).
+        public static UIRootController LaunchToUIScene(string dataFolder = null)
         {
             using (new GameServer().Start())
             {
-                Restart(NewDataFolder());
+                Restart(dataFolder ?? NewDataFolder());
                 PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
                 EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
                 var clock = Stopwatch.StartNew();

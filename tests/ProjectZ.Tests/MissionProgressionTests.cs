@@ -106,7 +106,7 @@ namespace ProjectZ.Tests
             NormalSeries hunting = FirstRegion.HuntingSeries;
 
             // city1's hunting series sets plumber zombies to 4 in missions 2 to 3; the files say 2.
-            Assert.Equal(new[] { 2f, 4f, 4f }, hunting.missions.ConvertAll(m => m.ZombieInfos[0].Health));
+            Assert.Equal(new[] { 2f, 4f, 4f, 2f, 2f }, hunting.missions.ConvertAll(m => m.ZombieInfos[0].Health));
             Assert.Equal(3f, hunting.missions[1].ZombieInfos[1].Health);
         }
 

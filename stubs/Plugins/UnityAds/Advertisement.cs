@@ -1,7 +1,7 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements.Advertisement): no ad service is behind it.
-// Once initialized, every placement is ready; showing one prints it and puts it on the stand-ins'
-// AdScreen, and when it ends the result callback gets ShowResult.Finished. Every call is recorded
-// in Log and printed.
+// Once initialized, every placement is ready (none while the stand-ins' AdCache.NoFill is set);
+// showing one prints it and puts it on the stand-ins' AdScreen, and when it ends the result
+// callback gets ShowResult.Finished. Every call is recorded in Log and printed.
 using System;
 using StandIns;
 
@@ -32,7 +32,7 @@ namespace UnityEngine.Advertisements
             initialized = true;
         }
 
-        public static bool IsReady(string placementId) { return initialized; }
+        public static bool IsReady(string placementId) { return initialized && !AdCache.NoFill; }
 
         public static void Show(string placementId, ShowOptions options)
         {
