@@ -196,7 +196,7 @@ namespace ProjectZ.Host
         public static int Main(string[] args)
         {
             double seconds = double.PositiveInfinity;
-            bool acceptSignIn = false;
+            bool acceptSignIn = false, noAdFill = false;
             var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
@@ -208,9 +208,10 @@ namespace ProjectZ.Host
                 else if (args[i] == "--live-version" && i + 1 < args.Length) server.LiveVersion = args[++i];
                 else if (args[i] == "--minimum-version" && i + 1 < args.Length) server.MinimumVersion = args[++i];
                 else if (args[i] == "--no-server") server = null;
+                else if (args[i] == "--no-ad-fill") noAdFill = true;
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill]");
                     return 2;
                 }
             }
@@ -219,6 +220,7 @@ namespace ProjectZ.Host
             server?.Start();
             EngineHost.Init(data);
             FB.AcceptLogin = PlayGamesPlatform.AcceptSignIn = acceptSignIn;
+            StandIns.AdCache.NoFill = noAdFill;
             RegisterScenes();
             PointServersHere();
             EngineHost.LoadFirstScene(FirstScene);

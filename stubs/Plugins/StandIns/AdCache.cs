@@ -24,7 +24,7 @@ namespace StandIns
 
         public void Load(string call, string id)
         {
-            log.Record(call + " " + id);
+            log.Record(call + " " + id + (NoFill ? ": no fill" : ""));
             loaded.Add(id);
         }
 
