@@ -22,7 +22,7 @@ namespace Cynora.ProjectZ.IAP
 
         public void StartVerification(Action<bool> onVerified)
         {
-            onVerified(transaction.State == IAPTransactionState.Purchased && IsSignedWithLicenseKey(transaction.Receipt, transaction.ReceiptSignature));
+            onVerified(IsSignedWithLicenseKey(transaction.Receipt, transaction.ReceiptSignature));
         }
 
         private static bool IsSignedWithLicenseKey(string receipt, string signature)
