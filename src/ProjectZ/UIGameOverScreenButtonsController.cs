@@ -242,7 +242,7 @@ namespace Cynora.ProjectZ
 				rootController.panGameOverScreen.gameObject.SetActive (false);
 				rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 			} else if (isMissionSuccessful && mission.Region.Number == 1 && mission.Series.Type == SeriesType.ContractKillingSeries && mission.Number == 6) {
-				if (StarterPackManager.Instance.State == StarterPackState.NotPurchased) {
+				if (StarterPackManager.Instance.State == StarterPackState.InActive) {
 					rootController.panGameOverScreen.gameObject.SetActive (false);
 					rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 					Behaviours.UnityPersistentSingleton<UIRootController>.Instance.panStarterPackScreen.gameObject.SetActive (true);
