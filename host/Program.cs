@@ -120,9 +120,10 @@ namespace ProjectZ.Host
         }
 
         // The store and the ads: the analytics reporter beside AppStarter (its Start hears the first
-        // launch's broadcasts), the purchase handler and the ad manager in UIScene (the ad manager's
-        // listeners outlive no scene load); the IAP screen with its cash, gold and combo lists and
-        // their item prefabs, the combo offer and the starter pack screens.
+        // launch's broadcasts), the purchase handler and the ad manager in UIScene (a non-additive
+        // load drops the ad manager's message listeners, so it wakes in the last one); the IAP
+        // screen with its cash, gold and combo lists and their item prefabs, the combo offer and the
+        // starter pack screens.
         private static void RegisterStoreAndAds()
         {
             foreach (var (scene, type) in new[] { (FirstScene, typeof(MixpanelReporter)), ("UIScene", typeof(IAPHandler)), ("UIScene", typeof(AdManager)) })
