@@ -3,10 +3,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Cynora.Behaviours;
 using Cynora.ProjectZ;
+using Cynora.ProjectZ.IAP;
 using Cynora.GUI.AlertView;
 using Cynora.GUI.nGUI;
 using GooglePlayGames;
@@ -78,6 +80,7 @@ namespace ProjectZ.Host
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
+            RegisterStoreAndAds();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -124,6 +127,51 @@ namespace ProjectZ.Host
             go.AddComponent<UIWindowNavigator>().window = window;
         }
 
+        // The store and the ads: the analytics reporter beside AppStarter (its Start hears the first
+        // launch's broadcasts), the purchase handler and the ad manager in UIScene (a non-additive
+        // load drops the ad manager's message listeners, so it wakes in the last one); the IAP
+        // screen with its cash, gold and combo lists and their item prefabs, the combo offer and the
+        // starter pack screens.
+        private static void RegisterStoreAndAds()
+        {
+            foreach (var (scene, type) in new[] { (FirstScene, typeof(MixpanelReporter)), ("UIScene", typeof(IAPHandler)), ("UIScene", typeof(AdManager)) })
+                EngineHost.Scenes[scene] = EngineHost.Scenes[scene].Append(type).ToArray();
+            EngineHost.FieldComponents[(typeof(UIRootController), "panIAPScreen")] = new[] { typeof(UIIAPScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panComboOffferScreen")] = new[] { typeof(UIComboOfferScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStarterPackScreen")] = new[] { typeof(UIStarterPackScreenController), typeof(UIStarterPackTimeRemaining) };
+            foreach (string list in new[] { "cashScrollView", "goldScrollView" })
+                EngineHost.FieldComponents[(typeof(UIIAPScreenController), list)] = new[] { typeof(UICurrencyPackLoader), typeof(UIScrollView) };
+            EngineHost.FieldComponents[(typeof(UIIAPScreenController), "comboOfferScrollView")] = new[] { typeof(UIComboPackLoader) };
+            EngineHost.Prefabs[(typeof(UICurrencyPackLoader), "currecyPackPrefab")] = new[] { typeof(UIWidget), typeof(UIDragScrollView) };
+            EngineHost.Prefabs[(typeof(UIComboPackLoader), "comboPackButtonPrefab")] = new[] { typeof(UIWidget), typeof(UIButtonMessage) };
+            EngineHost.SceneBuilt -= LinkStoreAndAds;
+            EngineHost.SceneBuilt += LinkStoreAndAds;
+        }
+
+        // UIScene's links for the store: the UI camera's tag, the gold list's currency, and the
+        // children the list items' code looks up (a pack's labels, icon and buy button).
+        private static void LinkStoreAndAds(string scene)
+        {
+            if (scene != "UIScene") return;
+            UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+            root.UICamera.gameObject.tag = "UICamera";
+            var iap = root.panIAPScreen.GetComponent<UIIAPScreenController>();
+            iap.goldScrollView.GetComponent<UICurrencyPackLoader>().currencyType = PurchaseCurrency.Gold;
+            foreach (UIPanel list in new[] { iap.cashScrollView, iap.goldScrollView })
+            {
+                GameObject pack = list.GetComponent<UICurrencyPackLoader>().currecyPackPrefab;
+                foreach (string child in new[] { "Label - Units", "Label - Discount", "Label - Title" })
+                    NGUITools.AddChild(pack).AddComponent<UILabel>().name = child;
+                NGUITools.AddChild(pack).AddComponent<UITexture>().name = "Texture - Icon";
+                GameObject cost = NGUITools.AddChild(pack);
+                cost.name = "Container - Cost";
+                cost.AddComponent<UIWidget>();
+                cost.AddComponent<UIButtonMessage>();
+                NGUITools.AddChild(cost).AddComponent<UILabel>().name = "Label - Cost";
+            }
+            NGUITools.AddChild(iap.comboOfferScrollView.GetComponent<UIComboPackLoader>().comboPackButtonPrefab).AddComponent<UILabel>().name = "Label - Name";
+        }
+
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
         // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
         // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
@@ -139,6 +187,9 @@ namespace ProjectZ.Host
             }
             if (words.Length < 3 || (words[0] != "press" && words[0] != "type"))
                 return "unknown command '" + line.Trim() + "' (press OBJECT METHOD, type OBJECT TEXT, hold NAME, release NAME)";
+            // A pressed object's name may hold spaces (e.g. "Container - Cost"): the method is the last word.
+            string text = line.Trim();
+            if (words[0] == "press") words = new[] { "press", text.Substring(6, text.LastIndexOf(' ') - 6).Trim(), text.Substring(text.LastIndexOf(' ') + 1) };
             string[] name = words[1].Split('#');
             int index = name.Length > 1 && int.TryParse(name[1], out int n) ? n - 1 : 0;
             var found = new System.Collections.Generic.List<GameObject>();
@@ -160,7 +211,7 @@ namespace ProjectZ.Host
         public static int Main(string[] args)
         {
             double seconds = double.PositiveInfinity;
-            bool acceptSignIn = false;
+            bool acceptSignIn = false, noAdFill = false;
             var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
@@ -172,9 +223,10 @@ namespace ProjectZ.Host
                 else if (args[i] == "--live-version" && i + 1 < args.Length) server.LiveVersion = args[++i];
                 else if (args[i] == "--minimum-version" && i + 1 < args.Length) server.MinimumVersion = args[++i];
                 else if (args[i] == "--no-server") server = null;
+                else if (args[i] == "--no-ad-fill") noAdFill = true;
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill]");
                     return 2;
                 }
             }
@@ -183,6 +235,7 @@ namespace ProjectZ.Host
             server?.Start();
             EngineHost.Init(data);
             FB.AcceptLogin = PlayGamesPlatform.AcceptSignIn = acceptSignIn;
+            StandIns.AdCache.NoFill = noAdFill;
             RegisterScenes();
             PointServersHere();
             EngineHost.LoadFirstScene(FirstScene);
