@@ -74,6 +74,43 @@ namespace ProjectZ.Host
                 EngineHost.FieldCounts[(typeof(UIUpgradeScreenController), field)] = 4;
             foreach (string field in new[] { "wdtRecommendedGears", "sprtRecommendedGearIcon", "lbRecommendedValues", "lbCurrentValues", "lbGearName" })
                 EngineHost.FieldCounts[(typeof(UIRecommendationNotMetScreenController), field)] = 5;
+            // Choosing where to play: the level-selection screen (the quest screen) with a page a
+            // city in its grid, each page with its ready (quest cards) or unready (locked or to
+            // download) container, the page dots, the recommended gear pop-ups and the first
+            // city's tutorial marks; the trophy series, star quest, city 3 intro, settings,
+            // options, credits and story panels.
+            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs) };
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UIQuestScreenController), "wdtCities")] = 3;
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "wdtCities")] = new[] { typeof(UICityWidgetController), typeof(UICenterOnClick) };
+            EngineHost.Prefabs[(typeof(UICityWidgetController), "prefabCityReady")] = new[] { typeof(UIWidget), typeof(UICityReadyWidgetController) };
+            EngineHost.Prefabs[(typeof(UICityWidgetController), "prefabCityUnready")] = new[] { typeof(UIWidget), typeof(UICityUnreadyWidgetContoller) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "questScrollView")] = new[] { typeof(UIScrollView) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "wdtChallengeQuest")] = new[] { typeof(UIChallengeQuestController), typeof(ScrollViewDirectionSetter), typeof(UIDragScrollView) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "wdtRegularQuest")] = new[] { typeof(UIRegularQuestController), typeof(ScrollViewDirectionSetter), typeof(UIDragScrollView) };
+            foreach (Type quest in new[] { typeof(UIChallengeQuestController), typeof(UIRegularQuestController) })
+            {
+                foreach (string field in new[] { "wdtRecommendedGear", "sprtRecommendedGearIcon", "sprtRecommendedGearState" })
+                    EngineHost.FieldCounts[(quest, field)] = 4;
+                EngineHost.FieldComponents[(quest, "wdtRecommendedGear")] = new[] { typeof(UIRecommendedGearHint), typeof(UIButtonMessage) };
+            }
+            EngineHost.Prefabs[(typeof(UIRecommendedGearValueWidget), "prefabRecommendedGearValueWidget")] = new[] { typeof(UIRecommendeGearValueWidgetController), typeof(BoxCollider) };
+            EngineHost.Prefabs[(typeof(UIRecommendedGearValueWidget), "prefabBowShopWidget")] = new[] { typeof(UIBowShopWidgetController), typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panTrophySeriesScreen")] = new[] { typeof(UIRegionTrophySeriesController) };
+            foreach (string field in new[] { "txrMissionFadeOutIcons", "txrMissionFadeInIcons", "sprtMissionCompleted", "lbSectorName" })
+                EngineHost.FieldCounts[(typeof(UIRegionTrophySeriesController), field)] = 5;
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrMissionFadeOutIcons")] = new[] { typeof(TweenAlpha) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrMissionFadeInIcons")] = new[] { typeof(TweenAlpha) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "sprtMissionCompleted")] = new[] { typeof(TweenPosition) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrBg")] = new[] { typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStarQuestPopupScreen")] = new[] { typeof(UIStarQuestPopupScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panCity3IntroPopup")] = new[] { typeof(UICity3PopupController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panSettingsScreen")] = new[] { typeof(UISettingsScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panOptionsScreen")] = new[] { typeof(UIOptionScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panCreditsScreen")] = new[] { typeof(UICreditsScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStoryPage1Screen")] = new[] { typeof(UIStoryPage1Controller) };
+            EngineHost.FieldComponents[(typeof(UIStoryPage1Controller), "txrBg")] = new[] { typeof(BoxCollider) };
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
         }
@@ -107,6 +144,47 @@ namespace ProjectZ.Host
                 button.GetComponent<UIButtonMessage>().functionName = "OnComponentButtonClick";
                 NGUITools.AddChild(button).AddComponent<UILabel>().name = "Label - " + components[i];
             }
+            LinkPlaceScreens(root);
+        }
+
+        // What UIScene's file links for choosing where to play: the main menu's Next to the
+        // level-selection screen, the city pages in its grid (one a city, in order) sharing it
+        // with the page dots, the quest cards' play and recommended gear buttons, and the
+        // buttons to the settings (on the start screen), options, credits and story pages
+        // (on the settings screen) and back.
+        private static void LinkPlaceScreens(UIRootController root)
+        {
+            Navigator(root.panMainMenuScreen.GetComponent<UIMainMenuController>().wdtBtnNext.transform, null, root.panLevelSelectionScreen);
+            var quests = root.panLevelSelectionScreen.GetComponent<UIQuestScreenController>();
+            root.panLevelSelectionScreen.GetComponent<UIQuestPageController>().parentGrid = quests.parentGrid;
+            quests.panChatScreen = root.panChatScreen;
+            for (int i = 0; i < quests.wdtCities.Length; i++)
+            {
+                UIWidget page = quests.wdtCities[i];
+                page.transform.parent = quests.parentGrid.transform;
+                page.name = "wdtCity" + (i + 1);
+                page.GetComponent<UICityWidgetController>().cityId = RegionManager.Instance.GetAllRegions()[i].Id;
+            }
+            var ready = quests.wdtCities[0].GetComponent<UICityWidgetController>().prefabCityReady.GetComponent<UICityReadyWidgetController>();
+            foreach (UIWidget card in new[] { ready.wdtChallengeQuest, ready.wdtRegularQuest })
+            {
+                GameObject play = card.GetComponent<UIChallengeQuestController>() != null ? card.GetComponent<UIChallengeQuestController>().wdtPlayBtn.gameObject : NGUITools.AddChild(card.gameObject);
+                play.name = card.GetComponent<UIChallengeQuestController>() != null ? "btnChallengeQuestPlay" : "btnRegularQuestPlay";
+                var message = play.AddComponent<UIButtonMessage>();
+                message.target = card.gameObject;
+                message.functionName = "OnBtnPlayPress";
+                foreach (UIButtonMessage gear in card.GetComponentsInChildren<UIButtonMessage>(true))
+                    if (gear != message)
+                    {
+                        gear.target = card.gameObject;
+                        gear.functionName = "OnBtnRecommendedGearPress";
+                    }
+            }
+            Navigator(root.panStartScreen.transform, "btnSettings", root.panSettingsScreen);
+            foreach (var (child, window) in new[] { ("btnOptions", root.panOptionsScreen), ("btnCredits", root.panCreditsScreen), ("btnStory", root.panStoryPage1Screen), ("btnBack", root.panStartScreen) })
+                Navigator(root.panSettingsScreen.transform, child, window);
+            foreach (UIPanel page in new[] { root.panOptionsScreen, root.panCreditsScreen })
+                Navigator(page.transform, "btnBack", root.panSettingsScreen);
         }
 
         private static void Navigator(Transform button, string child, UIPanel window)

@@ -43,9 +43,9 @@ namespace Cynora.ProjectZ
 		/// </summary>
 		private static Dictionary<string, Color> BOW_CIRCLE_COLORS = new Dictionary<string, Color>()
 		{
-			{ "region-1", new Color(207/255f, 183/255f, 0/255f) },
-			{ "city-2", new Color(98/255f, 132/255f, 213/255f) },
-			{ "city-3", new Color(100/255f, 135/255f, 47/255f) }
+			{ "city1", new Color(207/255f, 183/255f, 0/255f) },
+			{ "city2", new Color(98/255f, 132/255f, 213/255f) },
+			{ "city3", new Color(100/255f, 135/255f, 47/255f) }
 		};
 
 		/// <summary>

@@ -33,8 +33,12 @@ public class UICenterOnChild : MonoBehaviour
             if (!child.gameObject.activeSelf) continue;
             if (nearest == null || Distance(child) < Distance(nearest)) nearest = child;
         }
-        if (nearest == null) return;
-        centeredObject = nearest.gameObject;
+        if (nearest != null) CenterOn(nearest);
+    }
+
+    public void CenterOn(Transform target)
+    {
+        centeredObject = target.gameObject;
         if (onCenter != null) onCenter(centeredObject);
     }
 
@@ -45,4 +49,12 @@ public class UICenterOnChild : MonoBehaviour
     }
 }
 
-public class UICenterOnClick : MonoBehaviour { }
+// A click on a child centres its parent's UICenterOnChild on it.
+public class UICenterOnClick : MonoBehaviour
+{
+    void OnClick()
+    {
+        UICenterOnChild center = transform.parent != null ? transform.parent.GetComponent<UICenterOnChild>() : null;
+        if (center != null && center.enabled) center.CenterOn(transform);
+    }
+}
