@@ -79,7 +79,20 @@ namespace ProjectZ.Host
             // download) container, the page dots, the recommended gear pop-ups and the first
             // city's tutorial marks; the trophy series, star quest, city 3 intro, settings,
             // options, credits and story panels.
-            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs), typeof(UIMissionScreenController) };
+            // Its region pages (the first two regions, in UIMissionScreenController's grid): the
+            // page that shows a completed trophy series unlocks the next region.
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtOne")] = new[] { typeof(UIRegionController), typeof(UIRegionOneConstaintsController) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtTwo")] = new[] { typeof(UIRegionController) };
+            EngineHost.FieldComponents[(typeof(UIRegionController), "panChildScrollView")] = new[] { typeof(UIScrollView) };
+            foreach (string series in new[] { "TrophySeries", "HuntingSeries", "ContractKillingSeries" })
+            {
+                foreach (string field in new[] { "gearAdvice", "sprtGearIcons", "sprtGearStatus" })
+                    EngineHost.FieldCounts[(typeof(UIRegionController), field + series)] = 4;
+                EngineHost.FieldComponents[(typeof(UIRegionController), "gearAdvice" + series)] = new[] { typeof(UIRecommendedGearHint) };
+            }
             EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
             EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
             EngineHost.FieldCounts[(typeof(UIQuestScreenController), "wdtCities")] = 3;
@@ -149,7 +162,8 @@ namespace ProjectZ.Host
 
         // What UIScene's file links for choosing where to play: the main menu's Next to the
         // level-selection screen, the city pages in its grid (one a city, in order) sharing it
-        // with the page dots, the quest cards' play and recommended gear buttons, and the
+        // with the page dots, the region pages in theirs (with the first region's constraints on
+        // its series), the quest cards' play and recommended gear buttons, and the
         // buttons to the settings (on the start screen), options, credits and story pages
         // (on the settings screen) and back.
         private static void LinkPlaceScreens(UIRootController root)
@@ -165,6 +179,21 @@ namespace ProjectZ.Host
                 page.name = "wdtCity" + (i + 1);
                 page.GetComponent<UICityWidgetController>().cityId = RegionManager.Instance.GetAllRegions()[i].Id;
             }
+            var regions = root.panLevelSelectionScreen.GetComponent<UIMissionScreenController>();
+            UIWidget[] pages = { regions.wdtOne, regions.wdtTwo };
+            for (int i = 0; i < pages.Length; i++)
+            {
+                var page = pages[i].GetComponent<UIRegionController>();
+                page.transform.parent = regions.parentGrid.transform;
+                page.regionId = RegionManager.Instance.GetAllRegions()[i].Id;
+                page.regionIndex = i + 1;
+                page.panChildScrollView.gameObject.SetActive(true);
+            }
+            var first = regions.wdtOne.GetComponent<UIRegionController>();
+            var constraints = regions.wdtOne.GetComponent<UIRegionOneConstaintsController>();
+            constraints.wdtTrophySeries = first.wdtTrophySeries;
+            constraints.wdtHuntingSeries = first.wdtHuntingSeries;
+            constraints.wdtContractKillingSeries = first.wdtContractKillingSeries;
             var ready = quests.wdtCities[0].GetComponent<UICityWidgetController>().prefabCityReady.GetComponent<UICityReadyWidgetController>();
             foreach (UIWidget card in new[] { ready.wdtChallengeQuest, ready.wdtRegularQuest })
             {

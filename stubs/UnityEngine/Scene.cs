@@ -382,6 +382,14 @@ namespace UnityEngine
                 {
                     object value = field.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
+                    else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
+                    {
+                        // Arrays of objects within the copy point at the copy's objects.
+                        var copy = (Array)array.Clone();
+                        for (int i = 0; i < copy.Length; i++)
+                            if (copy.GetValue(i) is Object item && map.TryGetValue(item, out Object mappedItem)) copy.SetValue(mappedItem, i);
+                        value = copy;
+                    }
                     field.SetValue(to, value);
                 }
         }
