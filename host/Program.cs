@@ -79,7 +79,16 @@ namespace ProjectZ.Host
             // download) container, the page dots, the recommended gear pop-ups and the first
             // city's tutorial marks; the trophy series, star quest, city 3 intro, settings,
             // options, credits and story panels.
-            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs), typeof(UIMissionScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs), typeof(UIMissionScreenController), typeof(UILevelSelectionScreenController) };
+            // Its region maps (UILevelSelectionScreenController's grid, a map a region): a map
+            // hands its region's series and a mission to the screen's details and play button.
+            EngineHost.FieldComponents[(typeof(UILevelSelectionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UILevelSelectionScreenController), "regionMaps")] = 3;
+            EngineHost.FieldComponents[(typeof(UILevelSelectionScreenController), "regionMaps")] = new[] { typeof(UIRegionSeriesController) };
+            foreach (string field in new[] { "wdtRecommendedGears", "sprtRecommendedGearIcons", "sprtRecommendedGearStatus" })
+                EngineHost.FieldCounts[(typeof(UILevelSelectionScreenController), field)] = 4;
+            foreach (string field in new[] { "wdtPlayButton", "wdtHuntingSeries", "wdtTrophySeries", "wdtContractKillingSeries" })
+                EngineHost.FieldComponents[(field == "wdtPlayButton" ? typeof(UILevelSelectionScreenController) : typeof(UIRegionSeriesController), field)] = new[] { typeof(BoxCollider) };
             // Its region pages (the first two regions, in UIMissionScreenController's grid): the
             // page that shows a completed trophy series unlocks the next region.
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
@@ -194,6 +203,15 @@ namespace ProjectZ.Host
             constraints.wdtTrophySeries = first.wdtTrophySeries;
             constraints.wdtHuntingSeries = first.wdtHuntingSeries;
             constraints.wdtContractKillingSeries = first.wdtContractKillingSeries;
+            var maps = root.panLevelSelectionScreen.GetComponent<UILevelSelectionScreenController>();
+            for (int i = 0; i < maps.regionMaps.Length; i++)
+            {
+                var map = maps.regionMaps[i].GetComponent<UIRegionSeriesController>();
+                map.transform.parent = maps.parentGrid.transform;
+                map.regionId = RegionManager.Instance.GetAllRegions()[i].Id;
+                map.name = "regionMap" + (i + 1);
+                map.panLevelSelection = root.panLevelSelectionScreen;
+            }
             var ready = quests.wdtCities[0].GetComponent<UICityWidgetController>().prefabCityReady.GetComponent<UICityReadyWidgetController>();
             foreach (UIWidget card in new[] { ready.wdtChallengeQuest, ready.wdtRegularQuest })
             {

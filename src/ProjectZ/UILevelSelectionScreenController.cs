@@ -372,7 +372,7 @@ namespace Cynora.ProjectZ
                 {
                     if (mission.Series.Type == SeriesType.TrophySeries)
                     {
-                        uiRootController.panTrophySeriesScreen.gameObject.SetActive(true);
+                        uiRootController.panTrophySeriesScreen.GetComponent<UIRegionTrophySeriesController>().SetData(mission, UIRegionTrophySeriesController.TrophySeriesScreenState.PreMission);
                     }
                     else
                     {

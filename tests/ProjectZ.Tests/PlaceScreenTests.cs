@@ -42,6 +42,12 @@ namespace ProjectZ.Tests
             var region2 = root.panLevelSelectionScreen.GetComponent<UIMissionScreenController>().wdtTwo.GetComponent<UIRegionController>();
             Assert.True(region2.sprtLocked.gameObject.activeSelf);
             Assert.Equal("LOCKED", region2.lbComingSoon.text);
+
+            Game.Touch("press regionMap2 OnClick");
+            var maps = root.panLevelSelectionScreen.GetComponent<UILevelSelectionScreenController>();
+            Assert.Equal("Old Town", maps.lbRegionName.text);
+            Assert.Equal("You must complete the trophy series of all previous regions to unlock this region", maps.lbMissionObjective.text);
+            Assert.False(maps.wdtPlayButton.GetComponent<BoxCollider>().enabled);
         }
 
         [Fact]
