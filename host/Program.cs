@@ -77,6 +77,65 @@ namespace ProjectZ.Host
                 EngineHost.FieldCounts[(typeof(UIUpgradeScreenController), field)] = 4;
             foreach (string field in new[] { "wdtRecommendedGears", "sprtRecommendedGearIcon", "lbRecommendedValues", "lbCurrentValues", "lbGearName" })
                 EngineHost.FieldCounts[(typeof(UIRecommendationNotMetScreenController), field)] = 5;
+            // Choosing where to play: the level-selection screen (the quest screen) with a page a
+            // city in its grid, each page with its ready (quest cards) or unready (locked or to
+            // download) container, the page dots, the recommended gear pop-ups and the first
+            // city's tutorial marks; the trophy series, star quest, city 3 intro, settings,
+            // options, credits and story panels.
+            EngineHost.FieldComponents[(typeof(UIRootController), "panLevelSelectionScreen")] = new[] { typeof(UIQuestScreenController), typeof(UIQuestPageController), typeof(UIRecommendedGearValueWidget), typeof(UICityOneTutorialPrefabs), typeof(UIMissionScreenController), typeof(UILevelSelectionScreenController) };
+            // Its region maps (UILevelSelectionScreenController's grid, a map a region): a map
+            // hands its region's series and a mission to the screen's details and play button.
+            EngineHost.FieldComponents[(typeof(UILevelSelectionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UILevelSelectionScreenController), "regionMaps")] = 3;
+            EngineHost.FieldComponents[(typeof(UILevelSelectionScreenController), "regionMaps")] = new[] { typeof(UIRegionSeriesController) };
+            foreach (string field in new[] { "wdtRecommendedGears", "sprtRecommendedGearIcons", "sprtRecommendedGearStatus" })
+                EngineHost.FieldCounts[(typeof(UILevelSelectionScreenController), field)] = 4;
+            foreach (string field in new[] { "wdtPlayButton", "wdtHuntingSeries", "wdtTrophySeries", "wdtContractKillingSeries" })
+                EngineHost.FieldComponents[(field == "wdtPlayButton" ? typeof(UILevelSelectionScreenController) : typeof(UIRegionSeriesController), field)] = new[] { typeof(BoxCollider) };
+            // Its region pages (the first two regions, in UIMissionScreenController's grid): the
+            // page that shows a completed trophy series unlocks the next region.
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtOne")] = new[] { typeof(UIRegionController), typeof(UIRegionOneConstaintsController) };
+            EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtTwo")] = new[] { typeof(UIRegionController) };
+            EngineHost.FieldComponents[(typeof(UIRegionController), "panChildScrollView")] = new[] { typeof(UIScrollView) };
+            foreach (string series in new[] { "TrophySeries", "HuntingSeries", "ContractKillingSeries" })
+            {
+                foreach (string field in new[] { "gearAdvice", "sprtGearIcons", "sprtGearStatus" })
+                    EngineHost.FieldCounts[(typeof(UIRegionController), field + series)] = 4;
+                EngineHost.FieldComponents[(typeof(UIRegionController), "gearAdvice" + series)] = new[] { typeof(UIRecommendedGearHint) };
+            }
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UIQuestScreenController), "wdtCities")] = 3;
+            EngineHost.FieldComponents[(typeof(UIQuestScreenController), "wdtCities")] = new[] { typeof(UICityWidgetController), typeof(UICenterOnClick) };
+            EngineHost.Prefabs[(typeof(UICityWidgetController), "prefabCityReady")] = new[] { typeof(UIWidget), typeof(UICityReadyWidgetController) };
+            EngineHost.Prefabs[(typeof(UICityWidgetController), "prefabCityUnready")] = new[] { typeof(UIWidget), typeof(UICityUnreadyWidgetContoller) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "questScrollView")] = new[] { typeof(UIScrollView) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "wdtChallengeQuest")] = new[] { typeof(UIChallengeQuestController), typeof(ScrollViewDirectionSetter), typeof(UIDragScrollView) };
+            EngineHost.FieldComponents[(typeof(UICityReadyWidgetController), "wdtRegularQuest")] = new[] { typeof(UIRegularQuestController), typeof(ScrollViewDirectionSetter), typeof(UIDragScrollView) };
+            foreach (Type quest in new[] { typeof(UIChallengeQuestController), typeof(UIRegularQuestController) })
+            {
+                foreach (string field in new[] { "wdtRecommendedGear", "sprtRecommendedGearIcon", "sprtRecommendedGearState" })
+                    EngineHost.FieldCounts[(quest, field)] = 4;
+                EngineHost.FieldComponents[(quest, "wdtRecommendedGear")] = new[] { typeof(UIRecommendedGearHint), typeof(UIButtonMessage) };
+            }
+            EngineHost.Prefabs[(typeof(UIRecommendedGearValueWidget), "prefabRecommendedGearValueWidget")] = new[] { typeof(UIRecommendeGearValueWidgetController), typeof(BoxCollider) };
+            EngineHost.Prefabs[(typeof(UIRecommendedGearValueWidget), "prefabBowShopWidget")] = new[] { typeof(UIBowShopWidgetController), typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panTrophySeriesScreen")] = new[] { typeof(UIRegionTrophySeriesController) };
+            foreach (string field in new[] { "txrMissionFadeOutIcons", "txrMissionFadeInIcons", "sprtMissionCompleted", "lbSectorName" })
+                EngineHost.FieldCounts[(typeof(UIRegionTrophySeriesController), field)] = 5;
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrMissionFadeOutIcons")] = new[] { typeof(TweenAlpha) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrMissionFadeInIcons")] = new[] { typeof(TweenAlpha) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "sprtMissionCompleted")] = new[] { typeof(TweenPosition) };
+            EngineHost.FieldComponents[(typeof(UIRegionTrophySeriesController), "txrBg")] = new[] { typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStarQuestPopupScreen")] = new[] { typeof(UIStarQuestPopupScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panCity3IntroPopup")] = new[] { typeof(UICity3PopupController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panSettingsScreen")] = new[] { typeof(UISettingsScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panOptionsScreen")] = new[] { typeof(UIOptionScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panCreditsScreen")] = new[] { typeof(UICreditsScreenController) };
+            EngineHost.FieldComponents[(typeof(UIRootController), "panStoryPage1Screen")] = new[] { typeof(UIStoryPage1Controller) };
+            EngineHost.FieldComponents[(typeof(UIStoryPage1Controller), "txrBg")] = new[] { typeof(BoxCollider) };
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
@@ -118,6 +177,72 @@ namespace ProjectZ.Host
                 button.GetComponent<UIButtonMessage>().functionName = "OnComponentButtonClick";
                 NGUITools.AddChild(button).AddComponent<UILabel>().name = "Label - " + components[i];
             }
+            LinkPlaceScreens(root);
+        }
+
+        // What UIScene's file links for choosing where to play: the main menu's Next to the
+        // level-selection screen, the city pages in its grid (one a city, in order) sharing it
+        // with the page dots, the region pages in theirs (with the first region's constraints on
+        // its series), the quest cards' play and recommended gear buttons, and the
+        // buttons to the settings (on the start screen), options, credits and story pages
+        // (on the settings screen) and back.
+        private static void LinkPlaceScreens(UIRootController root)
+        {
+            Navigator(root.panMainMenuScreen.GetComponent<UIMainMenuController>().wdtBtnNext.transform, null, root.panLevelSelectionScreen);
+            var quests = root.panLevelSelectionScreen.GetComponent<UIQuestScreenController>();
+            root.panLevelSelectionScreen.GetComponent<UIQuestPageController>().parentGrid = quests.parentGrid;
+            quests.panChatScreen = root.panChatScreen;
+            for (int i = 0; i < quests.wdtCities.Length; i++)
+            {
+                UIWidget page = quests.wdtCities[i];
+                page.transform.parent = quests.parentGrid.transform;
+                page.name = "wdtCity" + (i + 1);
+                page.GetComponent<UICityWidgetController>().cityId = RegionManager.Instance.GetAllRegions()[i].Id;
+            }
+            var regions = root.panLevelSelectionScreen.GetComponent<UIMissionScreenController>();
+            UIWidget[] pages = { regions.wdtOne, regions.wdtTwo };
+            for (int i = 0; i < pages.Length; i++)
+            {
+                var page = pages[i].GetComponent<UIRegionController>();
+                page.transform.parent = regions.parentGrid.transform;
+                page.regionId = RegionManager.Instance.GetAllRegions()[i].Id;
+                page.regionIndex = i + 1;
+                page.panChildScrollView.gameObject.SetActive(true);
+            }
+            var first = regions.wdtOne.GetComponent<UIRegionController>();
+            var constraints = regions.wdtOne.GetComponent<UIRegionOneConstaintsController>();
+            constraints.wdtTrophySeries = first.wdtTrophySeries;
+            constraints.wdtHuntingSeries = first.wdtHuntingSeries;
+            constraints.wdtContractKillingSeries = first.wdtContractKillingSeries;
+            var maps = root.panLevelSelectionScreen.GetComponent<UILevelSelectionScreenController>();
+            for (int i = 0; i < maps.regionMaps.Length; i++)
+            {
+                var map = maps.regionMaps[i].GetComponent<UIRegionSeriesController>();
+                map.transform.parent = maps.parentGrid.transform;
+                map.regionId = RegionManager.Instance.GetAllRegions()[i].Id;
+                map.name = "regionMap" + (i + 1);
+                map.panLevelSelection = root.panLevelSelectionScreen;
+            }
+            var ready = quests.wdtCities[0].GetComponent<UICityWidgetController>().prefabCityReady.GetComponent<UICityReadyWidgetController>();
+            foreach (UIWidget card in new[] { ready.wdtChallengeQuest, ready.wdtRegularQuest })
+            {
+                GameObject play = card.GetComponent<UIChallengeQuestController>() != null ? card.GetComponent<UIChallengeQuestController>().wdtPlayBtn.gameObject : NGUITools.AddChild(card.gameObject);
+                play.name = card.GetComponent<UIChallengeQuestController>() != null ? "btnChallengeQuestPlay" : "btnRegularQuestPlay";
+                var message = play.AddComponent<UIButtonMessage>();
+                message.target = card.gameObject;
+                message.functionName = "OnBtnPlayPress";
+                foreach (UIButtonMessage gear in card.GetComponentsInChildren<UIButtonMessage>(true))
+                    if (gear != message)
+                    {
+                        gear.target = card.gameObject;
+                        gear.functionName = "OnBtnRecommendedGearPress";
+                    }
+            }
+            Navigator(root.panStartScreen.transform, "btnSettings", root.panSettingsScreen);
+            foreach (var (child, window) in new[] { ("btnOptions", root.panOptionsScreen), ("btnCredits", root.panCreditsScreen), ("btnStory", root.panStoryPage1Screen), ("btnBack", root.panStartScreen) })
+                Navigator(root.panSettingsScreen.transform, child, window);
+            foreach (UIPanel page in new[] { root.panOptionsScreen, root.panCreditsScreen })
+                Navigator(page.transform, "btnBack", root.panSettingsScreen);
         }
 
         private static void Navigator(Transform button, string child, UIPanel window)

@@ -61,7 +61,7 @@ namespace ProjectZ.Tests
             {
                 Mission mission = hunting.GetNextMission();
                 mission.SetSuccess(true);
-                Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(mission, true, FailureReason.None, null));
+                Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(mission, true, FailureReason.None, new QuestEndStats(0, 0, 0, new System.Collections.Generic.HashSet<PowerupType>(), new System.Collections.Generic.List<QuestEndZombieStats>(), null)));
                 EngineHost.RunFor(4.5f);
             };
 

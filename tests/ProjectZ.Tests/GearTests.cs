@@ -155,7 +155,7 @@ namespace ProjectZ.Tests
             Lose(missions[1]);
             Lose(missions[1]);
             Assert.Equal(SuggestionType.None, manager.IsSuggestionAvailable);
-            Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(missions[1], true, FailureReason.None, null));
+            Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(missions[1], true, FailureReason.None, new QuestEndStats(0, 0, 0, new HashSet<PowerupType>(), new List<QuestEndZombieStats>(), null)));
             Lose(missions[1]);
             Assert.Equal(SuggestionType.None, manager.IsSuggestionAvailable);
         }
