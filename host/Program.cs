@@ -140,6 +140,7 @@ namespace ProjectZ.Host
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
             RegisterStoreAndAds();
+            RegisterNotificationsAndReporting();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -297,6 +298,68 @@ namespace ProjectZ.Host
             NGUITools.AddChild(iap.comboOfferScrollView.GetComponent<UIComboPackLoader>().comboPackButtonPrefab).AddComponent<UILabel>().name = "Label - Name";
         }
 
+        // Notifications and reporting. The first scene holds, after AppStarter and the analytics
+        // reporter, the tutorial state (FlurryManager reads it after the first frame; UIScene's copy
+        // then steps aside as the singleton's duplicate), the notification handler, the reminder
+        // scheduler (tagged for the induction screen), the push manager, the Flurry,
+        // Google Analytics and MAT reporters, the statistics logger, the app-review manager and the
+        // receipt logger. Test1, the notifications demo, is a first scene of its own (--first-scene
+        // Test1). Typed lines: "background" and "foreground" send the app there and back, "click N"
+        // is the device reporting notification N as tapped; the labels OnGUI draws are printed.
+        private static void RegisterNotificationsAndReporting()
+        {
+            EngineHost.Scenes[FirstScene] = EngineHost.Scenes[FirstScene].Concat(new[] { typeof(TutorialManager), typeof(NotificationHandler),
+                typeof(LocalNotificationScheduler), typeof(Cynora.PushNotifications.PushNotificationManager), typeof(FlurryManager), typeof(GoogleAnalyticsManager),
+                typeof(MATReporter), typeof(GameStatisticsLogger), typeof(AppReviewManager), typeof(AppReceiptLogger) }).ToArray();
+            EngineHost.Scenes["Test1"] = new[] { typeof(Test1) };
+            EngineHost.SceneBuilt -= LinkFirstScene;
+            EngineHost.SceneBuilt += LinkFirstScene;
+        }
+
+        // The first scene's links: the scheduler's tag, and the keys its file gives the Flurry and
+        // Google Analytics managers (placeholders, like the code's other YOUR_... keys).
+        private static void LinkFirstScene(string scene)
+        {
+            if (scene != FirstScene) return;
+            UnityEngine.Object.FindObjectOfType<LocalNotificationScheduler>().gameObject.tag = Tags.LocalNotificationScheduler;
+            FlurryManager flurry = UnityEngine.Object.FindObjectOfType<FlurryManager>();
+            flurry.flurryAndroidDevKey = "YOUR_FLURRY_ANDROID_DEV_KEY";
+            flurry.flurryAndroidLiveKey = "YOUR_FLURRY_ANDROID_LIVE_KEY";
+            UnityEngine.Object.FindObjectOfType<GoogleAnalyticsManager>().trackingIdAndroid = "YOUR_GA_TRACKING_ID";
+        }
+
+        private static string DeviceTouch(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // The device pauses the player and its Java side tells AppStateManager, as on a phone.
+            if (words.Length == 1 && words[0] == "background")
+            {
+                EngineHost.ApplicationPause(true);
+                EngineHost.UnitySendMessage("AppStateManager", "OnAppDidEnterBackground", "");
+                return "app sent to the background (no frames run until it comes back)";
+            }
+            if (words.Length == 1 && words[0] == "foreground")
+            {
+                EngineHost.UnitySendMessage("AppStateManager", "OnAppWillEnterForeground", "");
+                EngineHost.ApplicationPause(false);
+                return "app back in the foreground";
+            }
+            if (words.Length == 2 && words[0] == "click" && int.TryParse(words[1], out int id))
+            {
+                EngineHost.ClickNotification(id);
+                return "notification " + id + " tapped";
+            }
+            return null;
+        }
+
+        private static void PrintDrawn(System.Collections.Generic.List<string> shown)
+        {
+            if (shown.SequenceEqual(GUI.Drawn)) return;
+            foreach (string text in GUI.Drawn.Except(shown).Where(text => text.Length > 0)) Console.WriteLine("[gui] label: " + text.TrimEnd('\n').Replace("\n", " | "));
+            shown.Clear();
+            shown.AddRange(GUI.Drawn);
+        }
+
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
         // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
         // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
@@ -304,6 +367,7 @@ namespace ProjectZ.Host
         // button the code reads through CrossPlatformInput (e.g. Shoot). Returns what was done.
         public static string Touch(string line)
         {
+            if (DeviceTouch(line) is string done) return done;
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 2 && (words[0] == "hold" || words[0] == "release"))
             {
@@ -337,6 +401,7 @@ namespace ProjectZ.Host
         {
             double seconds = double.PositiveInfinity;
             bool acceptSignIn = false, noAdFill = false;
+            string firstScene = FirstScene;
             var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
@@ -349,9 +414,10 @@ namespace ProjectZ.Host
                 else if (args[i] == "--minimum-version" && i + 1 < args.Length) server.MinimumVersion = args[++i];
                 else if (args[i] == "--no-server") server = null;
                 else if (args[i] == "--no-ad-fill") noAdFill = true;
+                else if (args[i] == "--first-scene" && i + 1 < args.Length) firstScene = args[++i];
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill] [--first-scene NAME]");
                     return 2;
                 }
             }
@@ -363,7 +429,7 @@ namespace ProjectZ.Host
             StandIns.AdCache.NoFill = noAdFill;
             RegisterScenes();
             PointServersHere();
-            EngineHost.LoadFirstScene(FirstScene);
+            EngineHost.LoadFirstScene(firstScene);
             foreach (string name in new[] { "OnInitialCashDeposited", "OnInitialGoldDeposited" })
                 Messenger.AddListener<uint>(name, amount => Console.WriteLine("[host] heard " + name + " " + amount));
             Messenger.AddListener("FirstTimeGameStarted", () => Console.WriteLine("[host] heard FirstTimeGameStarted"));
@@ -371,6 +437,7 @@ namespace ProjectZ.Host
 
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var panels = new System.Collections.Generic.HashSet<UIPanel>();
+            var drawn = new System.Collections.Generic.List<string>();
             string scene = Application.loadedLevelName;
             var touches = new System.Collections.Concurrent.ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) touches.Enqueue(line); }) { IsBackground = true }.Start();
@@ -385,6 +452,7 @@ namespace ProjectZ.Host
 
                 PrintPanels(panels);
                 PrintLabels(labels);
+                PrintDrawn(drawn);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
             }

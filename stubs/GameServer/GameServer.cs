@@ -2,7 +2,8 @@
 // game asks at start-up: the ping, the version check (liveVersion, minimumVersion), the config
 // download, the asset-bundle manifest asset_bundles_manifest_current4.json and the zipped bundles
 // it lists. The bundles are blank files it builds itself (a bundle of scenes lists its scenes, one
-// a line). Any other path answers 404. Every request path is recorded in Requests and printed.
+// a line). The game statistics route (gameStatsLoggerURL) keeps each posted gameProperties in
+// GameStats. Any other path answers 404. Every request path is recorded in Requests and printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +53,7 @@ namespace ProjectZ.Server
         public string ConfigVersion { get; set; } = "1.1";
         public string BundleVersion { get; set; } = "1.0";
         public List<string> Requests { get; } = new List<string>();
+        public List<string> GameStats { get; } = new List<string>();
 
         public GameServer Start()
         {
@@ -90,6 +92,7 @@ namespace ProjectZ.Server
             else if (path == "/general_config_android.json") body = Text(Config());
             else if (path == "/AssetBundles/Android/asset_bundles_manifest_current4.json") body = Text(Manifest());
             else if (path.StartsWith("/AssetBundles/Android/")) bundles.TryGetValue(path.Substring("/AssetBundles/Android/".Length), out body);
+            else if (path == "/game_stats" && context.Request.HttpMethod == "POST") body = Text(RecordGameStats(context.Request));
             context.Response.StatusCode = body == null ? 404 : 200;
             body = body ?? Text("not found");
             context.Response.ContentLength64 = body.Length;
@@ -114,6 +117,16 @@ namespace ProjectZ.Server
                     + "\"rewardAdVideos\": {\"chartboost\": 1, \"unityAds\": 2}}",
             };
             return "{" + string.Join(", ", entries) + "}";
+        }
+
+        private string RecordGameStats(HttpListenerRequest request)
+        {
+            string form;
+            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) form = reader.ReadToEnd();
+            string stats = System.Web.HttpUtility.ParseQueryString(form)["gameProperties"];
+            lock (GameStats) GameStats.Add(stats);
+            Console.WriteLine("[server] game stats " + stats);
+            return "ok";
         }
 
         private string Manifest()

@@ -2,7 +2,8 @@
 // not here. Each call is recorded in EngineHost.AndroidCalls and printed. Static fields set with
 // SetStatic read back with GetStatic. A call that returns a value answers from the device
 // settings (EngineHost.AppVersion for getAppVersion, false for isDebugBuild, EngineHost.DeviceId
-// for getDeviceId), else the type's default.
+// for getDeviceId), else the type's default. The notification helper's lastClickedNotificationId
+// is -1 (no click) until the device reports a click (EngineHost.ClickNotification).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +49,19 @@ namespace UnityEngine
             Console.Out.WriteLine("[android] " + call);
         }
 
-        internal static void Reset() { statics.Clear(); }
+        internal const string NotificationHelper = "com.cynora.notifications.AndroidLocalNotificationHelper";
+
+        internal static void Reset()
+        {
+            statics.Clear();
+            statics[NotificationHelper + ".lastClickedNotificationId"] = -1;
+        }
+
+        // A value the device's Java side sets by itself (e.g. the notification the player tapped).
+        internal static void SetFromDevice(string className, string fieldName, object value)
+        {
+            Console.Out.WriteLine("[android] device sets " + className + "." + fieldName + " = " + value);
+            statics[className + "." + fieldName] = value;
+        }
     }
 }

@@ -82,6 +82,7 @@ namespace UnityEngine
             Time.Reset();
             AndroidCalls.Clear();
             AndroidJavaClass.Reset();
+            InBackground = false;
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();
@@ -91,17 +92,31 @@ namespace UnityEngine
 
         public static void LoadFirstScene(string name) { Scene.LoadLevel(name, false); }
 
-        public static void Frame() { Scene.Frame(); }
+        // A frame of the player; none runs while the app is in the background.
+        public static void Frame() { if (!InBackground) Scene.Frame(); }
 
         // What Unity does when the app goes to the background (true) or comes back (false): every
         // running MonoBehaviour gets OnApplicationPause.
-        public static void ApplicationPause(bool paused) { Scene.ApplicationPause(paused); }
+        public static void ApplicationPause(bool paused)
+        {
+            InBackground = paused;
+            Scene.ApplicationPause(paused);
+        }
+
+        public static bool InBackground { get; private set; }
 
         // UnityPlayer.UnitySendMessage, through which the device's Java side calls the game: the
         // method is sent to the GameObject of that name, hidden ones included.
         public static void UnitySendMessage(string objectName, string methodName, string message)
         {
             Scene.SendToNamed(objectName, methodName, message);
+        }
+
+        // The player taps the notification with this id on the device: the notification helper's
+        // lastClickedNotificationId holds it until the game reads it and writes back -1.
+        public static void ClickNotification(int id)
+        {
+            AndroidJavaClass.SetFromDevice(AndroidJavaClass.NotificationHelper, "lastClickedNotificationId", id);
         }
 
         public static void RunFor(float seconds)

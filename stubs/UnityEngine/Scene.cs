@@ -228,6 +228,8 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToList())
                 if (!c.done && Ready(c)) Step(c);
             foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "LateUpdate");
+            GUI.Drawn.Clear();
+            foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "OnGUI");
             foreach (var load in loads.ToList())
             {
                 loads.Remove(load);

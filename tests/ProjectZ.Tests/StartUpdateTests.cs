@@ -128,7 +128,7 @@ namespace ProjectZ.Tests
                     Assert.True(RunUntil(() => ShownAlert == null));
                 }
                 Assert.True(RunUntil(() => ShownAlert != null));
-                Assert.Equal(new[] { "/version_check" }, server.Requests.Where(path => path != "/general_config_android.json"));
+                Assert.Equal(new[] { "/version_check" }, server.Requests.Where(path => path != "/general_config_android.json" && path != "/game_stats"));
                 Assert.Equal("MotionComic-Scene1", Application.loadedLevelName);
             }
         }
