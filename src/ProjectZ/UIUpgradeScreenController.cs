@@ -662,6 +662,7 @@ namespace Cynora.ProjectZ{
 		/// </summary>
 		private void PurchaseUpgrade (PurchaseCurrency currency) {
 			BowComponentUpgrade upgrade = selectedBow.GetUpgrade(selectedComponentCode, selectedLevel);
+			int boughtLevel = selectedLevel;
 			if (PurchaseableManager.Instance.Purchase(upgrade.Purchaseable, currency) == PurchaseAttemptResult.Success) {
 				int activationTime;
 				if (currency == PurchaseCurrency.Gold) {
@@ -695,12 +696,12 @@ namespace Cynora.ProjectZ{
 				if (currency == PurchaseCurrency.Gold ) {
 					bool isSuggestedAttribute = (suggestedAttributeCode == selectedAttributeCode);
 					Messenger.Broadcast<string, Bow, int, PurchaseCurrency, bool>("GearBought", selectedComponentCode.Id, 
-						selectedBow, selectedLevel, PurchaseCurrency.Gold, isSuggestedAttribute);
+						selectedBow, boughtLevel, PurchaseCurrency.Gold, isSuggestedAttribute);
 					Messenger.Broadcast <string, uint>("GoldSpent", "Gear", upgrade.Cost.Gold);
 				} else if (currency == PurchaseCurrency.Cash){
 					bool isSuggestedAttribute = (selectedAttributeCode == suggestedAttributeCode);
 					Messenger.Broadcast<string, Bow, int, PurchaseCurrency, bool>("GearBought", selectedComponentCode.Id, 
-						selectedBow, selectedLevel, PurchaseCurrency.Cash, isSuggestedAttribute);
+						selectedBow, boughtLevel, PurchaseCurrency.Cash, isSuggestedAttribute);
 					Messenger.Broadcast <string, uint>("CashSpent", "Gear", upgrade.Cost.Cash);
 				}
 				

@@ -126,7 +126,7 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
-        public void AnUpgradeBoughtWithGoldReachesMixpanelAndItsGoldTheStatisticsRoute()
+        public void AnUpgradeBoughtWithGoldReachesMixpanelWithTheLevelBoughtAndItsGoldTheStatisticsRoute()
         {
             StartWithBow();
             int before = Mixpanel.Calls.Count;
@@ -136,7 +136,7 @@ namespace ProjectZ.Tests
                 RunUntil(() => server.GameStats.Count > 0);
                 Assert.Equal("{\"gameId\": \"DAU\", \"updates\":[{\"goldSpent\":5}]}", Assert.Single(server.GameStats));
             }
-            Assert.Contains(MixpanelSince(before), call => call.StartsWith("Mixpanel.Track Upgraded Bow {\".Is Recommended\":false,\".Gear Name\":\"bowSight\""));
+            Assert.Contains(MixpanelSince(before), call => call == "Mixpanel.Track Upgraded Bow {\".Is Recommended\":false,\".Gear Name\":\"bowSight\",\".Bow Name\":\"BOW_HUNTER_NAME\",\".Component Level\":1,\".Attribute 1\":\"bowSight\"}");
             Assert.Contains("Mixpanel.Track Gold Spent {\".Virtual Item\":\"Gear\",\".Gold Spent\":5}", MixpanelSince(before));
         }
 
