@@ -139,6 +139,7 @@ namespace ProjectZ.Host
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
+            RegisterMissionScreens();
             RegisterStoreAndAds();
         }
 
@@ -159,6 +160,7 @@ namespace ProjectZ.Host
             begin.target = UnityEngine.Object.FindObjectOfType<GameManager>().gameObject;
             begin.functionName = "StartPreparedMission";
             LinkMissionPrefabs(begin.target.GetComponent<GameManager>());
+            LinkMissionScreens(root);
             var shop = root.panShopScreen.GetComponent<UIShopScreenController>();
             Navigator(shop.wdtBackButton.transform, null, root.panMainMenuScreen);
             shop.wdtBow.GetComponent<UIButtonMessage>().functionName = "OnBowButtonPress";

@@ -2,7 +2,8 @@
 // game asks at start-up: the ping, the version check (liveVersion, minimumVersion), the config
 // download, the asset-bundle manifest asset_bundles_manifest_current4.json and the zipped bundles
 // it lists. The bundles are blank files it builds itself (a bundle of scenes lists its scenes, one
-// a line). Any other path answers 404. Every request path is recorded in Requests and printed.
+// a line). A quest session posted to session_record (its questData form field) is kept in
+// SessionRecords. Any other path answers 404. Every request path is recorded in Requests and printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +53,7 @@ namespace ProjectZ.Server
         public string ConfigVersion { get; set; } = "1.1";
         public string BundleVersion { get; set; } = "1.0";
         public List<string> Requests { get; } = new List<string>();
+        public List<string> SessionRecords { get; } = new List<string>();
 
         public GameServer Start()
         {
@@ -90,6 +92,14 @@ namespace ProjectZ.Server
             else if (path == "/general_config_android.json") body = Text(Config());
             else if (path == "/AssetBundles/Android/asset_bundles_manifest_current4.json") body = Text(Manifest());
             else if (path.StartsWith("/AssetBundles/Android/")) bundles.TryGetValue(path.Substring("/AssetBundles/Android/".Length), out body);
+            else if (path == "/session_record" && context.Request.HttpMethod == "POST")
+            {
+                string form = new StreamReader(context.Request.InputStream).ReadToEnd();
+                string record = form.Split('&').Where(f => f.StartsWith("questData=")).Select(f => WebUtility.UrlDecode(f.Substring("questData=".Length))).FirstOrDefault();
+                lock (SessionRecords) SessionRecords.Add(record);
+                Console.WriteLine("[server] session recorded: " + record);
+                body = Text("ok");
+            }
             context.Response.StatusCode = body == null ? 404 : 200;
             body = body ?? Text("not found");
             context.Response.ContentLength64 = body.Length;
