@@ -8,7 +8,8 @@ namespace Cynora.ProjectZ
 	/// <summary>
 	/// The archer placed at a mission's archer marker: how far it may turn there, the arrows it has
 	/// left (a full quiver of the equipped bow to start with), and whether its bow is ready to draw.
-	/// It draws while the shoot button is held and releases an arrow when it is let go; an arrow
+	/// It draws while the shoot button is held, looking through the sight ("ArcherZoomStateChanged"),
+	/// and releases an arrow when it is let go; an arrow
 	/// whose simulated flight will kill a zombie is followed by the kill cam instead of flying
 	/// by itself.
 	/// </summary>
@@ -97,10 +98,16 @@ namespace Cynora.ProjectZ
 				Release();
 		}
 
+		/// <summary>
+		/// The archer looks through the sight (zooms in) while drawing, and out again otherwise.
+		/// </summary>
 		private void SetState(ArcherState newState)
 		{
+			bool wasDrawing = state == ArcherState.DRAWING;
 			state = newState;
 			Messenger.Broadcast<ArcherState>("ArcherStateChanged", state);
+			if (wasDrawing != (state == ArcherState.DRAWING))
+				Messenger.Broadcast<bool>("ArcherZoomStateChanged", state == ArcherState.DRAWING);
 		}
 
 		private void Release()

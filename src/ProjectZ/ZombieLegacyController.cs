@@ -54,12 +54,29 @@ namespace Cynora.ProjectZ
         {
             base.OnEnable();
             Messenger.AddListener<KillCamOptions>("KillCamArrowHit", OnKillCamArrowHit);
+            Messenger.AddListener<BulletTimeConfig>("BulletTimeEnabled", OnBulletTimeEnabled);
+            Messenger.AddListener<BulletTimeConfig>("BulletTimeDisabled", OnBulletTimeDisabled);
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
             Messenger.RemoveListener<KillCamOptions>("KillCamArrowHit", OnKillCamArrowHit);
+            Messenger.RemoveListener<BulletTimeConfig>("BulletTimeEnabled", OnBulletTimeEnabled);
+            Messenger.RemoveListener<BulletTimeConfig>("BulletTimeDisabled", OnBulletTimeDisabled);
+        }
+
+        /// <summary>
+        /// Bullet time slows the zombie's walk by its speed factor while it is on.
+        /// </summary>
+        private void OnBulletTimeEnabled(BulletTimeConfig config)
+        {
+            locomotion.speedMultiplier *= config.SpeedFactor;
+        }
+
+        private void OnBulletTimeDisabled(BulletTimeConfig config)
+        {
+            locomotion.speedMultiplier /= config.SpeedFactor;
         }
 
         /// <summary>

@@ -73,6 +73,49 @@ namespace ProjectZ.Tests
             return UIRootController.Instance;
         }
 
+        // A first launch (the tutorial pending, setup run on the fresh preferences) up to the
+        // tutorial mission's begin-mission screen, whose button is pressed: the mission under way.
+        public static ArcherController StartTutorialMission(Action setup = null)
+        {
+            using (new GameServer().Start())
+            {
+                Restart(NewDataFolder());
+                setup?.Invoke();
+                EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
+                var clock = Stopwatch.StartNew();
+                UIRootController root = null;
+                while (!(root && root.panBeginMissionScreen.gameObject.activeSelf) && clock.Elapsed.TotalSeconds < 30)
+                {
+                    EngineHost.Frame();
+                    root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+                    Thread.Sleep(1);
+                }
+            }
+            Assert.Equal("city1_survivor", Application.loadedLevelName);
+            return BeginMission();
+        }
+
+        public static ArcherController BeginMission()
+        {
+            Touch("press btnBeginMission OnClick");
+            EngineHost.RunFor(1.5f);
+            return UnityEngine.Object.FindObjectOfType<ArcherController>();
+        }
+
+        public static System.Collections.Generic.List<ZombieLegacyController> Zombies()
+        {
+            return Cynora.Behaviours.UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies.ConvertAll(z => z.GetComponent<ZombieLegacyController>());
+        }
+
+        // The shoot button held a moment and let go.
+        public static void Shoot()
+        {
+            Assert.StartsWith("holding", ProjectZ.Host.Program.Touch("hold Shoot"));
+            EngineHost.RunFor(0.3f);
+            Assert.StartsWith("released", ProjectZ.Host.Program.Touch("release Shoot"));
+            EngineHost.RunFor(0.1f);
+        }
+
         // The player's typed touches, as the host applies them, each followed by a few frames.
         public static void Touch(params string[] lines)
         {

@@ -1,12 +1,8 @@
 // The characters of a mission scene, from a fresh data folder's start to the tutorial mission:
 // the archer, its bow and arrows, the zombies and the survivor, through the player's typed lines.
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
-using Cynora.Behaviours;
 using Cynora.ProjectZ;
-using ProjectZ.Server;
 using UnityEngine;
 using Xunit;
 
@@ -16,43 +12,21 @@ namespace ProjectZ.Tests
     {
         private readonly List<string> heard = new List<string>();
 
-        // A first launch (the tutorial pending) up to the begin-mission screen's button, pressed.
+        // The tutorial mission under way, with what it broadcasts written down.
         private ArcherController StartTutorialMission()
         {
-            using (new GameServer().Start())
+            return Game.StartTutorialMission(() =>
             {
-                Game.Launch(Game.NewDataFolder());
-                var clock = Stopwatch.StartNew();
-                UIRootController root = null;
-                while (!(root && root.panBeginMissionScreen.gameObject.activeSelf) && clock.Elapsed.TotalSeconds < 30)
-                {
-                    EngineHost.Frame();
-                    root = Object.FindObjectOfType<UIRootController>();
-                    Thread.Sleep(1);
-                }
-            }
-            Assert.Equal("city1_survivor", Application.loadedLevelName);
-            foreach (string name in new[] { "ArrowReleased", "OutOfArrows", "KillCamStart", "KillCamEnd" })
-                if (name.StartsWith("KillCam")) Messenger.AddListener<KillCamOptions>(name, o => heard.Add(name + " " + o.simResult.DamageInfo.damagedPart));
-                else Messenger.AddListener(name, () => heard.Add(name));
-            Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => heard.Add("TargetKilled " + e.DeathReason));
-            Game.Touch("press btnBeginMission OnClick");
-            EngineHost.RunFor(1.5f);
-            return Object.FindObjectOfType<ArcherController>();
+                foreach (string name in new[] { "ArrowReleased", "OutOfArrows", "KillCamStart", "KillCamEnd" })
+                    if (name.StartsWith("KillCam")) Messenger.AddListener<KillCamOptions>(name, o => heard.Add(name + " " + o.simResult.DamageInfo.damagedPart));
+                    else Messenger.AddListener(name, () => heard.Add(name));
+                Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => heard.Add("TargetKilled " + e.DeathReason));
+            });
         }
 
-        private static List<ZombieLegacyController> Zombies()
-        {
-            return UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies.Select(z => z.GetComponent<ZombieLegacyController>()).ToList();
-        }
+        private static List<ZombieLegacyController> Zombies() { return Game.Zombies(); }
 
-        private static void Shoot()
-        {
-            Assert.StartsWith("holding", ProjectZ.Host.Program.Touch("hold Shoot"));
-            EngineHost.RunFor(0.3f);
-            Assert.StartsWith("released", ProjectZ.Host.Program.Touch("release Shoot"));
-            EngineHost.RunFor(0.1f);
-        }
+        private static void Shoot() { Game.Shoot(); }
 
         [Fact]
         public void TheTutorialMissionPlacesTheArcherWithAFullQuiverAndItsZombiesSpawnAndWalk()

@@ -1,0 +1,140 @@
+// A mission played to its end from the start (the tutorial mission of a fresh data folder): the
+// HUD, the outcomes and their screens, the reward, the series, levels, pause and quit, powerups and
+// the session record.
+using System.Collections.Generic;
+using System.Linq;
+using Cynora.Behaviours;
+using Cynora.ProjectZ;
+using ProjectZ.Server;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectZ.Tests
+{
+    public class MissionPlayTests
+    {
+        private readonly List<MissionEndEventArgs> ended = new List<MissionEndEventArgs>();
+
+        private ArcherController StartTutorialMission(System.Action setup = null)
+        {
+            return Game.StartTutorialMission(() =>
+            {
+                Messenger.AddListener<MissionEndEventArgs>("MissionEnded", ended.Add);
+                setup?.Invoke();
+            });
+        }
+
+        private static UIRootController Root { get { return Object.FindObjectOfType<UIRootController>(); } }
+
+        private static UIGameOverScreenBaseController GameOver { get { return Root.panGameOverScreen.GetComponent<UIGameOverScreenBaseController>(); } }
+
+        // Head shots at the tutorial's three zombies as they come (the third spawns 5 s in).
+        private static void KillEveryZombie()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                Game.Shoot();
+                EngineHost.RunFor(3.5f);
+            }
+        }
+
+        [Fact]
+        public void TheHUDShowsTheArrowsAndTheZombiesLeft()
+        {
+            ArcherController archer = StartTutorialMission();
+            var hud = Root.panHUDScreen.GetComponent<UIHUDScreenController>();
+            Assert.Equal("3/3", hud.lbZombieCount.text);
+            Game.Shoot();
+            EngineHost.RunFor(3f);
+            Assert.Equal((archer.arrowsLeft).ToString(), hud.lbCapacity.text);
+            Assert.Equal("2/3", hud.lbZombieCount.text);
+        }
+
+        // Level 2 needs 100 XP; a win gives 50.
+        [Fact]
+        public void ASuccessShowsItsOutcomeAndRewardCreditsTheWalletAdvancesTheSeriesAndLevelsUp()
+        {
+            StartTutorialMission(() => PlayerPrefs.SetInt("Current_XP", 50));
+            KillEveryZombie();
+            EngineHost.RunFor(8f);
+            Assert.True(ended.Single().MissionSuccess);
+            var outcome = GameOver.wdtMissionOutcome.GetComponent<UIGameOverScreenMissionOutcome>();
+            Assert.Equal("QUEST COMPLETED", outcome.lbMissionOutcome.text);
+            Assert.Equal("THE SURVIVOR MADE IT.", outcome.lbMissionOutcomeMessage.text);
+            var reward = GameOver.txrRewardBox.GetComponent<UIGameOverScreenRewardController>();
+            Assert.Equal(new[] { "20", "30", "50" }, new[] { reward.lbMissionReward.text, reward.lbHeadshotReward.text, reward.lbTotalReward.text });
+            Assert.Equal(150u, Wallet.Instance.Cash);
+            Assert.Equal(2, LevelManager.Instance.CurrentLevel);
+            Assert.True(Root.panLevelUpPopUpScreen.gameObject.activeSelf);
+
+            // A new launch keeps it: the tutorial has moved on, so the start screen comes up.
+            string folder = EngineHost.DataFolder;
+            Game.Restart(folder);
+            Assert.Equal(1, PlayerPrefs.GetInt("currentTutorial"));
+            Assert.Equal(150u, Wallet.Instance.Cash);
+        }
+
+        [Fact]
+        public void RunningOutOfArrowsAndGivingUpFailsWithoutAdvancingTheSeries()
+        {
+            ArcherController archer = StartTutorialMission();
+            archer.arrowsLeft = 1;
+            Game.Shoot();
+            EngineHost.RunFor(3f);
+            Assert.True(Root.panRanOutOfArrowsScreen.gameObject.activeSelf);
+            Game.Touch("press panRanOutOfArrowsScreen OnBtnDismissPress");
+            EngineHost.RunFor(2f);
+            Assert.Equal(FailureReason.OutOfArrows, ended.Single().FailureReason);
+            Assert.Equal("QUEST FAILED", GameOver.wdtMissionOutcome.GetComponent<UIGameOverScreenMissionOutcome>().lbMissionOutcome.text);
+            Assert.Equal(0, PlayerPrefs.GetInt("currentTutorial"));
+        }
+
+        [Fact]
+        public void QuittingFromThePauseScreenEndsTheMissionAsQuit()
+        {
+            StartTutorialMission();
+            Game.Touch("press panHUDScreen OnPauseButtonPress", "press panGamePauseScreen OnButtonQuitPress", "press prefabTwoBtnAlertView(Clone) OnBtnTwoClick");
+            EngineHost.RunFor(1f);
+            Assert.Equal(FailureReason.Quit, ended.Single().FailureReason);
+            Assert.True(Root.panGameOverScreen.gameObject.activeSelf);
+        }
+
+        // Each powerup button takes one unit: bullet time slows the zombies while the archer aims,
+        // the fatal arrow kills with a body hit, the radar shows the zombies.
+        [Fact]
+        public void ThePowerupsTakenFromTheInventoryWorkAsTheirCodeSays()
+        {
+            StartTutorialMission(() => { PowerupsInventory.Instance.AddBulletTime(1); PowerupsInventory.Instance.AddFatal(1); PowerupsInventory.Instance.AddRadar(1); });
+            ZombieLegacyController zombie = Game.Zombies()[0];
+            Game.Touch("press panHUDScreen OnBtnBulletTimePress");
+            Assert.Equal(0u, PowerupsInventory.Instance.Count(PowerupType.BulletTime));
+            ProjectZ.Host.Program.Touch("hold Shoot");
+            float before = zombie.transform.position.z;
+            EngineHost.RunFor(1f);
+            Assert.InRange(before - zombie.transform.position.z, 0.3f * 1.5f - 0.05f, 0.3f * 1.5f + 0.05f);
+            ProjectZ.Host.Program.Touch("release Shoot");
+            EngineHost.RunFor(4f);
+
+            Game.Touch("press panHUDScreen OnBtnFatalPress");
+            ZombieLegacyController near = Game.Zombies()[0];
+            near.transform.position = new Vector3(0f, 0f, 6f);
+            Game.Shoot();
+            EngineHost.RunFor(3f);
+            Assert.False(near.Alive);
+
+            Game.Touch("press panHUDScreen OnBtnRadarPress");
+            var radar = Root.panHUDScreen.GetComponent<UIHUDPowerupsController>().radarObject;
+            Assert.True(radar.activeInHierarchy);
+            Assert.Equal(new uint[] { 0, 0, 0 }, new[] { PowerupType.BulletTime, PowerupType.FatalArrow, PowerupType.Radar }.Select(PowerupsInventory.Instance.Count));
+        }
+
+        [Fact]
+        public void APowerupAwardIsShownAndKept()
+        {
+            Game.LaunchToUIScene();
+            Root.panPowerupRewardScreen.gameObject.SetActive(true);
+            Game.Restart(EngineHost.DataFolder);
+            Assert.Equal(new uint[] { 3, 3, 3 }, new[] { PowerupType.BulletTime, PowerupType.FatalArrow, PowerupType.Radar }.Select(PowerupsInventory.Instance.Count));
+        }
+    }
+}
