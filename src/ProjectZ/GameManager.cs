@@ -543,11 +543,10 @@ namespace Cynora.ProjectZ
 			}
 			
             isMissionSuccessful = false;
-            // A target killed by an arrow is recorded as OutOfArrows. Any other death reason
-            // leaves None, which still counts as a loss in StopMission.
+            // The target's death reason becomes the failure reason the game-over screen tells.
             failureReason = e.DeathReason == TargetDeathReason.KilledByArrow
-                                ? FailureReason.OutOfArrows
-                                : FailureReason.None;
+                                ? FailureReason.TargetKilledByArrow
+                                : FailureReason.TargetKilledByZombie;
             StopCoroutine("SignalMissionStop");
             StartCoroutine("SignalMissionStop", 1.0f);
         }

@@ -87,6 +87,46 @@ namespace ProjectZ.Tests
             Assert.Equal(FailureReason.OutOfArrows, ended.Single().FailureReason);
             Assert.Equal("QUEST FAILED", GameOver.wdtMissionOutcome.GetComponent<UIGameOverScreenMissionOutcome>().lbMissionOutcome.text);
             Assert.Equal(0, PlayerPrefs.GetInt("currentTutorial"));
+            // A loss pays the mission's fail reward and 10 a head shot.
+            EngineHost.RunFor(6f);
+            Assert.Equal(100u + 5u + 10u, Wallet.Instance.Cash);
+        }
+
+        // The tutorial sends two zombies at once and a third 5 s of play later; a pause holds
+        // the schedule.
+        [Fact]
+        public void ZombiesSpawnOnTheirScheduleInPlayTime()
+        {
+            StartTutorialMission();
+            var spawner = Object.FindObjectOfType<ZombieSpawnManager>();
+            Assert.Equal(2, Game.Zombies().Count);
+            Assert.Equal(new[] { 1, 1 }, new[] { spawner.SpawnsLeft, spawner.ZombiesLeft });
+            Game.Touch("press panHUDScreen OnPauseButtonPress");
+            EngineHost.RunFor(10f);
+            Assert.Equal(2, Game.Zombies().Count);
+            Game.Touch("press panGamePauseScreen OnButtonResumePress");
+            EngineHost.RunFor(3.5f);
+            Assert.Equal(3, Game.Zombies().Count);
+            Assert.Equal(0, spawner.ZombiesLeft);
+        }
+
+        // A win gives 50 XP; a level is gained at most once a mission, the XP kept at its threshold
+        // (level 3 needs 250, level 4 400).
+        [Fact]
+        public void AWinLevelsUpOnceAtItsThresholdAndKeepsTheXPThere()
+        {
+            string folder = Game.NewDataFolder();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "PlayerPrefs.json"), "{\"Ints\":{\"userLevel\":2,\"Current_XP\":240}}");
+            Game.LaunchToUIScene(folder);
+            int levelUps = 0;
+            Messenger.AddListener("LevelUp", () => levelUps++);
+            Mission hunt = RegionManager.Instance.GetFirstRegion().HuntingSeries.GetNextMission();
+            var stats = new QuestEndStats(0, 0, 0, new HashSet<PowerupType>(), new List<QuestEndZombieStats>(), null);
+            Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(hunt, true, FailureReason.None, stats));
+            Assert.Equal((3, 250, 1), (LevelManager.Instance.CurrentLevel, PlayerPrefs.GetInt("Current_XP"), levelUps));
+            Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(hunt, true, FailureReason.None, stats));
+            Messenger.Broadcast("MissionEnded", new MissionEndEventArgs(hunt, false, FailureReason.Quit, stats));
+            Assert.Equal((3, 300, 1), (LevelManager.Instance.CurrentLevel, PlayerPrefs.GetInt("Current_XP"), levelUps));
         }
 
         [Fact]
@@ -126,6 +166,36 @@ namespace ProjectZ.Tests
             var radar = Root.panHUDScreen.GetComponent<UIHUDPowerupsController>().radarObject;
             Assert.True(radar.activeInHierarchy);
             Assert.Equal(new uint[] { 0, 0, 0 }, new[] { PowerupType.BulletTime, PowerupType.FatalArrow, PowerupType.Radar }.Select(PowerupsInventory.Instance.Count));
+        }
+
+        // The first hunt, chosen on the mission screen, quit at once: its session reaches the
+        // server; a target lost tells its own reason.
+        [Fact]
+        public void AHuntFromTheMissionScreenIsRecordedOnTheServer()
+        {
+            Game.LaunchToUIScene();
+            Messenger.AddListener<MissionEndEventArgs>("MissionEnded", ended.Add);
+            using (var server = new GameServer().Start())
+            {
+                Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
+                Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
+                EngineHost.RunFor(1f);
+                Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress", "press btnChallengeQuestPlay OnClick");
+                EngineHost.RunFor(7f);
+                Assert.Equal("city1_bait", Application.loadedLevelName);
+                Game.BeginMission();
+                Assert.Equal(2, Game.Zombies().Count);
+                Game.Touch("press panHUDScreen OnPauseButtonPress", "press panGamePauseScreen OnButtonQuitPress", "press prefabTwoBtnAlertView(Clone) OnBtnTwoClick");
+                for (int i = 0; i < 200 && server.SessionRecords.Count == 0; i++)
+                {
+                    EngineHost.Frame();
+                    System.Threading.Thread.Sleep(10);
+                }
+                var record = (System.Collections.Hashtable)MiniJSON.jsonDecode(server.SessionRecords.Single());
+                var metadata = (System.Collections.Hashtable)record["metadata"];
+                Assert.Equal(new object[] { 1.0, 1.0, false }, new[] { metadata["cityNumber"], metadata["questNumber"], metadata["questSuccess"] });
+            }
+            Assert.Equal(FailureReason.Quit, ended.Single().FailureReason);
         }
 
         [Fact]
