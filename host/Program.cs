@@ -139,6 +139,7 @@ namespace ProjectZ.Host
             EngineHost.SceneBuilt -= LinkUIScene;
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
+            RegisterMissionScreens();
             RegisterStoreAndAds();
             RegisterNotificationsAndReporting();
         }
@@ -160,6 +161,7 @@ namespace ProjectZ.Host
             begin.target = UnityEngine.Object.FindObjectOfType<GameManager>().gameObject;
             begin.functionName = "StartPreparedMission";
             LinkMissionPrefabs(begin.target.GetComponent<GameManager>());
+            LinkMissionScreens(root);
             var shop = root.panShopScreen.GetComponent<UIShopScreenController>();
             Navigator(shop.wdtBackButton.transform, null, root.panMainMenuScreen);
             shop.wdtBow.GetComponent<UIButtonMessage>().functionName = "OnBowButtonPress";
