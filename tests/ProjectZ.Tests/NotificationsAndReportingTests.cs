@@ -143,17 +143,15 @@ namespace ProjectZ.Tests
         [Fact]
         public void TheTutorialMissionLostFromTheStartReachesMixpanelAndTheStatisticsRoute()
         {
+            Game.StartTutorialMission();
+            int before = Mixpanel.Calls.Count;
             using (GameServer server = new GameServer().Start())
             {
-                Game.Launch(Game.NewDataFolder());
-                RunUntil(() => Program.Touch("press btnBeginMission OnClick").StartsWith("pressed"));
-                int before = Mixpanel.Calls.Count;
                 RunUntil(() => server.GameStats.Any(stats => stats.Contains("zombieKilled")));
-
                 Assert.Contains("{\"gameId\": \"DAU\", \"updates\":[{\"zombieKilled\":0}]}", server.GameStats);
-                Assert.Contains(MixpanelSince(before), call => call.StartsWith("Mixpanel.Track Quest Ended {\".City\":\"city1\",\".Series\":\"Tutorial\"")
-                    && call.EndsWith("\".Success\":false,\".Radar Used\":false,\".Kill Shot Used\":false,\".Slow Time Used\":false,\".Failure Reason\":\"Bitten by Zombie\"}"));
             }
+            Assert.Contains(MixpanelSince(before), call => call.StartsWith("Mixpanel.Track Quest Ended {\".City\":\"city1\",\".Series\":\"Tutorial\"")
+                && call.EndsWith("\".Success\":false,\".Radar Used\":false,\".Kill Shot Used\":false,\".Slow Time Used\":false,\".Failure Reason\":\"Bitten by Zombie\"}"));
         }
 
         [Fact]
