@@ -96,6 +96,7 @@ namespace ProjectZ.Host
             // page that shows a completed trophy series unlocks the next region.
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UIMissionScreenController), "sprtPageControlCircles")] = 2;
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtOne")] = new[] { typeof(UIRegionController), typeof(UIRegionOneConstaintsController) };
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtTwo")] = new[] { typeof(UIRegionController) };
             EngineHost.FieldComponents[(typeof(UIRegionController), "panChildScrollView")] = new[] { typeof(UIScrollView) };

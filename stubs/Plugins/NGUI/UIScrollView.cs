@@ -1,6 +1,6 @@
 // Stand-in for NGUI's scroll views (UIScrollView, UIDragScrollView, UICenterOnChild,
-// UICenterOnClick): no dragging. UICenterOnChild centres, when enabled, the active child nearest
-// its origin and tells onCenter.
+// UICenterOnClick): no dragging. UICenterOnChild centres, when it starts and when enabled again,
+// the active child nearest its origin and tells onCenter.
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -22,7 +22,12 @@ public class UICenterOnChild : MonoBehaviour
 
     public GameObject centeredObject { get; private set; }
 
-    void OnEnable() { Recenter(); }
+    private bool started;
+
+    // As NGUI does, the first centring waits for Start, when the children have woken.
+    void Start() { started = true; Recenter(); }
+
+    void OnEnable() { if (started) Recenter(); }
 
     public void Recenter()
     {
