@@ -140,6 +140,7 @@ namespace ProjectZ.Host
             EngineHost.SceneBuilt += LinkUIScene;
             RegisterMissionScenes();
             RegisterStoreAndAds();
+            RegisterSocialAndPromocodes();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -149,7 +150,6 @@ namespace ProjectZ.Host
         {
             if (scene != "UIScene") return;
             UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
-            Navigator(root.panStartScreen.transform, "playButtonWidget", root.panMainMenuScreen);
             var menu = root.panMainMenuScreen.GetComponent<UIMainMenuController>();
             Navigator(menu.wdtBtnBowShop.transform, null, root.panShopScreen);
             Navigator(menu.wdtUpgradeButtons.transform, "btnUpgrade", root.panUpgradeScreen);
@@ -297,6 +297,70 @@ namespace ProjectZ.Host
             NGUITools.AddChild(iap.comboOfferScrollView.GetComponent<UIComboPackLoader>().comboPackButtonPrefab).AddComponent<UILabel>().name = "Label - Name";
         }
 
+        // Social sign-in, the player's name, chat and promocodes (issue 16): the social manager, the
+        // player's profile, the promocode manager and the notification scheduler (found by its tag)
+        // in UIScene, before the root (the manager hears the sign-in at AppReady); the start, induction, chat, powerup reward and promocode screens carry their
+        // controllers, the promocode screen its login and promocode widgets; the promocode
+        // service's server name is this machine's server. The promocode test screen (Sample) is a
+        // first scene of its own (--first-scene Sample); its GUI buttons and text fields take typed
+        // lines (GuiTouch) and its GUI labels are printed (PrintGUI).
+        private static void RegisterSocialAndPromocodes()
+        {
+            EngineHost.Scenes["UIScene"] = new[] { typeof(SocialManager), typeof(UserProfile), typeof(PromocodeManager), typeof(LocalNotificationScheduler) }.Concat(EngineHost.Scenes["UIScene"]).ToArray();
+            EngineHost.Scenes["Sample"] = new[] { typeof(Sample) };
+            EngineHost.HostAddresses["promocode.game.example"] = "http://127.0.0.1:" + GameServer.DefaultPort;
+            foreach (var (panel, controller) in new[] { ("panStartScreen", typeof(UIStartScreenController)), ("panInductionScreen", typeof(UIInductionScreenController)),
+                ("panChatScreen", typeof(UIChatScreenController)), ("panPowerupRewardScreen", typeof(UIPowerupAwardScreenController)), ("panPromocodeScreen", typeof(UIPromocodeScreenBaseController)) })
+                EngineHost.FieldComponents[(typeof(UIRootController), panel)] = new[] { controller };
+            EngineHost.FieldComponents[(typeof(UIStartScreenController), "playButtonWidget")] = new[] { typeof(UIWindowNavigator), typeof(UIButtonMessage) };
+            foreach (var (screen, field) in new[] { (typeof(UIStartScreenController), "sprtGPlusLogIn"), (typeof(UIInductionScreenController), "sprtBtnNext"), (typeof(UIPromocodeWidgetController), "wdtShareBtn") })
+                EngineHost.FieldComponents[(screen, field)] = new[] { typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIPromocodeScreenBaseController), "wdtLogin")] = new[] { typeof(UILogInWidgetController) };
+            EngineHost.FieldComponents[(typeof(UIPromocodeScreenBaseController), "wdtPromocode")] = new[] { typeof(UIPromocodeWidgetController) };
+            EngineHost.SceneBuilt -= LinkSocialAndPromocodes;
+            EngineHost.SceneBuilt += LinkSocialAndPromocodes;
+        }
+
+        // UIScene's links: the start screen's play button also sends OnPlayButtonPress to its panel
+        // (the tutorial and the induction screen), the notification scheduler's tag, and the login
+        // widget hands over to the promocode screen's promocode widget; both widgets start hidden.
+        private static void LinkSocialAndPromocodes(string scene)
+        {
+            if (scene != "UIScene") return;
+            UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+            var play = root.panStartScreen.GetComponent<UIStartScreenController>().playButtonWidget.GetComponent<UIButtonMessage>();
+            play.target = root.panStartScreen.gameObject;
+            play.functionName = "OnPlayButtonPress";
+            UnityEngine.Object.FindObjectOfType<LocalNotificationScheduler>().gameObject.tag = Tags.LocalNotificationScheduler;
+            var promocodes = root.panPromocodeScreen.GetComponent<UIPromocodeScreenBaseController>();
+            var login = promocodes.wdtLogin.GetComponent<UILogInWidgetController>();
+            UnityEngine.Object.DestroyImmediate(login.wdtPromocode.gameObject);
+            login.wdtPromocode = promocodes.wdtPromocode;
+            promocodes.wdtLogin.gameObject.SetActive(false);
+            promocodes.wdtPromocode.gameObject.SetActive(false);
+        }
+
+        // A typed line for the engine's GUI, or null: "press TEXT" presses the GUI button with that
+        // text, "type X,Y TEXT" fills the GUI text field placed at (X, Y).
+        private static string GuiTouch(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length >= 2 && words[0] == "press" && GUI.Press(line.Trim().Substring(6).Trim())) return "pressed GUI button " + line.Trim().Substring(6).Trim();
+            string[] place = words.Length == 3 && words[0] == "type" ? words[1].Split(',') : new string[0];
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            if (place.Length == 2 && float.TryParse(place[0], System.Globalization.NumberStyles.Float, invariant, out float x) && float.TryParse(place[1], System.Globalization.NumberStyles.Float, invariant, out float y))
+                return GUI.Fill(x, y, words[2]) ? "typed '" + words[2] + "' into the GUI text field at " + words[1] : "no GUI text field at " + words[1];
+            return null;
+        }
+
+        // What the GUI labels now show, when it changed.
+        private static void PrintGUI(ref string shown)
+        {
+            string now = string.Join(" | ", GUI.Labels);
+            if (now != shown && now.Length > 0) Console.WriteLine("[gui] " + now);
+            shown = now;
+        }
+
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
         // GameObject named OBJECT, as a button's On Click wired in the scene would; "type OBJECT
         // TEXT" sets the text of the label on it. OBJECT#N picks the N-th active object of that
@@ -304,6 +368,8 @@ namespace ProjectZ.Host
         // button the code reads through CrossPlatformInput (e.g. Shoot). Returns what was done.
         public static string Touch(string line)
         {
+            string gui = GuiTouch(line);
+            if (gui != null) return gui;
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 2 && (words[0] == "hold" || words[0] == "release"))
             {
@@ -337,6 +403,7 @@ namespace ProjectZ.Host
         {
             double seconds = double.PositiveInfinity;
             bool acceptSignIn = false, noAdFill = false;
+            string firstScene = FirstScene, guiShown = "";
             var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
@@ -349,9 +416,10 @@ namespace ProjectZ.Host
                 else if (args[i] == "--minimum-version" && i + 1 < args.Length) server.MinimumVersion = args[++i];
                 else if (args[i] == "--no-server") server = null;
                 else if (args[i] == "--no-ad-fill") noAdFill = true;
+                else if (args[i] == "--first-scene" && i + 1 < args.Length) firstScene = args[++i];
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill] [--first-scene NAME]");
                     return 2;
                 }
             }
@@ -363,7 +431,7 @@ namespace ProjectZ.Host
             StandIns.AdCache.NoFill = noAdFill;
             RegisterScenes();
             PointServersHere();
-            EngineHost.LoadFirstScene(FirstScene);
+            EngineHost.LoadFirstScene(firstScene);
             foreach (string name in new[] { "OnInitialCashDeposited", "OnInitialGoldDeposited" })
                 Messenger.AddListener<uint>(name, amount => Console.WriteLine("[host] heard " + name + " " + amount));
             Messenger.AddListener("FirstTimeGameStarted", () => Console.WriteLine("[host] heard FirstTimeGameStarted"));
@@ -385,6 +453,7 @@ namespace ProjectZ.Host
 
                 PrintPanels(panels);
                 PrintLabels(labels);
+                PrintGUI(ref guiShown);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
             }

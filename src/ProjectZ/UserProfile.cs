@@ -9,8 +9,8 @@ namespace Cynora.ProjectZ
     /// <summary>
     /// The player's own profile, kept across scenes. The name the player enters is saved at once
     /// and read back on the next launch. The ids and names of the player's Facebook and Google+
-    /// profiles and of the gaming network account are saved as they are signed in; the first id
-    /// saved is the player's user id from then on.
+    /// profiles and of the gaming network account are saved as they are signed in (a network's go
+    /// when it is signed out of); the first id saved is the player's user id from then on.
     /// </summary>
     public class UserProfile : UnityPersistentSingleton<UserProfile>
     {
@@ -54,12 +54,14 @@ namespace Cynora.ProjectZ
             base.Awake();
             Messenger.AddListener<UserProfileFetchEventArgs>("SocialNetworkUserProfileFetchSucceeded", OnSocialProfileFetched);
             Messenger.AddListener<ISocialPlatform>("SocialGamingNetworkLogInSucceeded", OnGamingNetworkLogIn);
+            Messenger.AddListener<SocialNetworkLoginEventArgs>("SocialNetworkLogOutSucceeded", OnSocialLogOut);
         }
 
         private void OnDestroy()
         {
             Messenger.RemoveListener<UserProfileFetchEventArgs>("SocialNetworkUserProfileFetchSucceeded", OnSocialProfileFetched);
             Messenger.RemoveListener<ISocialPlatform>("SocialGamingNetworkLogInSucceeded", OnGamingNetworkLogIn);
+            Messenger.RemoveListener<SocialNetworkLoginEventArgs>("SocialNetworkLogOutSucceeded", OnSocialLogOut);
         }
 
         private void OnSocialProfileFetched(UserProfileFetchEventArgs e)
@@ -70,6 +72,12 @@ namespace Cynora.ProjectZ
         private void OnGamingNetworkLogIn(ISocialPlatform platform)
         {
             SaveAccount(GC, platform.localUser.id, platform.localUser.userName);
+        }
+
+        // A network signed out of is no longer the player's: its id and name go (the user id stays).
+        private void OnSocialLogOut(SocialNetworkLoginEventArgs e)
+        {
+            SaveAccount(e.Network.NetworkType == SocialNetworkType.Facebook ? FB : GP, string.Empty, string.Empty);
         }
 
         private void SaveAccount(string network, string id, string name)

@@ -3,6 +3,7 @@
 // download, the asset-bundle manifest asset_bundles_manifest_current4.json and the zipped bundles
 // it lists. The bundles are blank files it builds itself (a bundle of scenes lists its scenes, one
 // a line). Any other path answers 404. Every request path is recorded in Requests and printed.
+// It also answers the promocode service's routes (see Promocode).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,11 +91,73 @@ namespace ProjectZ.Server
             else if (path == "/general_config_android.json") body = Text(Config());
             else if (path == "/AssetBundles/Android/asset_bundles_manifest_current4.json") body = Text(Manifest());
             else if (path.StartsWith("/AssetBundles/Android/")) bundles.TryGetValue(path.Substring("/AssetBundles/Android/".Length), out body);
+            else if (path.StartsWith("/promocode/")) body = Promocode(path.Substring("/promocode/".Length), context.Request);
             context.Response.StatusCode = body == null ? 404 : 200;
             body = body ?? Text("not found");
             context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
+        }
+
+        // The promocode service (the config's promocodeBaseURL, routes under /promocode/), state in
+        // memory. A user is named by the ids the game sends (userIds, comma-separated; the first is
+        // the one the state is kept under). query gives the user's one referral code (made on the
+        // first query); redeem takes another user's code once a user (the redeemer's gift in the
+        // answer, the owner's reward queued); redeem_status says whether the user has redeemed a
+        // code; rewards hands over the user's queued rewards (then none are left); gifts gives what
+        // the sharing and the redeeming user get. A refusal answers {"error": text}.
+        public uint SharingGold { get; set; } = 10;
+        public uint RedeemingGold { get; set; } = 3;
+        private readonly Dictionary<string, string> promocodes = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> redeemed = new Dictionary<string, string>();
+        private readonly Dictionary<string, int> pendingRewards = new Dictionary<string, int>();
+        // Codes are made from a fixed seed: each run of the server hands out the same ones in turn.
+        private readonly Random random = new Random(16);
+
+        private byte[] Promocode(string route, HttpListenerRequest request)
+        {
+            var data = System.Web.HttpUtility.ParseQueryString(request.Url.Query);
+            if (request.HttpMethod == "POST")
+                using (var reader = new StreamReader(request.InputStream)) data.Add(System.Web.HttpUtility.ParseQueryString(reader.ReadToEnd()));
+            string user = (data["userIds"] ?? "").Split(',')[0];
+            string code = data["promocode"] ?? "";
+            lock (promocodes)
+            {
+                if (route == "gifts")
+                    return Text("[{\"promocodeType\": 0, \"gift\": {\"sharingUser\": {\"gold\": " + SharingGold + "}, \"redeemingUser\": {\"gold\": " + RedeemingGold + "}}}]");
+                if (user == "") return Text("{\"error\": \"No user id\"}");
+                if (route == "query")
+                {
+                    if (!promocodes.ContainsKey(user))
+                    {
+                        string made;
+                        do made = new string(Enumerable.Range(0, 4).Select(i => "abcdefghijklmnopqrstuvwxyz0123456789"[random.Next(36)]).ToArray());
+                        while (promocodes.ContainsValue(made));
+                        promocodes[user] = made;
+                    }
+                    return Text("{\"promocode\": \"" + promocodes[user] + "\", \"promocodeType\": 0}");
+                }
+                if (route == "redeem_status")
+                    return Text("[{\"promocodeType\": 0, \"isRedeemed\": " + (redeemed.ContainsKey(user) ? "true" : "false") + "}]");
+                if (route == "rewards")
+                {
+                    pendingRewards.TryGetValue(user, out int count);
+                    pendingRewards.Remove(user);
+                    string rewards = count == 0 ? "" : "{\"reward\": {\"rewardCount\": " + count + ", \"gift\": {\"gold\": " + SharingGold + "}}}";
+                    return Text("[{\"userId\": \"" + user + "\", \"rewards\": [" + rewards + "]}]");
+                }
+                if (route == "redeem")
+                {
+                    string owner = promocodes.FirstOrDefault(entry => entry.Value == code).Key;
+                    if (owner == null) return Text("{\"error\": \"Invalid promocode\"}");
+                    if (owner == user) return Text("{\"error\": \"You cannot redeem your own promocode\"}");
+                    if (redeemed.ContainsKey(user)) return Text("{\"error\": \"Promocode already redeemed\"}");
+                    redeemed[user] = code;
+                    pendingRewards[owner] = pendingRewards.TryGetValue(owner, out int queued) ? queued + 1 : 1;
+                    return Text("{\"promocode\": \"" + code + "\", \"gift\": {\"gold\": " + RedeemingGold + "}}");
+                }
+            }
+            return null;
         }
 
         private string Config()

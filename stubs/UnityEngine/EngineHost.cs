@@ -82,6 +82,7 @@ namespace UnityEngine
             Time.Reset();
             AndroidCalls.Clear();
             AndroidJavaClass.Reset();
+            GUI.Reset();
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();

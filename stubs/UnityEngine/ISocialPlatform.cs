@@ -9,5 +9,6 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ReportScore(long score, string board, Action<bool> callback);
         void ShowLeaderboardUI();
+        void ShowAchievementsUI();
     }
 }

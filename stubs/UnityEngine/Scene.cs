@@ -228,6 +228,10 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToList())
                 if (!c.done && Ready(c)) Step(c);
             foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "LateUpdate");
+            // The immediate-mode GUI (GUI): OnGUI once a frame, after LateUpdate.
+            GUI.BeginFrame();
+            foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "OnGUI");
+            GUI.EndFrame();
             foreach (var load in loads.ToList())
             {
                 loads.Remove(load);

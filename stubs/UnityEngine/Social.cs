@@ -15,5 +15,7 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
 
         public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
+
+        public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
     }
 }

@@ -117,14 +117,15 @@ namespace ProjectZ.Tests
             EnergyManager.Instance.ConsumeEnergy(3);
 
             EngineHost.ApplicationPause(true);
-            Notification reminder = Assert.Single(NotificationsManager.Instance.ScheduledNotifications);
+            // (Beside the retention reminders UIScene's notification scheduler keeps.)
+            Notification reminder = Assert.Single(NotificationsManager.Instance.ScheduledNotifications, n => n.BodyText.Contains("stamina"));
             Assert.Equal("Ann, your stamina is now full! Let's hunt some zombies!", reminder.BodyText);
             int missing = EnergyManager.MAX_ENERGY_UNITS - EnergyManager.Instance.CurrentEnergyUnits;
             Assert.InRange((reminder.FireDate - DateTime.Now).TotalSeconds, missing * 900 - 1, missing * 900);
             Assert.Contains(EngineHost.AndroidCalls, call => call.Contains("scheduleNotifications") && call.Contains("Ann, your stamina"));
 
             EngineHost.ApplicationPause(false);
-            Assert.Empty(NotificationsManager.Instance.ScheduledNotifications);
+            Assert.DoesNotContain(NotificationsManager.Instance.ScheduledNotifications, n => n.BodyText.Contains("stamina"));
         }
     }
 }

@@ -53,14 +53,15 @@ namespace ProjectZ.Tests
         }
 
         // A first launch on a fresh data folder (or a new launch on the given one) with the tutorial
-        // done, from the start scene to UIScene (the start screen shown; the first launch's 100 cash
-        // and 5 gold in the wallet).
-        public static UIRootController LaunchToUIScene(string dataFolder = null)
+        // done and the player's name given (unless null), from the start scene to UIScene (the start
+        // screen shown; the first launch's 100 cash and 5 gold in the wallet).
+        public static UIRootController LaunchToUIScene(string dataFolder = null, string playerName = "Player")
         {
             using (new GameServer().Start())
             {
                 Restart(dataFolder ?? NewDataFolder());
                 PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
+                if (playerName != null) UserProfile.Instance.Name = playerName;
                 EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
                 var clock = Stopwatch.StartNew();
                 while (Application.loadedLevelName != "UIScene" && clock.Elapsed.TotalSeconds < 20)

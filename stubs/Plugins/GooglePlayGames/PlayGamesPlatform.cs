@@ -73,5 +73,7 @@ namespace GooglePlayGames
         }
 
         public void ShowLeaderboardUI() { Log.Record("PlayGamesPlatform.ShowLeaderboardUI"); }
+
+        public void ShowAchievementsUI() { Log.Record("PlayGamesPlatform.ShowAchievementsUI"); }
     }
 }
