@@ -299,11 +299,12 @@ namespace ProjectZ.Host
 
         // Social sign-in, the player's name, chat and promocodes (issue 16): the social manager, the
         // player's profile, the promocode manager and the notification scheduler (found by its tag)
-        // in UIScene, before the root (the manager hears the sign-in at AppReady); the start, induction, chat, powerup reward and promocode screens carry their
-        // controllers, the promocode screen its login and promocode widgets; the promocode
-        // service's server name is this machine's server. The promocode test screen (Sample) is a
-        // first scene of its own (--first-scene Sample); its GUI buttons and text fields take typed
-        // lines (GuiTouch) and its GUI labels are printed (PrintGUI).
+        // in UIScene, before the root (the manager hears the sign-in at AppReady); the start,
+        // induction, chat, powerup reward and promocode screens carry their controllers, the
+        // promocode screen its login and promocode widgets; the promocode service's own server name
+        // is this machine's server. The promocode test screen (Sample) is a first scene of its own
+        // (--first-scene Sample); its GUI buttons and text fields take typed lines (GuiTouch) and
+        // its GUI labels are printed (PrintGUI).
         private static void RegisterSocialAndPromocodes()
         {
             EngineHost.Scenes["UIScene"] = new[] { typeof(SocialManager), typeof(UserProfile), typeof(PromocodeManager), typeof(LocalNotificationScheduler) }.Concat(EngineHost.Scenes["UIScene"]).ToArray();
@@ -345,12 +346,13 @@ namespace ProjectZ.Host
         private static string GuiTouch(string line)
         {
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length >= 2 && words[0] == "press" && GUI.Press(line.Trim().Substring(6).Trim())) return "pressed GUI button " + line.Trim().Substring(6).Trim();
+            string text = line.Trim().Length > 6 ? line.Trim().Substring(6).Trim() : "";
+            if (words.Length > 1 && words[0] == "press" && GUI.Press(text)) return "pressed GUI button " + text;
             string[] place = words.Length == 3 && words[0] == "type" ? words[1].Split(',') : new string[0];
+            var number = System.Globalization.NumberStyles.Float;
             var invariant = System.Globalization.CultureInfo.InvariantCulture;
-            if (place.Length == 2 && float.TryParse(place[0], System.Globalization.NumberStyles.Float, invariant, out float x) && float.TryParse(place[1], System.Globalization.NumberStyles.Float, invariant, out float y))
-                return GUI.Fill(x, y, words[2]) ? "typed '" + words[2] + "' into the GUI text field at " + words[1] : "no GUI text field at " + words[1];
-            return null;
+            if (place.Length != 2 || !float.TryParse(place[0], number, invariant, out float x) || !float.TryParse(place[1], number, invariant, out float y)) return null;
+            return GUI.Fill(x, y, words[2]) ? "typed '" + words[2] + "' into the GUI text field at " + words[1] : "no GUI text field at " + words[1];
         }
 
         // What the GUI labels now show, when it changed.
