@@ -96,6 +96,7 @@ namespace ProjectZ.Host
             // page that shows a completed trophy series unlocks the next region.
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
+            EngineHost.FieldCounts[(typeof(UIMissionScreenController), "sprtPageControlCircles")] = 2;
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtOne")] = new[] { typeof(UIRegionController), typeof(UIRegionOneConstaintsController) };
             EngineHost.FieldComponents[(typeof(UIMissionScreenController), "wdtTwo")] = new[] { typeof(UIRegionController) };
             EngineHost.FieldComponents[(typeof(UIRegionController), "panChildScrollView")] = new[] { typeof(UIScrollView) };
@@ -141,6 +142,7 @@ namespace ProjectZ.Host
             RegisterMissionScenes();
             RegisterMissionScreens();
             RegisterStoreAndAds();
+            RegisterSocialAndPromocodes();
             RegisterNotificationsAndReporting();
         }
 
@@ -151,7 +153,6 @@ namespace ProjectZ.Host
         {
             if (scene != "UIScene") return;
             UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
-            Navigator(root.panStartScreen.transform, "playButtonWidget", root.panMainMenuScreen);
             var menu = root.panMainMenuScreen.GetComponent<UIMainMenuController>();
             Navigator(menu.wdtBtnBowShop.transform, null, root.panShopScreen);
             Navigator(menu.wdtUpgradeButtons.transform, "btnUpgrade", root.panUpgradeScreen);
@@ -302,28 +303,27 @@ namespace ProjectZ.Host
 
         // Notifications and reporting. The first scene holds, after AppStarter and the analytics
         // reporter, the tutorial state (FlurryManager reads it after the first frame; UIScene's copy
-        // then steps aside as the singleton's duplicate), the notification handler, the reminder
-        // scheduler (tagged for the induction screen), the push manager, the Flurry,
-        // Google Analytics and MAT reporters, the statistics logger, the app-review manager and the
-        // receipt logger. Test1, the notifications demo, is a first scene of its own (--first-scene
-        // Test1). Typed lines: "background" and "foreground" send the app there and back, "click N"
-        // is the device reporting notification N as tapped; the labels OnGUI draws are printed.
+        // then steps aside as the singleton's duplicate), the notification handler, the push
+        // manager, the Flurry, Google Analytics and MAT reporters, the statistics logger, the
+        // app-review manager and the receipt logger (the reminder scheduler sits in UIScene, after
+        // the player's profile it reads). Test1, the notifications demo, is a first scene of its own
+        // (--first-scene Test1). Typed lines: "background" and "foreground" send the app there and
+        // back, "click N" is the device reporting notification N as tapped.
         private static void RegisterNotificationsAndReporting()
         {
             EngineHost.Scenes[FirstScene] = EngineHost.Scenes[FirstScene].Concat(new[] { typeof(TutorialManager), typeof(NotificationHandler),
-                typeof(LocalNotificationScheduler), typeof(Cynora.PushNotifications.PushNotificationManager), typeof(FlurryManager), typeof(GoogleAnalyticsManager),
+                typeof(Cynora.PushNotifications.PushNotificationManager), typeof(FlurryManager), typeof(GoogleAnalyticsManager),
                 typeof(MATReporter), typeof(GameStatisticsLogger), typeof(AppReviewManager), typeof(AppReceiptLogger) }).ToArray();
             EngineHost.Scenes["Test1"] = new[] { typeof(Test1) };
             EngineHost.SceneBuilt -= LinkFirstScene;
             EngineHost.SceneBuilt += LinkFirstScene;
         }
 
-        // The first scene's links: the scheduler's tag, and the keys its file gives the Flurry and
-        // Google Analytics managers (placeholders, like the code's other YOUR_... keys).
+        // The keys the first scene's file gives the Flurry and Google Analytics managers
+        // (placeholders, like the code's other YOUR_... keys).
         private static void LinkFirstScene(string scene)
         {
             if (scene != FirstScene) return;
-            UnityEngine.Object.FindObjectOfType<LocalNotificationScheduler>().gameObject.tag = Tags.LocalNotificationScheduler;
             FlurryManager flurry = UnityEngine.Object.FindObjectOfType<FlurryManager>();
             flurry.flurryAndroidDevKey = "YOUR_FLURRY_ANDROID_DEV_KEY";
             flurry.flurryAndroidLiveKey = "YOUR_FLURRY_ANDROID_LIVE_KEY";
@@ -354,12 +354,70 @@ namespace ProjectZ.Host
             return null;
         }
 
-        private static void PrintDrawn(System.Collections.Generic.List<string> shown)
+        // Social sign-in, the player's name, chat and promocodes (issue 16): the social manager, the
+        // player's profile, the promocode manager and the notification scheduler (found by its tag)
+        // in UIScene, before the root (the manager hears the sign-in at AppReady); the start,
+        // induction, chat, powerup reward and promocode screens carry their controllers, the
+        // promocode screen its login and promocode widgets; the promocode service's own server name
+        // is this machine's server. The promocode test screen (Sample) is a first scene of its own
+        // (--first-scene Sample); its GUI buttons and text fields take typed lines (GuiTouch) and
+        // its GUI labels are printed (PrintGUI).
+        private static void RegisterSocialAndPromocodes()
         {
-            if (shown.SequenceEqual(GUI.Drawn)) return;
-            foreach (string text in GUI.Drawn.Except(shown).Where(text => text.Length > 0)) Console.WriteLine("[gui] label: " + text.TrimEnd('\n').Replace("\n", " | "));
-            shown.Clear();
-            shown.AddRange(GUI.Drawn);
+            EngineHost.Scenes["UIScene"] = new[] { typeof(SocialManager), typeof(UserProfile), typeof(PromocodeManager), typeof(LocalNotificationScheduler) }.Concat(EngineHost.Scenes["UIScene"]).ToArray();
+            EngineHost.Scenes["Sample"] = new[] { typeof(Sample) };
+            EngineHost.HostAddresses["promocode.game.example"] = "http://127.0.0.1:" + GameServer.DefaultPort;
+            foreach (var (panel, controller) in new[] { ("panStartScreen", typeof(UIStartScreenController)), ("panInductionScreen", typeof(UIInductionScreenController)),
+                ("panChatScreen", typeof(UIChatScreenController)), ("panPowerupRewardScreen", typeof(UIPowerupAwardScreenController)), ("panPromocodeScreen", typeof(UIPromocodeScreenBaseController)) })
+                EngineHost.FieldComponents[(typeof(UIRootController), panel)] = new[] { controller };
+            EngineHost.FieldComponents[(typeof(UIStartScreenController), "playButtonWidget")] = new[] { typeof(UIWindowNavigator), typeof(UIButtonMessage) };
+            foreach (var (screen, field) in new[] { (typeof(UIStartScreenController), "sprtGPlusLogIn"), (typeof(UIInductionScreenController), "sprtBtnNext"), (typeof(UIPromocodeWidgetController), "wdtShareBtn") })
+                EngineHost.FieldComponents[(screen, field)] = new[] { typeof(BoxCollider) };
+            EngineHost.FieldComponents[(typeof(UIPromocodeScreenBaseController), "wdtLogin")] = new[] { typeof(UILogInWidgetController) };
+            EngineHost.FieldComponents[(typeof(UIPromocodeScreenBaseController), "wdtPromocode")] = new[] { typeof(UIPromocodeWidgetController) };
+            EngineHost.SceneBuilt -= LinkSocialAndPromocodes;
+            EngineHost.SceneBuilt += LinkSocialAndPromocodes;
+        }
+
+        // UIScene's links: the start screen's play button also sends OnPlayButtonPress to its panel
+        // (the tutorial and the induction screen), the notification scheduler's tag, and the login
+        // widget hands over to the promocode screen's promocode widget; both widgets start hidden.
+        private static void LinkSocialAndPromocodes(string scene)
+        {
+            if (scene != "UIScene") return;
+            UIRootController root = UnityEngine.Object.FindObjectOfType<UIRootController>();
+            var play = root.panStartScreen.GetComponent<UIStartScreenController>().playButtonWidget.GetComponent<UIButtonMessage>();
+            play.target = root.panStartScreen.gameObject;
+            play.functionName = "OnPlayButtonPress";
+            UnityEngine.Object.FindObjectOfType<LocalNotificationScheduler>().gameObject.tag = Tags.LocalNotificationScheduler;
+            var promocodes = root.panPromocodeScreen.GetComponent<UIPromocodeScreenBaseController>();
+            var login = promocodes.wdtLogin.GetComponent<UILogInWidgetController>();
+            UnityEngine.Object.DestroyImmediate(login.wdtPromocode.gameObject);
+            login.wdtPromocode = promocodes.wdtPromocode;
+            promocodes.wdtLogin.gameObject.SetActive(false);
+            promocodes.wdtPromocode.gameObject.SetActive(false);
+        }
+
+        // A typed line for the engine's GUI, or null: "press TEXT" presses the GUI button with that
+        // text, "type X,Y TEXT" fills the GUI text field placed at (X, Y).
+        private static string GuiTouch(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string text = line.Trim().Length > 6 ? line.Trim().Substring(6).Trim() : "";
+            if (words.Length > 1 && words[0] == "press" && GUI.Press(text)) return "pressed GUI button " + text;
+            string[] place = words.Length == 3 && words[0] == "type" ? words[1].Split(',') : new string[0];
+            var number = System.Globalization.NumberStyles.Float;
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            if (place.Length != 2 || !float.TryParse(place[0], number, invariant, out float x) || !float.TryParse(place[1], number, invariant, out float y)) return null;
+            return GUI.Fill(x, y, words[2]) ? "typed '" + words[2] + "' into the GUI text field at " + words[1] : "no GUI text field at " + words[1];
+        }
+
+        // What the GUI labels now show, when it changed.
+        private static void PrintGUI(ref string shown)
+        {
+            string now = string.Join(" | ", GUI.Labels);
+            if (now != shown && now.Length > 0) Console.WriteLine("[gui] " + now);
+            shown = now;
         }
 
         // The player's touches, typed one a line: "press OBJECT METHOD" sends METHOD to the active
@@ -370,6 +428,8 @@ namespace ProjectZ.Host
         public static string Touch(string line)
         {
             if (DeviceTouch(line) is string done) return done;
+            string gui = GuiTouch(line);
+            if (gui != null) return gui;
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 2 && (words[0] == "hold" || words[0] == "release"))
             {
@@ -403,7 +463,7 @@ namespace ProjectZ.Host
         {
             double seconds = double.PositiveInfinity;
             bool acceptSignIn = false, noAdFill = false;
-            string firstScene = FirstScene;
+            string firstScene = FirstScene, guiShown = "";
             var server = new GameServer();
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProjectZ");
             for (int i = 0; i < args.Length; i++)
@@ -454,7 +514,7 @@ namespace ProjectZ.Host
 
                 PrintPanels(panels);
                 PrintLabels(labels);
-                PrintDrawn(drawn);
+                PrintGUI(ref guiShown);
                 int wait = (int)(frame * Time.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
             }

@@ -83,6 +83,7 @@ namespace UnityEngine
             AndroidCalls.Clear();
             AndroidJavaClass.Reset();
             InBackground = false;
+            GUI.Reset();
             dataFolder = folder;
             System.IO.Directory.CreateDirectory(folder);
             PlayerPrefs.Reload();

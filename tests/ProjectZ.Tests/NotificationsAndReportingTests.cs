@@ -48,7 +48,7 @@ namespace ProjectZ.Tests
             Game.LaunchToUIScene();
             Assert.Equal("app sent to the background (no frames run until it comes back)", Program.Touch("background"));
             string scheduled = Assert.Single(EngineHost.AndroidCalls, call => call.Contains("scheduleNotifications"));
-            foreach (string text in new[] { "Zombies are walking the streets", "They feel no fear", "When faith is lost" })
+            foreach (string text in new[] { "Player, zombies are walking the streets", "Player, they feel no fear", "Player, when faith is lost" })
                 Assert.Contains(text, scheduled);
 
             Program.Touch("foreground");
@@ -93,9 +93,9 @@ namespace ProjectZ.Tests
             Program.Touch("click 1");
             EngineHost.RunFor(17.5f);
 
-            Assert.StartsWith("Handling notification clicked 1 at ", GUI.Drawn[0]);
-            Assert.Contains("\nHandling event 2 at ", GUI.Drawn[0]);
-            Assert.Equal("1", GUI.Drawn[1]);
+            Assert.StartsWith("Handling notification clicked 1 at ", GUI.Labels[0]);
+            Assert.Contains("\nHandling event 2 at ", GUI.Labels[0]);
+            Assert.Equal("1", GUI.Labels[1]);
         }
 
         [Fact]
@@ -155,16 +155,13 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
-        public void ASavedFacebookLoginRestoredWhenTheSettingsOpenIsReportedToMixpanel()
+        public void AFacebookLoginFromTheStartScreenIsReportedToMixpanel()
         {
             Game.LaunchToUIScene();
-            PlayerPrefs.SetInt("SocialManager.IsFBLogin", 1);
             FB.AcceptLogin = true;
-            using (new GameServer().Start())
-            {
-                Game.Touch("press btnSettings OnClick");
-                RunUntil(() => Mixpanel.Calls.Last().StartsWith("Mixpanel.Track Facebook Logged In"));
-            }
+            Game.Touch("press panStartScreen OnBtnConnectPress");
+            RunUntil(() => Mixpanel.Calls.Last().StartsWith("Mixpanel.Track Facebook Logged In"));
+
             Assert.Contains(Mixpanel.Calls, call => call == "Mixpanel.Track Facebook Logged In {\"$name\":\"Stand-in Player\",\"$email\":\"player@example.com\",\".FB Name\":\"Stand-in Player\","
                 + "\".FB Email\":\"player@example.com\",\".FB AgeRange\":\"21\\u002B\",\".FB Gender\":\"female\",\".FB UserId\":\"100000000000001\"}");
         }
