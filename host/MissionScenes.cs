@@ -4,6 +4,7 @@
 // looking along +z, the human to protect behind it, the zombies' spawn locations 40 m ahead.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -83,6 +84,41 @@ namespace ProjectZ.Host
             string[] spawns = mission.SpawnLocationInfos.Select(s => s.LocationId).Distinct().ToArray();
             for (int i = 0; i < spawns.Length; i++)
                 Place(markers, spawns[i], new Vector3((i - (spawns.Length - 1) / 2f) * SpawnSpacing, 0f, SpawnDistance)).transform.rotation = Quaternion.Euler(new Vector3(0f, 180f, 0f));
+            // The places the quest's specifics name: the samples and supplies in a row 5 m ahead,
+            // the refugees' start locations 12 m to the left, their exits and safe locations as far
+            // to the right (with a trigger, which the refugee reaches), and the scientist's final
+            // target (with a trigger) 4 m to the right of the human's marker.
+            Hashtable specifics = mission.MissionSpecifics;
+            Row(markers, Names(specifics["samplesInfo"] as Hashtable ?? new Hashtable(), "requiredLocations").Concat(Names(specifics, "suppliesInfo", "location")), 0f, false);
+            Row(markers, Names(specifics, "refugeesInfo", "startLocation"), -12f, false);
+            Row(markers, Names(specifics, "refugeesInfo", "exitLocation").Concat(Names(specifics, "safeLocations")), 12f, true);
+            Trigger(Place(markers, "Scientist Final Target", HumanPlace + new Vector3(4f, 0f, 0f), Tags.ScientistFinalTarget));
+        }
+
+        private static IEnumerable<string> Names(Hashtable specifics, string list, string key = null)
+        {
+            return (specifics[list] as ArrayList ?? new ArrayList()).Cast<object>().Select(item => (string)(key == null ? item : ((Hashtable)item)[key]));
+        }
+
+        // A row across at x = 0, else a column along z at x.
+        private static void Row(GameObject markers, IEnumerable<string> names, float x, bool trigger)
+        {
+            string[] row = names.Distinct().ToArray();
+            for (int i = 0; i < row.Length; i++)
+            {
+                Vector3 place = x == 0f ? new Vector3((i - (row.Length - 1) / 2f) * SpawnSpacing, 0f, 5f) : new Vector3(x, 0f, 5f + 2f * i);
+                GameObject marker = Place(markers, row[i], place);
+                if (trigger) Trigger(marker);
+            }
+        }
+
+        private static GameObject Trigger(GameObject go, string tag = null)
+        {
+            if (tag != null) go.tag = tag;
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2f, 2f, 2f);
+            return go;
         }
 
         // What the host prints of a mission as it plays.
@@ -96,7 +132,11 @@ namespace ProjectZ.Host
             Messenger.AddListener<GameObject>("ZombieSpawned", zombie => Console.WriteLine("[host] heard ZombieSpawned " + zombie.name + " at " + zombie.transform.position));
             Messenger.AddListener<GameObject, ZombieType, ZombiePart>("ZombieDead", (zombie, type, part) => Console.WriteLine("[host] heard ZombieDead " + type.Id + " " + part + " at " + zombie.transform.position));
             Messenger.AddListener<Transform, float, ZombiePart>("OnZombieHit", (part, health, kind) => Console.WriteLine("[host] heard OnZombieHit " + part.parent.name + " " + kind + ", health left " + health));
-            Messenger.AddListener<TargetDeathEventArgs>("TargetKilled", e => Console.WriteLine("[host] heard TargetKilled " + e.DeathReason));
+            foreach (string name in new[] { "TargetKilled", "RefugeeKilled" })
+                Messenger.AddListener<TargetDeathEventArgs>(name, e => Console.WriteLine("[host] heard " + name + " " + e.DeathReason));
+            foreach (string name in new[] { "TargetActivityFinished", "RefugeeReachedSafety", "ZombieSpawnsDone" })
+                Messenger.AddListener(name, () => Console.WriteLine("[host] heard " + name));
+            Messenger.AddListener<MissionEndEventArgs>("MissionEnded", e => Console.WriteLine("[host] heard MissionEnded " + e.Mission.Id + (e.MissionSuccess ? " success" : " failure " + e.FailureReason)));
         }
 
         private static GameObject Place(GameObject parent, string name, Vector3 position, string tag = "Untagged")
@@ -107,19 +147,33 @@ namespace ProjectZ.Host
             return go;
         }
 
-        // A character prefab from the bundles, by its asset name: a zombie (its brain, walk,
-        // animation, and hit parts), or a human to protect. No survivor controller is in the
-        // code: the survivor, a human that stays where it is placed, holds the bait's.
+        // A character or prop prefab from the bundles, by its asset name: a zombie (its brain,
+        // walk, animation, and hit parts), a human to protect, the safehouse or a dead zombie (the
+        // scientist's sample). No survivor or supply collector controller is in the code: they,
+        // humans that stay where they are placed, hold the bait's. The scientist's animator sends
+        // the events of its collecting clips (sitting down to collect, rising done).
         private static void BuildCharacter(GameObject prefab)
         {
-            if (prefab.name.Contains("zombie"))
+            if (prefab.name.StartsWith("dead-zombie"))
+                Trigger(prefab, Tags.Sample);
+            else if (prefab.name.Contains("zombie"))
                 BuildZombie(prefab, ZombieType.GetZombieType(Regex.Replace(prefab.name, "-city\\d+$", "")));
             else if (prefab.name.StartsWith("survivor"))
                 BuildHuman(prefab, Tags.Survivor, typeof(BaitController));
             else if (prefab.name.StartsWith("bait"))
                 BuildHuman(prefab, Tags.Bait, typeof(BaitController));
+            else if (prefab.name.StartsWith("supply-collector"))
+                BuildHuman(prefab, Tags.SupplyCollector, typeof(BaitController));
+            else if (prefab.name.StartsWith("refugee"))
+                BuildHuman(prefab, Tags.Refugee, typeof(NavMeshAgent), typeof(RefugeeLocomotionController), typeof(RefugeeController));
             else if (prefab.name.StartsWith("scientist"))
-                BuildHuman(prefab, Tags.Scientist, typeof(ScientistLocomotionController), typeof(ScientistController));
+            {
+                BuildHuman(prefab, Tags.Scientist, typeof(NavMeshAgent), typeof(ScientistLocomotionController), typeof(ScientistController));
+                int collect = Animator.StringToHash("Collect");
+                prefab.GetComponent<Animator>().Events = new Dictionary<(int, bool), string> { [(collect, true)] = "OnSampleCollectionStart", [(collect, false)] = "OnSampleCollectionCompoundEnd" };
+            }
+            else if (prefab.name.StartsWith("safehouse"))
+                Trigger(prefab, Tags.Safehouse).AddComponent<SafehouseController>();
         }
 
         private static void BuildZombie(GameObject prefab, ZombieType type)
@@ -159,6 +213,7 @@ namespace ProjectZ.Host
             prefab.tag = tag;
             prefab.AddComponent<Animator>();
             prefab.AddComponent<CapsuleCollider>().isTrigger = true;
+            prefab.AddComponent<Rigidbody>().isKinematic = true;
             foreach (Type controller in controllers) prefab.AddComponent(controller);
             GameObject detector = Place(prefab, "Arrow Hit Detector", prefab.transform.position);
             detector.AddComponent<CapsuleCollider>().isTrigger = true;

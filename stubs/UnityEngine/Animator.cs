@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator component: parameters set by the game are kept, nothing is played.
 // The animator stays in its entry state (hash 0), never in a transition, and moves nothing by root
-// motion.
+// motion. The animation events of the states a bool leads to (as the character's animator
+// controller has them) are sent to the object when the game changes that bool.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,7 +27,17 @@ namespace UnityEngine
 
         // Bools and triggers the game set (a trigger stays set: no state machine consumes it).
         public readonly HashSet<int> Set = new HashSet<int>();
-        public void SetBool(int id, bool value) { if (value) Set.Add(id); else Set.Remove(id); }
+
+        // (bool, value) -> the message its states' clips send; shared by the copies, as their
+        // controller is.
+        public Dictionary<(int, bool), string> Events = new Dictionary<(int, bool), string>();
+
+        public void SetBool(int id, bool value)
+        {
+            if (!(value ? Set.Add(id) : Set.Remove(id))) return;
+            if (Events.TryGetValue((id, value), out string message)) gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+        }
+
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetTrigger(int id) { Set.Add(id); }
 

@@ -218,6 +218,7 @@ namespace UnityEngine
         {
             Time.Advance();
             RunStarts();
+            NavMeshAgent.Step();
             Physics.Step();
             foreach (MonoBehaviour mb in Running()) if (mb.started) Call(mb, "Update");
             foreach (var invoke in invokes.Where(i => i.time <= Time.time).ToList())
