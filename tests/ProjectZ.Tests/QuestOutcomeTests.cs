@@ -17,6 +17,7 @@ namespace ProjectZ.Tests
 {
     public class QuestOutcomeTests
     {
+        // Their places in the first city's second contract group (contracts 3 to 8).
         private const int Safehouse = 2, Scientist = 3, SupplyCollector = 4, Refugees = 5;
 
         private readonly List<string> heard = new List<string>();
