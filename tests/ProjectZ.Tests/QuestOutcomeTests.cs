@@ -122,6 +122,13 @@ namespace ProjectZ.Tests
         {
             Assert.Equal(MissionType.Bait, Play().Type);
             KillAll();
+            // The game-over screen's Next leads back to the quests, the hunt moved on.
+            EngineHost.RunFor(6f);
+            Game.Touch("press wdtButtons OnBtnNextPress");
+            EngineHost.RunFor(1f);
+            UIRootController root = UIRootController.Instance;
+            Assert.True(root.panLevelSelectionScreen.gameObject.activeSelf);
+            Assert.Equal("(2/6)", root.panLevelSelectionScreen.GetComponent<UIQuestScreenController>().wdtCities[0].GetComponentInChildren<UIChallengeQuestController>().lbQuestProgression.text);
 
             Play();
             Attack(Tags.Bait);
