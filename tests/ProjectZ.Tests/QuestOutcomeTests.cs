@@ -5,9 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
-using Cynora.Behaviours;
 using Cynora.ProjectZ;
 using ProjectZ.Server;
 using UnityEngine;
@@ -68,10 +66,7 @@ namespace ProjectZ.Tests
             }
         }
 
-        private static List<ZombieLegacyController> Zombies()
-        {
-            return UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies.Select(z => z.GetComponent<ZombieLegacyController>()).ToList();
-        }
+        private static List<ZombieLegacyController> Zombies() { return Game.Zombies(); }
 
         private void RunToEnd(float seconds = 40f)
         {
