@@ -143,6 +143,7 @@ namespace ProjectZ.Host
             RegisterMissionScreens();
             RegisterStoreAndAds();
             RegisterSocialAndPromocodes();
+            RegisterArenaScreens();
         }
 
         // What UIScene's file links between its objects: the buttons that lead from screen to
@@ -181,6 +182,7 @@ namespace ProjectZ.Host
                 NGUITools.AddChild(button).AddComponent<UILabel>().name = "Label - " + components[i];
             }
             LinkPlaceScreens(root);
+            LinkArenaScreens(root);
         }
 
         // What UIScene's file links for choosing where to play: the main menu's Next to the
@@ -422,9 +424,10 @@ namespace ProjectZ.Host
                 else if (args[i] == "--no-server") server = null;
                 else if (args[i] == "--no-ad-fill") noAdFill = true;
                 else if (args[i] == "--first-scene" && i + 1 < args.Length) firstScene = args[++i];
+                else if (args[i] == "--arena-event" && i + 1 < args.Length && server != null) SetArenaEvent(server, args[++i]);
                 else
                 {
-                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill] [--first-scene NAME]");
+                    Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill] [--first-scene NAME] [--arena-event SECONDS|none]");
                     return 2;
                 }
             }

@@ -170,7 +170,11 @@ namespace Cynora.ProjectZ
 
                 Loadout.Instance.CurrentBow.DeactivateModel();
                 
-                lastMission.SetSuccess(isMissionSuccessful);
+                // An arena match plays a city's hunt again; only a local mission moves its series on.
+                if (gameType == GameType.Local)
+                {
+                    lastMission.SetSuccess(isMissionSuccessful);
+                }
                 
 				RenderSettings.skybox = null;
 				Destroy(missionParent);

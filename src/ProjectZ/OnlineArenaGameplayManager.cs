@@ -62,6 +62,7 @@ namespace Cynora.ProjectZ
 				return;
 			}
             this.tierNumber = tierNumber;
+            SelectedTier = tierNumber;
 			this.trophiesWon = OnlineArenaManager.Instance.OnlineArenaGameInstance.GetTrophiesGainedOnWin(tierNumber, cityNumber);
 			StartCoroutine(_FetchSession(timedEvent, tierNumber, cityNumber, questNumber));
 		}
@@ -292,14 +293,9 @@ namespace Cynora.ProjectZ
                 var quests = allRegions[cityNumber - 1].HuntingSeries.missions;
                 if (questNumber <= quests.Count)
                 {
-					if (cityNumber == 1)
-					{
-                    	Mission = quests[questNumber - 2];
-					}
-					else
-					{
-						Mission = quests[questNumber - 1];
-					}
+					// Hunts count from 1 in every city (the first city's tutorial is a series of
+					// its own), as the recorded session's quest number does.
+					Mission = quests[questNumber - 1];
                 }
             }
 			GameManager.Instance.PrepareMission(Mission, GameType.Online);

@@ -61,7 +61,7 @@ namespace Cynora.ProjectZ
 		/// <summary>
 		/// A bow reward names the bow, which is then owned; the others are amounts.
 		/// </summary>
-		private static void Pay(EventRewardType type, object value)
+		internal static void Pay(EventRewardType type, object value)
 		{
 			switch (type)
 			{

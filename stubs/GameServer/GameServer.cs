@@ -4,7 +4,7 @@
 // it lists. The bundles are blank files it builds itself (a bundle of scenes lists its scenes, one
 // a line). A quest session posted to session_record (its questData form field) is kept in
 // SessionRecords. Any other path answers 404. Every request path is recorded in Requests and printed.
-// It also answers the promocode service's routes (see Promocode).
+// It also answers the promocode service's routes (see Promocode) and the online arena's (see Arena).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +12,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading;
 
 namespace ProjectZ.Server
@@ -102,6 +103,7 @@ namespace ProjectZ.Server
                 body = Text("ok");
             }
             else if (path.StartsWith("/promocode/")) body = Promocode(path.Substring("/promocode/".Length), context.Request);
+            else body = Arena(path, context.Request);
             context.Response.StatusCode = body == null ? 404 : 200;
             body = body ?? Text("not found");
             context.Response.ContentLength64 = body.Length;
@@ -169,6 +171,100 @@ namespace ProjectZ.Server
             }
             return null;
         }
+
+        // The online arena's routes (the config's timedEventsDataURL, timedEventBaseURL, tierDataURL,
+        // onlineRewadsURL, leaderboardURL and the GET side of sessionRecordURL), state in memory.
+        // ArenaEvents are the arena's timed events (id, start, end; UTC); a user's record in an event
+        // (trophies, named after the player of the user's latest recorded session) is made at its
+        // first fetch; a won quest adds the trophies of its tier (the tier data's per-tier trophies
+        // times the city number) and answers the reward thresholds it crossed. Match-making hands out
+        // the latest recorded session of the same city and quest by another user while the event
+        // runs. The tier and reward tables are the game's own bundled ones (Resources/Data/TimedEvents).
+        public List<(string Id, DateTime Start, DateTime End)> ArenaEvents { get; } = new List<(string, DateTime, DateTime)>
+        {
+            ("arena-1", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddDays(2)),
+            ("arena-2", DateTime.UtcNow.AddDays(3), DateTime.UtcNow.AddDays(10)),
+        };
+        private readonly Dictionary<(string Event, string User), int> trophies = new Dictionary<(string, string), int>();
+        private static readonly string ArenaData = Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "TimedEvents", "OnlineArena");
+
+        // The arena's running event, or null.
+        private string RunningEvent()
+        {
+            return ArenaEvents.Where(e => e.Start <= DateTime.UtcNow && e.End > DateTime.UtcNow).Select(e => e.Id).FirstOrDefault();
+        }
+
+        private byte[] Arena(string path, HttpListenerRequest request)
+        {
+            var query = System.Web.HttpUtility.ParseQueryString(request.Url.Query);
+            string eventId = query["eventId"], user = path.Split('/').Last();
+            if (path == "/tier_data") return File.ReadAllBytes(Path.Combine(ArenaData, "TierData.json"));
+            if (path == "/online_rewards") return File.ReadAllBytes(Path.Combine(ArenaData, "OnlineRewards.json"));
+            if (path == "/timed_events_data")
+                return Json(new JsonObject
+                {
+                    ["onlineArenaEvents"] = new JsonArray(ArenaEvents.Select(e => (JsonNode)new JsonObject
+                    {
+                        ["eventId"] = e.Id, ["startTime"] = e.Start.ToString("s"), ["endTime"] = e.End.ToString("s"), ["isEnabled"] = true,
+                    }).ToArray()),
+                    ["massacreModeEvents"] = new JsonArray(),
+                });
+            if (path == "/session_record" && request.HttpMethod == "GET")
+            {
+                if (eventId == null || eventId != RunningEvent()) return Json(new JsonObject { ["status"] = "failed", ["failureType"] = 1 });
+                JsonNode session;
+                lock (SessionRecords)
+                    session = SessionRecords.Select(r => JsonNode.Parse(r)).LastOrDefault(r => r["metadata"]["userId"]?.ToString() != query["userId"]
+                        && r["metadata"]["cityNumber"]?.ToString() == query["cityNumber"] && r["metadata"]["questNumber"]?.ToString() == query["questNumber"]);
+                if (session != null) return Json(new JsonObject { ["status"] = "ok", ["questData"] = session });
+                Console.WriteLine("[server] no recorded session of city " + query["cityNumber"] + " quest " + query["questNumber"] + " by another user");
+                return Json(new JsonObject { ["status"] = "failed", ["failureType"] = 0 });
+            }
+            if (eventId == null || !ArenaEvents.Any(e => e.Id == eventId)) return null;
+            lock (trophies)
+            {
+                if (path.StartsWith("/leaderboard/"))
+                {
+                    var board = trophies.Where(t => t.Key.Event == eventId).OrderByDescending(t => t.Value).ThenBy(t => t.Key.User).ToList();
+                    return Json(new JsonObject
+                    {
+                        ["userRank"] = board.FindIndex(t => t.Key.User == user) + 1,
+                        ["leaderboard"] = new JsonArray(board.Take(10).Select(t => (JsonNode)new JsonObject { ["name"] = PlayerName(t.Key.User), ["trophies"] = t.Value }).ToArray()),
+                    });
+                }
+                if (!path.StartsWith("/timed_event/")) return null;
+                trophies.TryGetValue((eventId, user), out int before);
+                int after = before;
+                var crossed = new JsonArray();
+                if (request.HttpMethod == "POST")
+                {
+                    if (eventId != RunningEvent()) return null;
+                    JsonNode tiers = JsonNode.Parse(File.ReadAllText(Path.Combine(ArenaData, "TierData.json")));
+                    if (query["questResult"] == "Win")
+                        after += (int)tiers["numOfTropiesWonPerTier"][int.Parse(query["tierNumber"]) - 1] * int.Parse(query["cityNumber"]);
+                    foreach (JsonNode threshold in JsonNode.Parse(File.ReadAllText(Path.Combine(ArenaData, "OnlineRewards.json")))["rewardThresholds"].AsArray())
+                        if ((int)threshold > before && (int)threshold <= after) crossed.Add((int)threshold);
+                    Console.WriteLine("[server] arena " + eventId + ": " + user + " " + query["questResult"] + " at tier " + query["tierNumber"] + ", trophies " + before + " -> " + after);
+                }
+                trophies[(eventId, user)] = after;
+                var record = new JsonObject
+                {
+                    ["userId"] = user, ["userName"] = PlayerName(user), ["trophies"] = after,
+                    ["rank"] = trophies.Count(t => t.Key.Event == eventId && t.Value > after) + 1,
+                };
+                if (request.HttpMethod != "POST") return Json(new JsonObject { ["userRecord"] = record });
+                return Json(new JsonObject { ["userRecord"] = record, ["rewards"] = new JsonObject { ["gameReward"] = new JsonObject(), ["tierReward"] = crossed } });
+            }
+        }
+
+        // The player's name of the user's latest recorded session, or the user id.
+        private string PlayerName(string user)
+        {
+            lock (SessionRecords)
+                return SessionRecords.Select(r => JsonNode.Parse(r)["metadata"]).LastOrDefault(m => m["userId"]?.ToString() == user)?["playerName"]?.ToString() ?? user;
+        }
+
+        private static byte[] Json(JsonNode node) { return Text(node.ToJsonString()); }
 
         private string Config()
         {

@@ -193,7 +193,7 @@ namespace ProjectZ.Tests
                 }
                 var record = (System.Collections.Hashtable)MiniJSON.jsonDecode(server.SessionRecords.Single());
                 var metadata = (System.Collections.Hashtable)record["metadata"];
-                Assert.Equal(new object[] { 1.0, 1.0, false }, new[] { metadata["cityNumber"], metadata["questNumber"], metadata["questSuccess"] });
+                Assert.Equal(new object[] { 1, 1, false }, new[] { metadata["cityNumber"], metadata["questNumber"], metadata["questSuccess"] });
             }
             Assert.Equal(FailureReason.Quit, ended.Single().FailureReason);
         }

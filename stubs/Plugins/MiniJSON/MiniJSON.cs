@@ -1,4 +1,4 @@
-// Stand-in for the global MiniJSON helper: decoding gives Hashtable, ArrayList, double, string,
+// Stand-in for the global MiniJSON helper: decoding gives Hashtable, ArrayList, int (whole numbers; the game unboxes them as int), double, string,
 // bool or null (bad JSON gives null); parsing and writing are handed to System.Text.Json.
 using System;
 using System.Collections;
@@ -43,7 +43,7 @@ public static class MiniJSON
                 foreach (JsonElement item in element.EnumerateArray()) list.Add(Convert(item));
                 return list;
             case JsonValueKind.String: return element.GetString();
-            case JsonValueKind.Number: return element.GetDouble();
+            case JsonValueKind.Number: return element.TryGetInt32(out int whole) ? (object)whole : element.GetDouble();
             case JsonValueKind.True: return true;
             case JsonValueKind.False: return false;
             default: return null;

@@ -211,12 +211,8 @@ namespace Cynora.ProjectZ.TimedEvents.OnlineArena
 
 				if (questNum <= cityMissions.Count) {
 
-					//hack because mission.Index is special for first city because of the tutorial mission. 
-					if(cityNum == 1) {
-						// For example, quest 5 reads index 3 in city 1 and index 4 in any other
-						// city.
-						return cityMissions [questNum - 2];
-					}
+					// The first city's tutorial is a series of its own, so its hunts count from 1
+					// as in the other cities: quest 5 reads index 4.
 					return cityMissions [questNum - 1];
 				}
 			}
