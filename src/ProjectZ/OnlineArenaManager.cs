@@ -138,6 +138,7 @@ namespace Cynora.ProjectZ
       userEventRecordManager.OnlineArenaUserRecordFetched += OnUserRecordFetched;
       userEventRecordManager.OnlineArenaUserRecordUpdated += OnUserRecordUpdated;
       Messenger.AddListener("AppResumed", OnAppResumed);
+      Messenger.AddListener<string>("UserIdSet", OnUserIdSet);
     }
 
     private void OnUserIdSet(string userId)

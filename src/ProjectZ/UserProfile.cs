@@ -88,6 +88,8 @@ namespace Cynora.ProjectZ
             if (!UserIdAvailable)
             {
                 store.SetString(USER_ID_KEY, id);
+                // The arena fetches the player's event record once there is a user id.
+                if (UserIdAvailable) Messenger.Broadcast<string>("UserIdSet", id);
             }
             store.Save();
         }

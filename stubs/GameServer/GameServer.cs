@@ -214,7 +214,7 @@ namespace ProjectZ.Server
                 if (eventId == null || eventId != RunningEvent()) return Json(new JsonObject { ["status"] = "failed", ["failureType"] = 1 });
                 JsonNode session;
                 lock (SessionRecords)
-                    session = SessionRecords.Select(r => JsonNode.Parse(r)).LastOrDefault(r => r["metadata"]["userId"]?.ToString() != query["userId"]
+                    session = SessionRecords.Where(r => r != null).Select(r => JsonNode.Parse(r)).LastOrDefault(r => r["metadata"]["userId"]?.ToString() != query["userId"]
                         && r["metadata"]["cityNumber"]?.ToString() == query["cityNumber"] && r["metadata"]["questNumber"]?.ToString() == query["questNumber"]);
                 if (session != null) return Json(new JsonObject { ["status"] = "ok", ["questData"] = session });
                 Console.WriteLine("[server] no recorded session of city " + query["cityNumber"] + " quest " + query["questNumber"] + " by another user");
@@ -261,7 +261,7 @@ namespace ProjectZ.Server
         private string PlayerName(string user)
         {
             lock (SessionRecords)
-                return SessionRecords.Select(r => JsonNode.Parse(r)["metadata"]).LastOrDefault(m => m["userId"]?.ToString() == user)?["playerName"]?.ToString() ?? user;
+                return SessionRecords.Where(r => r != null).Select(r => JsonNode.Parse(r)["metadata"]).LastOrDefault(m => m["userId"]?.ToString() == user)?["playerName"]?.ToString() ?? user;
         }
 
         private static byte[] Json(JsonNode node) { return Text(node.ToJsonString()); }
