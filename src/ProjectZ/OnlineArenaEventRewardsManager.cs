@@ -82,7 +82,8 @@ namespace Cynora.ProjectZ
 		private void OnUserRecordUpdated(bool success, OnlineArenaUserEventRecord record, Rewards rewards, List<int> tierRewards)
 		{
 			OnlineArenaManager arena = UnityPersistentSingleton<OnlineArenaManager>.Instance;
-			if (!success || !arena.CurrentEventAvailable)
+			// A record in the next event waits until the last one's reward is claimed.
+			if (!success || !arena.CurrentEventAvailable || IsUserRewardAvailable)
 			{
 				return;
 			}
