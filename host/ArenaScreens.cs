@@ -52,9 +52,10 @@ namespace ProjectZ.Host
         }
 
         // --arena-event SECONDS: the server's running arena event ends that many seconds from now (the
-        // next starts a day after); none: the server has no arena event.
+        // next starts a day after); none: the server has no arena event (without a server: nothing).
         private static void SetArenaEvent(GameServer server, string seconds)
         {
+            if (server == null) return;
             server.ArenaEvents.Clear();
             if (seconds == "none") return;
             DateTime end = DateTime.UtcNow.AddSeconds(double.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture));

@@ -424,7 +424,7 @@ namespace ProjectZ.Host
                 else if (args[i] == "--no-server") server = null;
                 else if (args[i] == "--no-ad-fill") noAdFill = true;
                 else if (args[i] == "--first-scene" && i + 1 < args.Length) firstScene = args[++i];
-                else if (args[i] == "--arena-event" && i + 1 < args.Length && server != null) SetArenaEvent(server, args[++i]);
+                else if (args[i] == "--arena-event" && i + 1 < args.Length) SetArenaEvent(server, args[++i]);
                 else
                 {
                     Console.Error.WriteLine("usage: ProjectZ.Host [--seconds N] [--data FOLDER] [--sign-in accept|cancel] [--app-version V] [--live-version V] [--minimum-version V] [--no-server] [--no-ad-fill] [--first-scene NAME] [--arena-event SECONDS|none]");
