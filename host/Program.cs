@@ -105,6 +105,7 @@ namespace ProjectZ.Host
                 foreach (string field in new[] { "gearAdvice", "sprtGearIcons", "sprtGearStatus" })
                     EngineHost.FieldCounts[(typeof(UIRegionController), field + series)] = 4;
                 EngineHost.FieldComponents[(typeof(UIRegionController), "gearAdvice" + series)] = new[] { typeof(UIRecommendedGearHint) };
+                EngineHost.FieldComponents[(typeof(UIRegionController), "wdt" + series)] = new[] { typeof(ScrollViewDirectionSetter) };
             }
             EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentScrollView")] = new[] { typeof(UIPanel) };
             EngineHost.FieldComponents[(typeof(UIQuestScreenController), "parentGrid")] = new[] { typeof(UICenterOnChild) };
