@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using Cynora.Behaviours;
 using UnityEngine;
 
@@ -140,7 +139,7 @@ namespace Cynora.ProjectZ
 		private ArrowHitSimResult? FirstHit(ArrowController arrow)
 		{
 			ArrowHitSimResult? first = null;
-			foreach (GameObject zombie in new List<GameObject>(UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies))
+			foreach (GameObject zombie in UnityPersistentSingleton<ZombiePoolManager>.Instance.AliveZombies)
 			{
 				ArrowHitSimResult result = arrow.RunArrowHitSimulation(zombie);
 				if (result.WillHit && (!first.HasValue || result.HitTime < first.Value.HitTime))

@@ -68,16 +68,17 @@ namespace UnityEngine
                 moved[body] = body.velocity * dt;
                 body.transform.position += moved[body];
             }
-            List<Collider> colliders = Colliders();
+            // Each collider's body, looked up once a frame.
+            Dictionary<Collider, Rigidbody> bodies = Colliders().ToDictionary(c => c, c => c.attachedRigidbody);
             var now = new HashSet<(Collider, Collider)>();
-            foreach (Collider a in colliders)
+            foreach (Collider a in bodies.Keys)
             {
-                Rigidbody body = a.attachedRigidbody;
+                Rigidbody body = bodies[a];
                 if (body == null) continue;
                 Vector3 way = moved.TryGetValue(body, out Vector3 m) ? m : Vector3.zero;
-                foreach (Collider b in colliders)
+                foreach (Collider b in bodies.Keys)
                 {
-                    if (a == b || !(a.isTrigger || b.isTrigger) || b.attachedRigidbody == body) continue;
+                    if (a == b || !(a.isTrigger || b.isTrigger) || bodies[b] == body) continue;
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     if (now.Contains(pair)) continue;
                     // The box a's centre must cross: b's grown by a's half size.

@@ -17,12 +17,8 @@ public delegate void Callback<T, U, V, X, Y>(T arg1, U arg2, V arg3, X arg4, Y a
 public static class Messenger
 {
     private static readonly Dictionary<string, Delegate> eventTable = new Dictionary<string, Delegate>();
-    private static readonly List<string> permanentMessages = new List<string>();
-
-    public static void MarkAsPermanent(string eventType)
-    {
-        if (!permanentMessages.Contains(eventType)) permanentMessages.Add(eventType);
-    }
+    // Every listener stays already: nothing to mark.
+    public static void MarkAsPermanent(string eventType) { }
 
     private static void Add(string eventType, Delegate handler)
     {
