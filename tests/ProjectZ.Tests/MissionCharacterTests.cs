@@ -24,23 +24,19 @@ namespace ProjectZ.Tests
             });
         }
 
-        private static List<ZombieLegacyController> Zombies() { return Game.Zombies(); }
-
-        private static void Shoot() { Game.Shoot(); }
-
         [Fact]
         public void TheTutorialMissionPlacesTheArcherWithAFullQuiverAndItsZombiesSpawnAndWalk()
         {
             ArcherController archer = StartTutorialMission();
             Assert.Equal(GameObject.FindGameObjectWithTag(Tags.ArcherMarker).transform.position, archer.transform.position);
             Assert.Equal(Loadout.Instance.CurrentBow.Quiver.Capacity.Current, archer.arrowsLeft);
-            List<ZombieLegacyController> zombies = Zombies();
+            List<ZombieLegacyController> zombies = Game.Zombies();
             Assert.Equal(2, zombies.Count);
             float before = zombies[0].transform.position.z;
             EngineHost.RunFor(1f);
             Assert.True(zombies[0].transform.position.z < before - 1f);
             EngineHost.RunFor(5f);
-            Assert.Equal(3, Zombies().Count);
+            Assert.Equal(3, Game.Zombies().Count);
         }
 
         [Fact]
@@ -48,16 +44,16 @@ namespace ProjectZ.Tests
         {
             ArcherController archer = StartTutorialMission();
             int arrows = archer.arrowsLeft;
-            Shoot();
+            Game.Shoot();
             Assert.Equal(arrows - 1, archer.arrowsLeft);
             Assert.Contains("ArrowReleased", heard);
             Assert.DoesNotContain("OutOfArrows", heard);
             archer.arrowsLeft = 1;
-            Shoot();
+            Game.Shoot();
             Assert.Equal(0, archer.arrowsLeft);
             Assert.Contains("OutOfArrows", heard);
             heard.Clear();
-            Shoot();
+            Game.Shoot();
             Assert.DoesNotContain("ArrowReleased", heard);
         }
 
@@ -67,17 +63,17 @@ namespace ProjectZ.Tests
         public void AHeadShotKillsWithTheKillCamAndABodyHitOnlyDamages()
         {
             StartTutorialMission();
-            ZombieLegacyController far = Zombies()[0];
-            Shoot();
+            ZombieLegacyController far = Game.Zombies()[0];
+            Game.Shoot();
             Assert.Equal("KillCamStart Head", heard.Last());
             EngineHost.RunFor(4f);
             Assert.False(far.Alive);
             Assert.Contains("KillCamEnd Head", heard);
 
-            ZombieLegacyController near = Zombies()[0];
+            ZombieLegacyController near = Game.Zombies()[0];
             near.transform.position = new Vector3(0f, 0f, 6f);
             heard.Clear();
-            Shoot();
+            Game.Shoot();
             EngineHost.RunFor(0.5f);
             Assert.DoesNotContain("KillCamStart None", heard);
             Assert.Equal(near.InitialHealth - Loadout.Instance.CurrentBow.Power.Current, near.Health);
@@ -94,7 +90,7 @@ namespace ProjectZ.Tests
         public void AZombieThatReachesTheSurvivorKillsIt()
         {
             StartTutorialMission();
-            ZombieLegacyController zombie = Zombies()[0];
+            ZombieLegacyController zombie = Game.Zombies()[0];
             zombie.transform.position = GameObject.FindGameObjectWithTag(Tags.Survivor).transform.position + new Vector3(0f, 0f, 1.5f);
             EngineHost.RunFor(3f);
             Assert.Equal(new[] { "TargetKilled KilledByZombie" }, heard.Where(h => h.StartsWith("Target")));
@@ -104,17 +100,17 @@ namespace ProjectZ.Tests
         public void PausingStopsTheCharactersAndResumingGoesOn()
         {
             ArcherController archer = StartTutorialMission();
-            ZombieLegacyController zombie = Zombies()[0];
+            ZombieLegacyController zombie = Game.Zombies()[0];
             Game.Touch("press panHUDScreen OnPauseButtonPress");
             Vector3 paused = zombie.transform.position;
             EngineHost.RunFor(2f);
             Assert.Equal(paused, zombie.transform.position);
-            Shoot();
+            Game.Shoot();
             Assert.DoesNotContain("ArrowReleased", heard);
             Game.Touch("press panGamePauseScreen OnButtonResumePress");
             EngineHost.RunFor(1f);
             Assert.True(zombie.transform.position.z < paused.z);
-            Shoot();
+            Game.Shoot();
             Assert.Contains("ArrowReleased", heard);
         }
 

@@ -1,13 +1,9 @@
 // Each quest type's outcome, from the start through the player's typed lines: the tutorial's
 // survivor, the first hunt's bait, and the first city's contract quests (a saved game at its fifth
 // hunt, the contract group's saved pick naming the quest) played to their end.
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Cynora.ProjectZ;
-using ProjectZ.Server;
 using UnityEngine;
 using Xunit;
 
@@ -27,46 +23,35 @@ namespace ProjectZ.Tests
         {
             heard.Clear();
             ended = null;
-            string data = Game.NewDataFolder();
             if (tutorial)
-                using (new GameServer().Start())
-                {
-                    Game.Launch(data);
-                    WaitFor(() => UnityEngine.Object.FindObjectOfType<UIRootController>()?.panBeginMissionScreen.gameObject.activeSelf == true);
-                }
-            else
             {
-                if (contract.HasValue)
-                    File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Ints\":{\"city1_hunting_currentMission\":3,\"city1_contract_Group_1_currentMission\":" + contract + "}}");
-                Game.LaunchToUIScene(data);
-                Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
-                Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
-                EngineHost.RunFor(1f);
-                if (UIRootController.Instance.panStarQuestPopupScreen.gameObject.activeSelf) Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress");
-                Game.Touch(contract.HasValue ? "press btnRegularQuestPlay OnClick" : "press btnChallengeQuestPlay OnClick");
-                EngineHost.RunFor(6f);
+                Game.StartTutorialMission(Listen);
+                return GameManager.Instance.lastMission;
             }
-            foreach (string name in new[] { "TargetKilled", "RefugeeKilled" })
-                Messenger.AddListener<TargetDeathEventArgs>(name, e => heard.Add(name + " " + e.DeathReason));
-            foreach (string name in new[] { "TargetActivityFinished", "RefugeeReachedSafety" })
-                Messenger.AddListener(name, () => heard.Add(name + ", zombies alive: " + Zombies().Count));
-            Messenger.AddListener<MissionEndEventArgs>("MissionEnded", e => ended = e);
-            Game.Touch("press btnBeginMission OnClick");
+            string data = Game.NewDataFolder();
+            if (contract.HasValue)
+                File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Ints\":{\"city1_hunting_currentMission\":3,\"city1_contract_Group_1_currentMission\":" + contract + "}}");
+            Game.LaunchToUIScene(data);
+            Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
+            Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
             EngineHost.RunFor(1f);
+            if (UIRootController.Instance.panStarQuestPopupScreen.gameObject.activeSelf) Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress");
+            Game.Touch(contract.HasValue ? "press btnRegularQuestPlay OnClick" : "press btnChallengeQuestPlay OnClick");
+            EngineHost.RunFor(6f);
+            Listen();
+            Game.BeginMission();
             return GameManager.Instance.lastMission;
         }
 
-        private static void WaitFor(Func<bool> done)
+        // What the quest's humans and its end broadcast, written down.
+        private void Listen()
         {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed.TotalSeconds < 30)
-            {
-                EngineHost.Frame();
-                Thread.Sleep(1);
-            }
+            foreach (string name in new[] { "TargetKilled", "RefugeeKilled" })
+                Messenger.AddListener<TargetDeathEventArgs>(name, e => heard.Add(name + " " + e.DeathReason));
+            foreach (string name in new[] { "TargetActivityFinished", "RefugeeReachedSafety" })
+                Messenger.AddListener(name, () => heard.Add(name + ", zombies alive: " + Game.Zombies().Count));
+            Messenger.AddListener<MissionEndEventArgs>("MissionEnded", e => ended = e);
         }
-
-        private static List<ZombieLegacyController> Zombies() { return Game.Zombies(); }
 
         private void RunToEnd(float seconds = 40f)
         {
@@ -79,7 +64,7 @@ namespace ProjectZ.Tests
         {
             for (float t = 0f; ended == null && t < 20f; t += 0.5f)
             {
-                foreach (ZombieLegacyController zombie in Zombies()) zombie.Hit(new ZombieHitInfo { damage = zombie.Health, damagedPart = ZombiePart.Head });
+                foreach (ZombieLegacyController zombie in Game.Zombies()) zombie.Hit(new ZombieHitInfo { damage = zombie.Health, damagedPart = ZombiePart.Head });
                 EngineHost.RunFor(0.5f);
             }
             Assert.True(ended.MissionSuccess);
@@ -89,7 +74,7 @@ namespace ProjectZ.Tests
         // refugees run).
         private void Attack(string tag)
         {
-            Zombies()[0].transform.position = GameObject.FindGameObjectWithTag(tag).transform.position + new Vector3(1.5f, 0f, 0f);
+            Game.Zombies()[0].transform.position = GameObject.FindGameObjectWithTag(tag).transform.position + new Vector3(1.5f, 0f, 0f);
             RunToEnd(10f);
             Assert.False(ended.MissionSuccess);
         }
