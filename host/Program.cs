@@ -503,7 +503,6 @@ namespace ProjectZ.Host
 
             var labels = new System.Collections.Generic.Dictionary<UILabel, string>();
             var panels = new System.Collections.Generic.HashSet<UIPanel>();
-            var drawn = new System.Collections.Generic.List<string>();
             string scene = Application.loadedLevelName;
             var touches = new System.Collections.Concurrent.ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) touches.Enqueue(line); }) { IsBackground = true }.Start();
