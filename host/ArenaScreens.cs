@@ -35,8 +35,6 @@ namespace ProjectZ.Host
             foreach (var (screen, field) in new[] { (typeof(UIOnlineArenaMatchMakingController), "sprtLoadingImage"), (typeof(UIOnlineArenaGameOverScreen), "sprtTrophiesLoading"),
                 (typeof(UIOnlineArenaGameOverScreen), "sprtRewardsLoading"), (typeof(UIOnlineArenaLeaderboardController), "sprtLoading") })
                 EngineHost.FieldComponents[(screen, field)] = new[] { typeof(TweenRotation) };
-            EngineHost.Prefabs[(typeof(UIHUDScreenOnlineArenaController), "prefabHUDText")] = new[] { typeof(HUDText), typeof(UIFollowTarget) };
-            EngineHost.Prefabs[(typeof(UIHUDScreenOnlineArenaController), "prefabHealthHUD")] = new[] { typeof(HUDHealth) };
             EngineHost.FieldComponents[(typeof(UIOnlineArenaGameOverScreen), "leaderboard")] = new[] { typeof(UIOnlineArenaLeaderboardController) };
             EngineHost.FieldCounts[(typeof(UIOnlineArenaLeaderboardController), "wdtUsers")] = 11;
             EngineHost.FieldComponents[(typeof(UIOnlineArenaLeaderboardController), "wdtUsers")] = new[] { typeof(UIOnlineArenaLeaderboardUserInfo) };

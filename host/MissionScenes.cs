@@ -33,10 +33,13 @@ namespace ProjectZ.Host
             EngineHost.Companions[typeof(UIRootController)] = new[] { typeof(AudioSource) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panGamePauseScreen")] = new[] { typeof(UIPauseScreenController) };
             // The HUD's controls introduction, which the HUD switches on in the tutorial, and the
-            // prefabs of its head-shot text and zombie health bar.
+            // prefabs of its head-shot text and zombie health bar (the arena's HUD has the same).
             EngineHost.FieldComponents[(typeof(UIHUDScreenController), "controlsIntroduction")] = new[] { typeof(UIControlsIntroduction) };
-            EngineHost.Prefabs[(typeof(UIHUDScreenController), "prefabHUDText")] = new[] { typeof(HUDText), typeof(UIFollowTarget) };
-            EngineHost.Prefabs[(typeof(UIHUDScreenController), "prefabHealthHUD")] = new[] { typeof(HUDHealth) };
+            foreach (Type hud in new[] { typeof(UIHUDScreenController), typeof(UIHUDScreenOnlineArenaController) })
+            {
+                EngineHost.Prefabs[(hud, "prefabHUDText")] = new[] { typeof(HUDText), typeof(UIFollowTarget) };
+                EngineHost.Prefabs[(hud, "prefabHealthHUD")] = new[] { typeof(HUDHealth) };
+            }
             EngineHost.Prefabs[(typeof(ArcherController), "arrowPrefab")] = new[] { typeof(ArrowController), typeof(ArrowDragSimulator), typeof(Rigidbody), typeof(MeshRenderer), typeof(TrailRenderer), typeof(BoxCollider) };
             // Each mission scene a region names (regions.json) is built for the mission loaded.
             var regions = (ArrayList)MiniJSON.jsonDecode(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "Regions", "regions.json")));
