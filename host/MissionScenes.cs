@@ -151,10 +151,11 @@ namespace ProjectZ.Host
         }
 
         // A character or prop prefab from the bundles, by its asset name: a zombie (its brain,
-        // walk, animation, and hit parts), a human to protect, the safehouse or a dead zombie (the
-        // scientist's sample). No survivor or supply collector controller is in the code: they,
-        // humans that stay where they are placed, hold the bait's. The scientist's animator sends
-        // the events of its collecting clips (sitting down to collect, rising done).
+        // walk, animation, and hit parts), a human to protect (with its HUD marker), the safehouse
+        // or a dead zombie (the scientist's sample). No survivor or supply collector controller is
+        // in the code: they, humans that stay where they are placed, hold the bait's. The
+        // scientist's animator sends the events of its collecting clips (sitting down to collect,
+        // rising done).
         private static void BuildCharacter(GameObject prefab)
         {
             if (prefab.name.StartsWith("dead-zombie"))
@@ -218,6 +219,7 @@ namespace ProjectZ.Host
             prefab.AddComponent<CapsuleCollider>().isTrigger = true;
             prefab.AddComponent<Rigidbody>().isKinematic = true;
             foreach (Type controller in controllers) prefab.AddComponent(controller);
+            prefab.AddComponent<HumansMarkerController>();
             GameObject detector = Place(prefab, "Arrow Hit Detector", prefab.transform.position);
             detector.AddComponent<CapsuleCollider>().isTrigger = true;
             detector.AddComponent<ArrowHitDetector>();

@@ -28,12 +28,19 @@ namespace ProjectZ.Host
             EngineHost.FieldComponents[(typeof(UIRootController), "panLoadingScreen")] = new[] { typeof(UILoadingScreenController) };
         }
 
-        // The radar the powerup finds under the UI root by its tag, hidden until it is used.
+        // The radar the powerup finds under the UI root by its tag, hidden until it is used; the UI
+        // root by the scene's name, with the HUD's zombie-info panel as its child, and the 2D UI
+        // camera by its tag (the humans' markers look them up).
         private static void LinkMissionScreens(UIRootController root)
         {
             GameObject radar = root.panHUDScreen.GetComponent<UIHUDPowerupsController>().radarObject;
             radar.tag = Tags.Radar;
             radar.SetActive(false);
+            root.name = "UI Root (2D)";
+            UIPanel zombieInfo = root.panHUDScreen.GetComponent<UIHUDScreenController>().panZombieInfoHUD;
+            zombieInfo.transform.parent = root.transform;
+            zombieInfo.name = "Panel - Zombie Info HUD";
+            NGUITools.AddChild(root.gameObject).AddComponent<Camera>().tag = Tags.UICamera2D;
         }
     }
 }

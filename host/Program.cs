@@ -357,7 +357,7 @@ namespace ProjectZ.Host
             return null;
         }
 
-        // Social sign-in, the player's name, chat and promocodes (issue 16): the social manager, the
+        // Social sign-in, the player's name, chat and promocodes: the social manager, the
         // player's profile, the promocode manager and the notification scheduler (found by its tag)
         // in UIScene, before the root (the manager hears the sign-in at AppReady); the start,
         // induction, chat, powerup reward and promocode screens carry their controllers, the

@@ -50,6 +50,15 @@ namespace ProjectZ.Tests
             Assert.Equal("2/3", hud.lbZombieCount.text);
         }
 
+        // The survivor's marker under the HUD root, with its role.
+        [Fact]
+        public void TheHUDMarksTheHumanWithItsRoleOnceTheMissionStarts()
+        {
+            StartTutorialMission();
+            UIFollowTarget marker = HUDRoot.go.GetComponentsInChildren<UIFollowTarget>().Single(follow => follow.target.tag == Tags.Survivor);
+            Assert.Equal("HUMAN", marker.GetComponentInChildren<UILabel>().text);
+        }
+
         // Level 2 needs 100 XP; a win gives 50.
         [Fact]
         public void ASuccessShowsItsOutcomeAndRewardCreditsTheWalletAdvancesTheSeriesAndLevelsUp()
