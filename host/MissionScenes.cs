@@ -52,8 +52,8 @@ namespace ProjectZ.Host
             EngineHost.AssetPrefabLoaded += BuildCharacter;
         }
 
-        // The prefabs' tags and values, once UIScene's GameManager is built, and the root of the
-        // HUD's texts under the UI root.
+        // The prefabs' tags and values (the archer's with its main camera), once UIScene's
+        // GameManager is built, and the root of the HUD's texts under the UI root.
         private static void LinkMissionPrefabs(GameManager game)
         {
             NGUITools.AddChild(UnityEngine.Object.FindObjectOfType<UIRootController>().gameObject).AddComponent<HUDRoot>().name = "HUD Root";
@@ -61,6 +61,14 @@ namespace ProjectZ.Host
             archer.tag = Tags.Player;
             archer.GetComponent<BowController>().bowId = BowShop.Instance.DefaultBow.Id;
             game.controlsPrefab.gameObject.tag = Tags.Controls;
+            // The player's view: the main camera on the archer, looking where it aims, on the
+            // host's screen.
+            GameObject eye = NGUITools.AddChild(archer);
+            eye.name = "Main Camera";
+            eye.tag = Tags.MainCamera;
+            Camera camera = eye.AddComponent<Camera>();
+            camera.pixelWidth = ScreenWidth;
+            camera.pixelHeight = ScreenHeight;
             GameObject arrow = archer.GetComponent<ArcherController>().arrowPrefab.gameObject;
             arrow.tag = Tags.Arrow;
             Rigidbody body = arrow.GetComponent<Rigidbody>();

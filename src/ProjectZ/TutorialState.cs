@@ -3,7 +3,8 @@ namespace Cynora.ProjectZ
     /// <summary>
     /// Tutorial stages in the order TutorialManager steps through them: its stored index (0 on the
     /// first run) goes up by one for each mission won and stops at WeaponsIntro. Index 0 is the
-    /// tutorial still to be played (the first tutorial mission is the controls intro); Done shares
+    /// tutorial mission still to be played; the controls introduction (TAP_THE_SCREEN) comes in the
+    /// third hunt after it and takes the bow away, so buying a weapon follows at once. Done shares
     /// WeaponsIntro's slot, so the last step is reached and kept.
     /// </summary>
     public enum TutorialState
@@ -11,9 +12,9 @@ namespace Cynora.ProjectZ
         ControlsIntro,
         NotCompleted = ControlsIntro,
         Pending = ControlsIntro,
-        TAP_THE_SCREEN,
         Archery,
         ArrowTutorial,
+        TAP_THE_SCREEN,
         BuyWeapon,
         RecommendeGearIntro,
         UprgradeIntro,

@@ -2,7 +2,8 @@
 // plain bounds of the active colliders; each frame, bodies that are not kinematic fall with gravity
 // and move by their velocity, and a collider that comes to touch another, one of them a trigger and
 // one of them moving with a Rigidbody, sends OnTriggerEnter to both objects (OnTriggerExit when they
-// part). A fast body is tested along the whole way it moved in the frame. Sphere casts hit nothing.
+// part). A fast body is tested along the whole way it moved in the frame. A sphere cast is a ray
+// that hits the bounds grown by its radius.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,19 +17,23 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity); }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return Cast(origin, 0f, direction, maxDistance); }
+
+        // A ray widened by the radius: it hits each collider's bounds grown by the radius.
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return Cast(origin, radius, direction, Mathf.Infinity); }
+
+        private static RaycastHit[] Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance)
         {
             Vector3 d = direction.normalized;
+            Vector3 grow = new Vector3(radius, radius, radius);
             var hits = new List<RaycastHit>();
             foreach (Collider c in Colliders())
             {
-                float? t = Enter(origin, d, c.Center - c.Extents, c.Center + c.Extents);
+                float? t = Enter(origin, d, c.Center - c.Extents - grow, c.Center + c.Extents + grow);
                 if (t.HasValue && t.Value <= maxDistance) hits.Add(new RaycastHit { collider = c, point = origin + d * t.Value, distance = t.Value });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
-
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return new RaycastHit[0]; }
 
         private static List<Collider> Colliders()
         {

@@ -53,14 +53,15 @@ namespace ProjectZ.Tests
         }
 
         // A first launch on a fresh data folder (or a new launch on the given one) with the tutorial
-        // done and the player's name given (unless null), from the start scene to UIScene (the start
-        // screen shown; the first launch's 100 cash and 5 gold in the wallet).
-        public static UIRootController LaunchToUIScene(string dataFolder = null, string playerName = "Player")
+        // done (or at the given step) and the player's name given (unless null), from the start
+        // scene to UIScene (the start screen shown; the first launch's 100 cash and 5 gold in the
+        // wallet).
+        public static UIRootController LaunchToUIScene(string dataFolder = null, string playerName = "Player", TutorialState tutorial = TutorialState.Done)
         {
             using (new GameServer().Start())
             {
                 Restart(dataFolder ?? NewDataFolder());
-                PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
+                PlayerPrefs.SetInt("currentTutorial", (int)tutorial);
                 if (playerName != null) UserProfile.Instance.Name = playerName;
                 EngineHost.LoadFirstScene(ProjectZ.Host.Program.FirstScene);
                 var clock = Stopwatch.StartNew();

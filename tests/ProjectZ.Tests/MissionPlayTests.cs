@@ -177,6 +177,70 @@ namespace ProjectZ.Tests
             Assert.Equal(new uint[] { 0, 0, 0 }, new[] { PowerupType.BulletTime, PowerupType.FatalArrow, PowerupType.Radar }.Select(PowerupsInventory.Instance.Count));
         }
 
+        // The controls introduction (tutorial step TAP_THE_SCREEN) in the first hunt: the look-around
+        // hint, then after the slider the aim hint, a zombie being in the main camera's view. Its
+        // mission won, the bow is taken away and the step is buying a weapon: Next leads to the
+        // induction screen.
+        [Fact]
+        public void TheControlsIntroductionEndsWithNoBowAndNextLeadsToBuyingOne()
+        {
+            Game.LaunchToUIScene(tutorial: TutorialState.TAP_THE_SCREEN);
+            Messenger.AddListener<MissionEndEventArgs>("MissionEnded", ended.Add);
+            Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
+            Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
+            EngineHost.RunFor(1f);
+            Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress", "press btnChallengeQuestPlay OnClick");
+            EngineHost.RunFor(7f);
+            Game.BeginMission();
+            UIControlsIntroduction intro = Root.panHUDScreen.GetComponent<UIHUDScreenController>().controlsIntroduction;
+            Assert.True(intro.wdtLookAroundInst.gameObject.activeSelf);
+            Game.Touch("press controlsIntroduction OnHorizontalSliderPressed");
+            Assert.Equal((false, false, true), (intro.wdtLookAroundInst.gameObject.activeSelf, intro.wdtLocateZombie.gameObject.activeSelf, intro.wdtAimInst.gameObject.activeSelf));
+
+            for (int i = 0; i < 3; i++)
+            {
+                Game.Shoot();
+                EngineHost.RunFor(3.5f);
+            }
+            EngineHost.RunFor(2f);
+            Assert.True(ended.Single().MissionSuccess);
+            Assert.Null(Loadout.Instance.CurrentBow);
+            Assert.Equal(TutorialState.BuyWeapon, TutorialManager.Instance.CurrentTutorialState);
+            Game.Touch("press wdtButtons OnBtnNextPress");
+            Assert.True(Root.panInductionScreen.gameObject.activeSelf);
+        }
+
+        // The radar, on once the tutorial's three zombies are out (placed apart, the last found the
+        // nearest): a blip for each live zombie and for the survivor; the zombie with the least time
+        // to the survivor (distance over speed) blinks, its blip alone going dark.
+        [Fact]
+        public void TheRadarShowsEachLiveZombieAndTheHumanAndBlinksTheOneWithTheLeastTimeToItsTarget()
+        {
+            StartTutorialMission(() => PowerupsInventory.Instance.AddRadar(1));
+            EngineHost.RunFor(5.5f);
+            List<ZombieLegacyController> zombies = Game.Zombies();
+            for (int i = 0; i < zombies.Count; i++)
+            {
+                zombies[i].name = "zombie" + i;
+                zombies[i].transform.position = new Vector3(0f, 0f, 30f - 10f * i);
+            }
+            Game.Touch("press panHUDScreen OnBtnRadarPress");
+            GameObject survivor = GameObject.FindGameObjectWithTag(Tags.Survivor);
+            ZombieLegacyController first = zombies.OrderBy(z => Vector3.Distance(z.transform.position, survivor.transform.position)
+                / (z.GetComponent<ZombieLegacyLocomotionController>().speed * z.GetComponent<ZombieLegacyLocomotionController>().speedMultiplier)).First();
+
+            var radar = Root.panHUDScreen.GetComponent<UIHUDPowerupsController>().radarObject.GetComponent<RadarController>();
+            UISprite[] blips = radar.blipsContainer.GetComponentsInChildren<UISprite>();
+            Assert.Equal(zombies.Select(z => "blip-" + z.name).Append("blip-" + survivor.name).OrderBy(name => name), blips.Select(blip => blip.name).OrderBy(name => name));
+            var dark = new HashSet<string>();
+            for (int i = 0; i < 30; i++)
+            {
+                EngineHost.Frame();
+                dark.UnionWith(blips.Where(blip => blip.alpha == 0f).Select(blip => blip.name));
+            }
+            Assert.Equal(new[] { "blip-" + first.name }, dark);
+        }
+
         // The first hunt, chosen on the mission screen, quit at once: its session reaches the
         // server; a target lost tells its own reason.
         [Fact]

@@ -123,12 +123,12 @@ namespace ProjectZ.Tests
             End(mission, false);
             Assert.Equal(TutorialState.ControlsIntro, tutorial.CurrentTutorialState);
             End(mission, true);
-            Assert.Equal(TutorialState.TAP_THE_SCREEN, tutorial.CurrentTutorialState);
+            Assert.Equal(TutorialState.Archery, tutorial.CurrentTutorialState);
 
             Game.Restart(data);
             tutorial = UnityPersistentSingleton<TutorialManager>.Instance;
             EngineHost.Frame();
-            Assert.Equal(TutorialState.TAP_THE_SCREEN, tutorial.CurrentTutorialState);
+            Assert.Equal(TutorialState.Archery, tutorial.CurrentTutorialState);
             for (int i = 0; i < 10; i++) End(FirstRegion.HuntingSeries.GetNextMission(), true);
             Assert.Equal(TutorialState.Done, tutorial.CurrentTutorialState);
         }
