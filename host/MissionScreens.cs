@@ -37,10 +37,11 @@ namespace ProjectZ.Host
         }
 
         // The radar the powerup finds under the UI root by its tag, hidden until it is used, with
-        // its gauge's width; the controls introduction's hints that its steps show, hidden; the UI root by the scene's name, with the HUD's zombie-info panel as
-        // its child (the screens that hide the markers hold the same panel, and the off-screen
-        // marks' anchors sit at its corners), and the 2D UI camera by its tag (the humans'
-        // markers look them up).
+        // its gauge's width; the controls introduction's hints that its steps show and the
+        // powerups screen's pop-ups (each shown with what it offers), hidden; the UI root by the
+        // scene's name, with the HUD's zombie-info panel as its child (the screens that hide the
+        // markers hold the same panel, and the off-screen marks' anchors sit at its corners), and
+        // the 2D UI camera by its tag (the humans' markers look them up).
         private static void LinkMissionScreens(UIRootController root)
         {
             GameObject radar = root.panHUDScreen.GetComponent<UIHUDPowerupsController>().radarObject;
@@ -52,7 +53,10 @@ namespace ProjectZ.Host
             zombieInfo.transform.parent = root.transform;
             zombieInfo.name = "Panel - Zombie Info HUD";
             var outOfArrows = root.panRanOutOfArrowsScreen.GetComponent<UIRanOutOfArrowsController>();
-            var powerupsIAP = root.panPowerupsScreen.GetComponent<UIPowerupsScreenBaseController>().wdtPopupIAP.GetComponent<UIPowerupsScreenIAPController>();
+            var powerups = root.panPowerupsScreen.GetComponent<UIPowerupsScreenBaseController>();
+            powerups.wdtPopupIAP.gameObject.SetActive(false);
+            powerups.wdtPopupTip.gameObject.SetActive(false);
+            var powerupsIAP = powerups.wdtPopupIAP.GetComponent<UIPowerupsScreenIAPController>();
             UnityEngine.Object.DestroyImmediate(outOfArrows.panZombieInfoHUD.gameObject);
             UnityEngine.Object.DestroyImmediate(powerupsIAP.panZombieInfoHUD.gameObject);
             outOfArrows.panZombieInfoHUD = powerupsIAP.panZombieInfoHUD = zombieInfo;
