@@ -1,7 +1,7 @@
-// The host's table for the screens of a mission being played: the HUD with its
-// powerup buttons, coarse controls, controls introduction, radar and off-screen zombie marks, the game-over screen with its parts (the
-// outcome, the reward, the buttons, the music), the level-up, powerups, powerup reward and loading
-// screens, and the session recorder in UIScene.
+// The host's table for the screens of a mission being played: the HUD with its powerup buttons,
+// coarse controls, controls introduction, radar and off-screen zombie marks, the game-over screen
+// with its parts (the outcome, the reward, the buttons, the music), the level-up, powerups,
+// powerup reward and loading screens, and the session recorder in UIScene.
 using System.Linq;
 using UnityEngine;
 using Cynora.ProjectZ;

@@ -97,6 +97,18 @@ namespace ProjectZ.Tests
             return BeginMission();
         }
 
+        // From the start screen (a bow equipped) to the first city's challenge quest, the first
+        // hunt: its scene loaded and its begin-mission button pressed.
+        public static ArcherController BeginFirstHunt()
+        {
+            Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
+            EngineHost.RunFor(1f);
+            Touch("press panStarQuestPopupScreen OnBtnDismissPress", "press btnChallengeQuestPlay OnClick");
+            EngineHost.RunFor(7f);
+            Assert.Equal("city1_bait", Application.loadedLevelName);
+            return BeginMission();
+        }
+
         public static ArcherController BeginMission()
         {
             Touch("press btnBeginMission OnClick");

@@ -187,11 +187,7 @@ namespace ProjectZ.Tests
             Game.LaunchToUIScene(tutorial: TutorialState.TAP_THE_SCREEN);
             Messenger.AddListener<MissionEndEventArgs>("MissionEnded", ended.Add);
             Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
-            Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
-            EngineHost.RunFor(1f);
-            Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress", "press btnChallengeQuestPlay OnClick");
-            EngineHost.RunFor(7f);
-            Game.BeginMission();
+            Game.BeginFirstHunt();
             UIControlsIntroduction intro = Root.panHUDScreen.GetComponent<UIHUDScreenController>().controlsIntroduction;
             Assert.True(intro.wdtLookAroundInst.gameObject.activeSelf);
             Game.Touch("press controlsIntroduction OnHorizontalSliderPressed");
@@ -251,12 +247,7 @@ namespace ProjectZ.Tests
             using (var server = new GameServer().Start())
             {
                 Loadout.Instance.CurrentBow = BowShop.Instance.DefaultBow;
-                Game.Touch("press playButtonWidget OnClick", "press wdtBtnNext OnClick");
-                EngineHost.RunFor(1f);
-                Game.Touch("press panStarQuestPopupScreen OnBtnDismissPress", "press btnChallengeQuestPlay OnClick");
-                EngineHost.RunFor(7f);
-                Assert.Equal("city1_bait", Application.loadedLevelName);
-                Game.BeginMission();
+                Game.BeginFirstHunt();
                 Assert.Equal(2, Game.Zombies().Count);
                 Game.Touch("press panHUDScreen OnPauseButtonPress", "press panGamePauseScreen OnButtonQuitPress", "press prefabTwoBtnAlertView(Clone) OnBtnTwoClick");
                 for (int i = 0; i < 200 && server.SessionRecords.Count == 0; i++)
