@@ -39,7 +39,7 @@ namespace Cynora.Behaviours
 
 			if (_instance == null) {
 				_instance = this as T;
-			} else {
+			} else if (_instance != this) {
 				// Destroys the whole duplicate GameObject, along with any other components on it.
 				Destroy (gameObject);
 			}
