@@ -98,7 +98,7 @@ namespace Cynora.GUI.AlertView
                 float a = Mathf.Clamp01(uiPanel.alpha - RealTime.deltaTime * 6f);
                 uiPanel.alpha = a;
                 uIPanel.alpha = a;
-                yield return new WaitForSeconds(0.01f);
+                yield return null;
             }
             Destroy(this.gameObject);
         }
