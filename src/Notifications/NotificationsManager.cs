@@ -362,7 +362,10 @@ namespace Cynora.Notifications
             {
                 // monitored notification was clicked
                 var notification = expiredNotificationsStore.Get(clickedNotificationId);
-                RaiseNotificationClicked(notification);
+                if (notification != null)
+                {
+                    RaiseNotificationClicked(notification);
+                }
                 
                 // reset clicked notification
                 AndroidLocalNotificationService.ResetClickedNotificationId();
