@@ -15,6 +15,8 @@ namespace Cynora.ProjectZ
         /// </summary>
         private bool isMute;
 
+        private Coroutine audioSpeedCoroutine;
+
         protected override void Awake()
         {
             base.Awake();
@@ -118,20 +120,23 @@ namespace Cynora.ProjectZ
 
         private void OnBulletTimeEnabled(BulletTimeConfig config)
         {
-            StopCoroutine("SetAudioSpeed");
+            if (audioSpeedCoroutine != null)
+                StopCoroutine(audioSpeedCoroutine);
             // Ramps pitch from its current value to 0.5 over one second.
-            StartCoroutine(SetAudioSpeed(0.5f, 1f));
+            audioSpeedCoroutine = StartCoroutine(SetAudioSpeed(0.5f, 1f));
         }
 
         private void OnBulletTimeDisabled(BulletTimeConfig config)
         {
-            StopCoroutine("SetAudioSpeed");
-            StartCoroutine(SetAudioSpeed(1f, 1f));
+            if (audioSpeedCoroutine != null)
+                StopCoroutine(audioSpeedCoroutine);
+            audioSpeedCoroutine = StartCoroutine(SetAudioSpeed(1f, 1f));
         }
 
         private void OnKillCamStart(KillCamOptions options)
         {
-            StopCoroutine("SetAudioSpeed");
+            if (audioSpeedCoroutine != null)
+                StopCoroutine(audioSpeedCoroutine);
         }
 
         private void OnKillCamArrowHit(KillCamOptions options)
@@ -170,6 +175,7 @@ namespace Cynora.ProjectZ
             Messenger.RemoveListener<BulletTimeConfig>("BulletTimeDisabled", OnBulletTimeDisabled);
             Messenger.RemoveListener<KillCamOptions>("KillCamStart", OnKillCamStart);
             Messenger.RemoveListener<KillCamOptions>("KillCamArrowHit", OnKillCamArrowHit);
+            Messenger.RemoveListener<MissionEndEventArgs>("MissionEnded", OnMissionEnd);
         }
     }
 }
