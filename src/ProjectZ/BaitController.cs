@@ -264,7 +264,7 @@ namespace Cynora.ProjectZ
                 float dirAngle = Mathf.Atan2(target.x, target.z) * 180 / Mathf.PI;
 
                 // calculate weight to give zombie
-                float weight = zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
+                float weight = outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
 
                 // calculate weighted angle
                 directionAngle += weight * dirAngle;
@@ -276,14 +276,14 @@ namespace Cynora.ProjectZ
                 float dirAngle = Mathf.Atan2(target.x, target.z) * 180 / Mathf.PI;
 
                 // calculate weight to give zombie
-                float weight = zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
+                float weight = outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
 
                 // calculate weighted angle
                 directionAngle += weight * dirAngle;
             }
 
             // normalize weighted angle
-            directionAngle /= zombieDistanceSum;
+            directionAngle /= outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum * (outerZombies.Count + innerZombies.Count - 1);
 
             // Damped over 0.25 s so the head turn eases rather than jumping each frame.
             animator.SetFloat("Direction", directionAngle, 0.25f, Time.deltaTime);
