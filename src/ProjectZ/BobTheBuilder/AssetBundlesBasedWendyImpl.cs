@@ -220,7 +220,7 @@ namespace Cynora.ProjectZ.BobTheBuilder
 				yield return getUpdatedManifestCoroutine.Coroutine;
 				var newManifest = getUpdatedManifestCoroutine.Value;
 
-				var updatedBundles = GetUpdatedBundlesList(currentManifest, newManifest).
+				var updatedBundles = newManifest == null ? new List<AssetBundlesManifestEntry>() : GetUpdatedBundlesList(currentManifest, newManifest).
 					Where(b => b.Prerequisite || File.Exists(GetBundlePath(b.BundleId)))
 					.ToList();
 
@@ -230,7 +230,7 @@ namespace Cynora.ProjectZ.BobTheBuilder
 				yield return downloadBundlesCoroutine.Coroutine;
 				var compressedBundles = downloadBundlesCoroutine.Value;
 
-				if (!ValidateCompressedBundles(compressedBundles, newManifest))
+				if (newManifest == null || !ValidateCompressedBundles(compressedBundles, newManifest))
 				{
 					CheckingForUpdates = false;
 					NetworkConnectivityIssue = true;
@@ -350,6 +350,12 @@ namespace Cynora.ProjectZ.BobTheBuilder
 				yield return null;
 			}
 
+			if (!File.Exists(downloadPath))
+			{
+				yield return null;
+				yield break;
+			}
+
 			yield return BuildManifestFromFile(downloadPath);
 		}
 
@@ -456,7 +462,15 @@ namespace Cynora.ProjectZ.BobTheBuilder
 			isDecompressing = true;
 			ThreadStart starter = delegate
 			{
-				ThreadedDecompressBundle(compressedBundlePath, destinationPath);
+				try
+				{
+					ThreadedDecompressBundle(compressedBundlePath, destinationPath);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+					isDecompressing = false;
+				}
 			};
 			var t = new Thread(starter);
 			t.Start();
@@ -637,7 +651,7 @@ namespace Cynora.ProjectZ.BobTheBuilder
 		{
 			get
 			{
-				return "Android";
+				return Application.platform == RuntimePlatform.IPhonePlayer ? "iOS" : "Android";
 			}
 		}
 
