@@ -127,11 +127,23 @@ namespace Cynora.ProjectZ.BobTheBuilder
                     // destination exists.
                     string tempFile = FileSystemHelper.Combine(cacheDirectory,
                                                 Path.GetRandomFileName());
-                    File.WriteAllBytes(tempFile, www.bytes);
-                    if (File.Exists(filePath)) {
-                        File.Delete(filePath);
+                    try {
+                        File.WriteAllBytes(tempFile, www.bytes);
+                        if (File.Exists(filePath)) {
+                            File.Delete(filePath);
+                        }
+                        File.Move(tempFile, filePath);
+                    } catch (Exception e) {
+                        Debug.LogError(String.Format("Error saving {0} : {1}",
+                                                 filePath,
+                                                 e.Message));
+                        try {
+                            if (File.Exists(tempFile)) {
+                                File.Delete(tempFile);
+                            }
+                        } catch (Exception) {
+                        }
                     }
-                    File.Move(tempFile, filePath);
                     Progress = 1f;
                     Done = true;
                 }
