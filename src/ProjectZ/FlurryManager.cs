@@ -27,9 +27,9 @@ namespace Cynora.ProjectZ
 
             string key = GetFlurryKey();
 
-            // A session starts at launch only while the tutorial is not Done. OnTutorialCompleted
+            // A session starts at launch only once the tutorial is Done. OnTutorialCompleted
             // starts one when it finishes.
-            if (UnityPersistentSingleton<TutorialManager>.Instance.CurrentTutorialState != TutorialState.Done)
+            if (UnityPersistentSingleton<TutorialManager>.Instance.CurrentTutorialState == TutorialState.Done)
             {
                 Flurry.StartSession(key);
                 Flurry.TrackSessionStartedEvent();
@@ -61,8 +61,8 @@ namespace Cynora.ProjectZ
 
         private void OnAppEnterForeground()
         {
-            // Foreground returns re-track a session start only while the tutorial is not Done.
-            if (UnityPersistentSingleton<TutorialManager>.Instance.CurrentTutorialState != TutorialState.Done)
+            // Foreground returns re-track a session start only once the tutorial is Done.
+            if (UnityPersistentSingleton<TutorialManager>.Instance.CurrentTutorialState == TutorialState.Done)
             {
                 Flurry.TrackSessionStartedEvent();
             }

@@ -112,17 +112,25 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
-        public void AFirstLaunchIsReportedToMixpanelFlurryGoogleAnalyticsAndMAT()
+        public void AFirstLaunchIsReportedToMixpanelGoogleAnalyticsAndMATAndALaunchAfterTheTutorialToFlurry()
         {
             int before = Mixpanel.Calls.Count;
-            Game.Launch(Game.NewDataFolder());
+            string folder = Game.NewDataFolder();
+            Game.Launch(folder);
             EngineHost.RunFor(0.5f);
 
             Assert.Contains("Mixpanel.Track User Registered", MixpanelSince(before));
-            foreach (string call in new[] { "com.cynora.flurry.FlurryBridge.startSession(YOUR_FLURRY_ANDROID_LIVE_KEY)", "com.cynora.flurry.FlurryBridge.trackSessionStartedEvent()",
-                "com.cynora.analytics.google.GoogleAnalyticsBridge.init(YOUR_GA_TRACKING_ID)", "com.cynora.analytics.google.GoogleAnalyticsBridge.trackSessionStartedEvent()" })
+            foreach (string call in new[] { "com.cynora.analytics.google.GoogleAnalyticsBridge.init(YOUR_GA_TRACKING_ID)", "com.cynora.analytics.google.GoogleAnalyticsBridge.trackSessionStartedEvent()" })
                 Assert.Contains(call, EngineHost.AndroidCalls);
+            Assert.DoesNotContain("com.cynora.flurry.FlurryBridge.startSession(YOUR_FLURRY_ANDROID_LIVE_KEY)", EngineHost.AndroidCalls);
             Assert.Equal(new[] { "MATBinding.Init YOUR_MAT_ADVERTISER_ID YOUR_MAT_CONVERSION_KEY", "MATBinding.MeasureSession" }, MATBinding.Log.Calls);
+
+            Game.Restart(folder);
+            PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
+            EngineHost.LoadFirstScene(Program.FirstScene);
+            EngineHost.RunFor(0.5f);
+            foreach (string call in new[] { "com.cynora.flurry.FlurryBridge.startSession(YOUR_FLURRY_ANDROID_LIVE_KEY)", "com.cynora.flurry.FlurryBridge.trackSessionStartedEvent()" })
+                Assert.Contains(call, EngineHost.AndroidCalls);
         }
 
         [Fact]
