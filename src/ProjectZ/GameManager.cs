@@ -250,6 +250,7 @@ namespace Cynora.ProjectZ
         {
             isMissionSuccessful = false;
             failureReason = connectionLost ? FailureReason.ConnectionLost : FailureReason.Quit;
+            StopCoroutine("SignalMissionStop");
             // Ends the mission at once, without the delay the other endings use.
             StopMission();
         }
