@@ -76,7 +76,7 @@ namespace Cynora.ProjectZ
 				WWWForm form = new WWWForm();		
 				// Revenue is sent as a quoted string rounded to two decimals, for example 1.994
 				// becomes "1.99".
-				string data = "{\"gameId\": \"DAU\", \"updates\":[{\"" + GetPropertyName ("revenue") + "\":\"" + System.Math.Round((double)(float)transaction.Item.PriceInBaseCurrency, 2) + "\"}]}";
+				string data = "{\"gameId\": \"DAU\", \"updates\":[{\"" + GetPropertyName ("revenue") + "\":\"" + System.Math.Round((double)(float)transaction.Item.PriceInBaseCurrency, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\"}]}";
 				form.AddField ("gameProperties", data);
 				StartCoroutine (SendData (form));
 			}
