@@ -39,7 +39,11 @@ namespace Cynora.ProjectZ
 
         private void ShowMarker()
         {
-            // Each call adds a new marker object under the HUD root, and resuming adds another.
+            // Each call replaces the previous marker object under the HUD root with a new one.
+            if (parentObject != null)
+            {
+                Destroy(parentObject);
+            }
             parentObject = NGUITools.AddChild(HUDRoot.go);
             parentObject.layer = LayerMask.NameToLayer("2D UI");
 
@@ -105,6 +109,10 @@ namespace Cynora.ProjectZ
                 Messenger.RemoveListener<MissionStartEventArgs>("MissionStarted", OnMissionStart);
             }
             Messenger.RemoveListener("GameResumed", OnGameResume);
+            if (parentObject != null)
+            {
+                Destroy(parentObject);
+            }
         }
     }
 }
