@@ -37,11 +37,11 @@ namespace Cynora.ProjectZ.IAP
             }
             else if (this.FatalArrowUnits == greatestQty)
             {
-                return PowerupType.BulletTime;
+                return PowerupType.FatalArrow;
             }
             else
             {
-                return PowerupType.BulletTime;
+                return PowerupType.Radar;
             }
         }
 
