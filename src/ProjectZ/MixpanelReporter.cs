@@ -1644,7 +1644,7 @@ namespace Cynora.ProjectZ
 
 		void OnOnlineArenaQuestEnded (Mission quest, int tierNumber, bool success)
 		{
-			bool powerupsUsed = isRadarUsed && isFatalUsed && isBullerTimeUsed;
+			bool powerupsUsed = isRadarUsed || isFatalUsed || isBullerTimeUsed;
 			TrackOnlineArenaQuestEnded (quest, tierNumber, success, IsChallengeAccepted (quest), powerupsUsed,
 			                            isRadarUsed, isFatalUsed, isBullerTimeUsed);
 			// Each flag converts to 0 or 1. For example, radar plus kill shot gives 2.
