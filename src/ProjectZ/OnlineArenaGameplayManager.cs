@@ -149,7 +149,7 @@ namespace Cynora.ProjectZ
 					opponenMetadata = PlayerMetadata.CreateFromSession(sessionData);
                     RegisterForCallbacks();
 				}
-				else if(Convert.ToInt32(sessionData["failureType"]) == (int)SessionFetchFailureReason.NoOpponentFound)
+				else if(sessionData != null && Convert.ToInt32(sessionData["failureType"]) == (int)SessionFetchFailureReason.NoOpponentFound)
 				{
 					OnlineArenaManager.Instance.OnlineArenaGameInstance.RefreshQuestForTier(tierNumber);
 				}
