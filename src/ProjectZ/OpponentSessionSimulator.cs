@@ -74,7 +74,7 @@ namespace Cynora.ProjectZ
 			zombieDeathsTimeline = BuildZombieDeathsTimeline(sessionData);
 			powerActivationsTimeline = BuildPowerupActivations(sessionData);
 			questEndEvent = ExtractQuestEndEvent(sessionData);
-			questEndTime = Convert.ToSingle(questEndEvent["time"]);
+			questEndTime = questEndEvent != null ? Convert.ToSingle(questEndEvent["time"]) : 0f;
 		}
         /// <summary>
         /// Replay starts only once the mission starts, so recorded times line up with the player's
