@@ -155,6 +155,8 @@ namespace Cynora.ProjectZ
 			audioSource.clip = null;
 
 			Messenger.RemoveListener<KillCamOptions> ("KillCamStart", OnKillCamStart);
+			Messenger.RemoveListener<MissionStartEventArgs> ("MissionStarted", OnMissionStart);
+			Messenger.RemoveListener<MissionEndEventArgs> ("MissionEnded", OnMissionEnd);
 		}
 
 		void OnKillCamStart (KillCamOptions options)
@@ -162,6 +164,7 @@ namespace Cynora.ProjectZ
 			// Checks stay off after this until the component is enabled again and the target is
 			// re-resolved.
 			StopAllCoroutines ();
+			SetAlertClip (false);
 			wdtProximityAlert.alpha = 0f;
 			isMissionRunning = false;
 		}
