@@ -79,6 +79,7 @@ namespace Cynora.ProjectZ
         {
             // The snapshot is built before deregistering, and it shares the calculator's set and
             // list.
+            StoreAliveZombies();
             QuestEndStats = new QuestEndStats(zombiesKilledCount, 
                                          zombieHeadshotCount, 
                                          arrowsRefills, 
