@@ -43,7 +43,8 @@ namespace Cynora.ProjectZ
             if (Started == false)
                 return;
             Started = false;
-            elapsedTime += multiplier * (Time.time - startTime);
+            if (!Paused)
+                elapsedTime += multiplier * (Time.time - startTime);
         }
 
         private void Pause ()
@@ -52,7 +53,8 @@ namespace Cynora.ProjectZ
                 return;     
             // Banks the time so far. Resume then moves startTime so that the paused span is not
             // counted.
-            elapsedTime += multiplier * (Time.time - startTime);
+            if (Started)
+                elapsedTime += multiplier * (Time.time - startTime);
             Paused = true;
         }
         
@@ -89,7 +91,8 @@ namespace Cynora.ProjectZ
 
         private void OnBulletTimeDisabled (BulletTimeConfig config)
         {
-            elapsedTime += multiplier * (Time.time - startTime);
+            if (!Paused)
+                elapsedTime += multiplier * (Time.time - startTime);
             startTime = Time.time;
             multiplier = 1.0f;
         }
