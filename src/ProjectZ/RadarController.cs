@@ -77,8 +77,13 @@ namespace Cynora.ProjectZ
             }
             else
             {
-                // Halts the blink coroutine. blinkingBlip is kept.
+                // Halts the blink coroutine, restores full opacity and forgets blinkingBlip.
                 StopAllCoroutines();
+                if (blinkingBlip != null)
+                {
+                    blinkingBlip.GetComponent<UISprite>().alpha = 1f;
+                    blinkingBlip = null;
+                }
             }
 
             // Make archer focus face the right direction.
@@ -319,7 +324,7 @@ namespace Cynora.ProjectZ
 
         private GameObject GetCorrespondingBlip (GameObject zombie){
             // Returns a blip only for a mapped zombie that is still alive.
-            if (zombieToBlipMapper.ContainsKey(zombie) && zombie.GetComponent<ZombieLegacyController>().Alive){
+            if (zombie != null && zombieToBlipMapper.ContainsKey(zombie) && zombie.GetComponent<ZombieLegacyController>().Alive){
                 return zombieToBlipMapper[zombie];
             }
             
