@@ -135,7 +135,7 @@ namespace Cynora.ProjectZ
         {
             // samples reaches zero as soon as the last one is chosen as a target, not when it is
             // collected.
-            if (otherCollider.CompareTag(Tags.ScientistFinalTarget) && samples.Count == 0)
+            if (otherCollider.CompareTag(Tags.ScientistFinalTarget) && samples.Count == 0 && currentSample == null)
             {
                 Messenger.Broadcast("TargetActivityFinished");
                 return;
@@ -154,10 +154,9 @@ namespace Cynora.ProjectZ
             }
 
             // sample
-            if (otherCollider.transform.CompareTag(Tags.Sample))
+            if (otherCollider.transform.CompareTag(Tags.Sample) && otherCollider.transform == currentSample)
             {
-                // Touching any Sample-tagged collider starts collecting, not only the current
-                // target.
+                // Only touching the current target sample starts collecting.
                 animator.SetBool("Collect", true);
                 return;
             }
