@@ -103,6 +103,8 @@ namespace Cynora.ProjectZ
             // stoppingDistance used in AgentStopping.
             if (Vector3.Distance(myTransform.position, target.position) <= stoppingDistance)
                 agent.Stop();
+            else
+                agent.Resume();
 
             if (AgentDone())
             {
