@@ -85,6 +85,9 @@ namespace Cynora.ProjectZ
 			Stopwatch stopWatch = new Stopwatch ();
 			TickableState state = new TickableState (tickable, stopWatch);
 			stopWatch.Start (0);
+			if (Paused) {
+				stopWatch.Pause ();
+			}
 			tickables.Add (state);
 		}
 
