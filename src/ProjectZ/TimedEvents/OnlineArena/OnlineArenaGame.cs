@@ -82,8 +82,9 @@ namespace Cynora.ProjectZ.TimedEvents.OnlineArena
 			Hashtable cityTierData = tierQuests[cityKey] as Hashtable;
 
 			if(tierNum == MAX_TIER) {
-				Hashtable data = cityTierData[tierKey] as Hashtable;
-				return GetQuest(cityNum, Convert.ToInt32(data["to"]));
+				// Tier 10 holds the expanded from/to list, whose end value is one past its largest entry.
+				ArrayList data = cityTierData[tierKey] as ArrayList;
+				return GetQuest(cityNum, data.Cast<int>().Max() + 1);
 			}
 			else {
 				ArrayList quests = cityTierData[tierKey] as ArrayList;
