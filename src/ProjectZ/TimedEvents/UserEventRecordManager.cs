@@ -89,7 +89,7 @@ namespace Cynora.ProjectZ.TimedEvents
 			if (success) {
 				var json = MiniJSON.jsonDecode (responseText) as Hashtable;
 				// A parse failure is reported the same way as a network error.
-				if (MiniJSON.lastDecodeSuccessful ()) {
+				if (MiniJSON.lastDecodeSuccessful () && json != null && json ["userRecord"] is Hashtable) {
 					// Got the user record.
 					var userEventRecord = BuildOnlineArenaUserEventRecord(json["userRecord"] as Hashtable);
 					RaiseOnlineArenaUserRecordFetched (true, userEventRecord);
@@ -107,12 +107,12 @@ namespace Cynora.ProjectZ.TimedEvents
 			if (success) {
 				var json = MiniJSON.jsonDecode (responseText) as Hashtable;
 
-				if (MiniJSON.lastDecodeSuccessful ()) {
+				if (MiniJSON.lastDecodeSuccessful () && json != null && json ["userRecord"] is Hashtable && json ["rewards"] is Hashtable) {
 					// Got the user record and rewards.
 					var userEventRecord = BuildOnlineArenaUserEventRecord (json ["userRecord"] as Hashtable);
 					var rewardsJson = json ["rewards"] as Hashtable;
 					var gameRewards = new Rewards (rewardsJson ["gameReward"] as Hashtable);
-					var tierRewards = (rewardsJson ["tierReward"] as ArrayList).Cast<int> ().ToList ();
+					var tierRewards = (rewardsJson ["tierReward"] as ArrayList).Cast<object> ().Select (r => Convert.ToInt32 (r)).ToList ();
 					RaiseOnlineArenaUserRecordUpdated (true, userEventRecord, gameRewards, tierRewards);
 				} else {
 					// You shouldn't be here (can't parse json).
