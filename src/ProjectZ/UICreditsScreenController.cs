@@ -28,6 +28,7 @@ namespace Cynora.ProjectZ
 
 		private void OnDragStart()
 		{
+			StopCoroutine("StartTweenPosition");
 			tweenPosition.enabled = false;
 		}
 
