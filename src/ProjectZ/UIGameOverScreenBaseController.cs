@@ -70,6 +70,8 @@ namespace Cynora.ProjectZ
 		
 		private void OnDisable ()
 		{
+			Messenger.RemoveListener("LevelUp", OnLevelUp);
+
 			DisableAllWidgets();
 			
 			wdtBtnBack.gameObject.SetActive(true);
