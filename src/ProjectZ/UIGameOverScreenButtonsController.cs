@@ -246,6 +246,9 @@ namespace Cynora.ProjectZ
 					rootController.panGameOverScreen.gameObject.SetActive (false);
 					rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 					Behaviours.UnityPersistentSingleton<UIRootController>.Instance.panStarterPackScreen.gameObject.SetActive (true);
+				} else {
+					rootController.panGameOverScreen.gameObject.SetActive (false);
+					rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 				}
 			} else if (mission.Region.Number == 1 && mission.Number == 1 && mission.Series.Type == SeriesType.TrophySeries) {
 				rootController.panGameOverScreen.gameObject.SetActive (false);

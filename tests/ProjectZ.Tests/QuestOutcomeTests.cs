@@ -141,7 +141,8 @@ namespace ProjectZ.Tests
         }
 
         // The scientist takes both samples (7 s each) and walks to its final target while the
-        // zombies are still on their way.
+        // zombies are still on their way; with the starter pack's offer already running, the
+        // game-over screen's Next leads back to the quests.
         [Fact]
         public void TheScientistQuestIsWonAtTheFinalTargetAfterTheSamplesAndLostWithTheScientist()
         {
@@ -151,6 +152,10 @@ namespace ProjectZ.Tests
             Assert.True(ended.MissionSuccess);
             Assert.Equal(new[] { "TargetActivityFinished, zombies alive: 2" }, heard);
             Assert.True(Time.time - start > 14f);
+            StarterPackManager.Instance.ActivateStarterPack();
+            EngineHost.RunFor(6f);
+            Game.Touch("press wdtButtons OnBtnNextPress");
+            Assert.True(UIRootController.Instance.panLevelSelectionScreen.gameObject.activeSelf);
 
             Play(Scientist);
             Attack(Tags.Scientist);
