@@ -18,6 +18,7 @@ namespace Cynora.ProjectZ
 		public TweenPosition tweenPositionMissionReward;
 		public TweenPosition tweenPositionRewardBox;
 		GameManager GameManager;
+		MissionReward pendingReward;
 
 		void Awake ()
 		{
@@ -64,6 +65,7 @@ namespace Cynora.ProjectZ
 			tweenPositionRewardBox.PlayForward ();
 			tweenPositionMissionReward.PlayForward ();
 			tweenPositionHeadshotReward.PlayForward ();
+			pendingReward = GameManager.lastMissionReward;
 			StartCoroutine (ShowTotalRewardAnimatinos (0, (int)GameManager.lastMissionReward.TotalReward));
 		}
 
@@ -101,13 +103,22 @@ namespace Cynora.ProjectZ
 			// Make sure the value always ends up the exact target position
 			SetTotalRewardText (toValue);
 			// Cash is deposited only after the count-up finishes. If the object is disabled before
-			// then, the coroutine stops and this line is not reached.
+			// then, the coroutine stops and OnDisable deposits it instead.
 			DepositTotalReward ();
 		}
 
 		void DepositTotalReward ()
 		{
-			Wallet.Instance.DepositCash (GameManager.lastMissionReward.TotalReward, false);
+			if (pendingReward == null)
+				return;
+			uint totalReward = pendingReward.TotalReward;
+			pendingReward = null;
+			Wallet.Instance.DepositCash (totalReward, false);
+		}
+
+		void OnDisable ()
+		{
+			DepositTotalReward ();
 		}
 
 		void OnMissionEnd (MissionEndEventArgs e)
