@@ -71,10 +71,11 @@ namespace Cynora.ProjectZ
 			firstPack = GetBestFitPack (packs, requiredAmount);
 			int amount = firstPack.Units;
 			// Looks for a larger pack with a positive discount. Each pass asks for one more unit
-			// than the last candidate, so the loop stops only when such a pack is found.
+			// than the last candidate, so the loop stops when such a pack is found or no larger pack is left.
 			do
 			{
 				secondPack = GetBestFitPack (packs, amount + 1);
+				if (secondPack.Units <= amount) break;
 				amount = secondPack.Units + 1;
 			} while (secondPack.GetDiscountPercentage () <= 0);
 			lbFirstOfferHeader.text = Localization.Get(firstPack.Title).ToUpper();
@@ -124,6 +125,7 @@ namespace Cynora.ProjectZ
 			do
 			{
 				secondPack = GetBestFitPack (packs, amount + 1);
+				if (secondPack.Units <= amount) break;
 				amount = secondPack.Units + 1;
 			} while (secondPack.GetDiscountPercentage () <= 0);
 			lbFirstOfferHeader.text = Localization.Get(firstPack.Title.ToUpper());
