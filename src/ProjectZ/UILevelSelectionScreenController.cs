@@ -508,7 +508,7 @@ namespace Cynora.ProjectZ
         /// </summary>
         void OnNextRegionButtonPress()
         {
-            selectedRegionIndex = Mathf.Min(selectedRegionIndex + 1, regions.Count);
+            selectedRegionIndex = Mathf.Min(selectedRegionIndex + 1, regions.Count - 1);
             sprtPreviousRegionButton.gameObject.SetActive(true);
             regionMaps[selectedRegionIndex].SendMessage("OnClick");
         }
@@ -543,6 +543,8 @@ namespace Cynora.ProjectZ
             {
                 Destroy(alertBoxSprite.gameObject);
             }
+
+            parentGrid.GetComponent<UICenterOnChild>().onCenter -= new UICenterOnChild.OnCenterCallback(OnCenterOnChild);
 
             CurrentRegionGameObject = null;
             Messenger.Broadcast("ScreenDisabled", ScreenCode.LevelSelectionScreen.FriendlyName);
