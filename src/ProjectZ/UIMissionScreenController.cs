@@ -149,6 +149,10 @@ namespace Cynora.ProjectZ
             sprtNotifyMeBtn.gameObject.SetActive(false);                
 
 			parentScrollView.enabled = true;
+
+			parentGrid.GetComponent<UICenterOnChild>().onCenter -= OnCenterOnChild;
+
+			Messenger.RemoveListener("StarterPackExpired", OnStarterPackExpired);
 				
 			Messenger.Broadcast<string>("ScreenDisabled", ScreenCode.LevelSelectionScreen.FriendlyName);
 		}
