@@ -70,6 +70,7 @@ namespace Cynora.ProjectZ
 		/// </summary>
 		private void OnEnable()
 		{
+			sessionSuccessfullyFetched = false;
 			RegisterForCallbacks();
 			wendy = Wendy.Instance.GetAssetBundleRef(AssetBundleId.UIAssets);
 			SetStateWaitingForOpponent();
