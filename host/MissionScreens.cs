@@ -32,6 +32,9 @@ namespace ProjectZ.Host
             EngineHost.FieldComponents[(typeof(UIRootController), "panPowerupsScreen")] = new[] { typeof(UIPowerupsScreenBaseController) };
             EngineHost.FieldComponents[(typeof(UIPowerupsScreenBaseController), "wdtPopupTip")] = new[] { typeof(UIPowerupsScreenTipsController) };
             EngineHost.FieldComponents[(typeof(UIPowerupsScreenBaseController), "wdtPopupIAP")] = new[] { typeof(UIPowerupsScreenIAPController) };
+            // A combo pack's icon, its texture and its count, one for each powerup type.
+            foreach (string field in new[] { "wdtComboPackPowerupIcons", "txrComboPowerupsIcons", "lbComboPowerupsUnits" })
+                EngineHost.FieldCounts[(typeof(UIPowerupsScreenIAPController), field)] = 3;
             EngineHost.FieldComponents[(typeof(UIRootController), "panPowerupRewardScreen")] = new[] { typeof(UIPowerupAwardScreenController) };
             EngineHost.FieldComponents[(typeof(UIRootController), "panLoadingScreen")] = new[] { typeof(UILoadingScreenController) };
         }

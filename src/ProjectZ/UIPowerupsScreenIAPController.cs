@@ -297,6 +297,10 @@ namespace Cynora.ProjectZ
             UnityPersistentSingleton<IAPManager>.Instance.Store.PurchaseSucceeded -= OnPurchaseSucceeded;
             wdtSinglePack.gameObject.SetActive(false);
             wdtComboPack.gameObject.SetActive(false);
+            foreach (UIWidget icon in wdtComboPackPowerupIcons)
+            {
+                icon.gameObject.SetActive(false);
+            }
             wdtBuyPopup.gameObject.SetActive(false);
             wdtAlertPopup.gameObject.SetActive(false);
             Messenger.Broadcast("PromptedForIAP");
