@@ -35,6 +35,7 @@ namespace Cynora.ProjectZ
             // Stored before activation because OnEnable reads it. If it was never set, the enum's
             // default value is used.
             this.powerupType = powerupType;
+            enabled = true;
             gameObject.SetActive(true);
         }
         
