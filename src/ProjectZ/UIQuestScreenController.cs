@@ -285,13 +285,18 @@ namespace Cynora.ProjectZ
 			
 			// Remembers the centered page so the next OnEnable returns to it. This needs a
 			// centered object to exist.
-			city	=	RegionManager.Instance.GetRegion(centeredGameObject.GetComponent<UICityWidgetController>().cityId);
+			if(centeredGameObject != null)
+			{
+				city	=	RegionManager.Instance.GetRegion(centeredGameObject.GetComponent<UICityWidgetController>().cityId);
+			}
 			
 			Messenger.Broadcast<string>("ScreenDisabled", ScreenCode.LevelSelectionScreen.FriendlyName);
 			
 			parentGrid.GetComponent<UICenterOnChild>().enabled	=	false;
 			
 			parentGrid.GetComponent<UICenterOnChild>().onCenter	-=	OnCenterOnChild;
+			
+			Messenger.RemoveListener("StarterPackExpired", OnStarterPackExpired);
 		}
 	}
 }
