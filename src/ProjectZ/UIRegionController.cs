@@ -102,6 +102,7 @@ namespace Cynora.ProjectZ
         private Mission huntingSeriesMission;
         private Mission contractKillingSeriesMission;
         private GameObject recommededGearInfoBox;
+        private bool trophySeriesScreenPending;
         
         void OnEnable()
         {
@@ -379,6 +380,9 @@ namespace Cynora.ProjectZ
 
         void OnTrophySeriesPlayButtonPress()
         {          
+            if (trophySeriesScreenPending)
+                return;
+
             // Stamina is checked before gear. With too little stamina, the gear check never runs.
             if (EnergyManager.Instance.CurrentEnergyUnits < trophySeriesMission.Energy)
             {
@@ -396,6 +400,7 @@ namespace Cynora.ProjectZ
             {
                 // Energy is consumed immediately, but the trophy screen only opens two seconds
                 // later through the coroutine.
+                trophySeriesScreenPending = true;
                 StartCoroutine("ShowTrophySeriesScreen");
                 EnergyManager.Instance.ConsumeEnergy(trophySeriesMission.Energy);
             }
@@ -411,6 +416,7 @@ namespace Cynora.ProjectZ
         {
             yield return new WaitForSeconds(2f);
 
+            trophySeriesScreenPending = false;
             uiRootController.panTrophySeriesScreen.GetComponent<UIRegionTrophySeriesController>().SetData(trophySeriesMission, UIRegionTrophySeriesController.TrophySeriesScreenState.PreMission);
             uiRootController.panStatusBarScreen.gameObject.SetActive(false);
             uiRootController.panLevelSelectionScreen.gameObject.SetActive(false);            
@@ -567,6 +573,7 @@ namespace Cynora.ProjectZ
             wdtInst.gameObject.SetActive(false);
 
             Destroy(recommededGearInfoBox);
+            trophySeriesScreenPending = false;
 
             Messenger.Broadcast("ScreenDisabled", ScreenCode.LevelSelectionScreen.FriendlyName);
             uiRootController.panLevelSelectionScreen.transform.EnableBoxCollidetsInChildren();
