@@ -22,7 +22,7 @@ namespace Cynora.ProjectZ
 		public void SetTrophies(int trophyCount)
 		{
 			rewards = Behaviours.UnityPersistentSingleton<OnlineArenaManager>.Instance.OnlineArenaRewardManagerInstance.GetRewardForTrophy(trophyCount);
-			availableRewards.Clear();
+			availableRewards = new Dictionary<EventRewardType, object>();
 
 			// With no rewards for this trophy count the dictionary stays empty, and
 			// SetRewardWidgets shows a tier label instead.
@@ -36,6 +36,7 @@ namespace Cynora.ProjectZ
 			wdtOneReward.gameObject.SetActive(false);
 			wdtTwoRewards.gameObject.SetActive(false);
 			wdtThreeRewards.gameObject.SetActive(false);
+			wdtFourRewards.gameObject.SetActive(false);
 
 			lbTierNumber.gameObject.SetActive(false);
 
@@ -91,6 +92,9 @@ namespace Cynora.ProjectZ
 					break;
 				case 3:
 					wdtThreeRewards.GetComponent<UIRewardPopupController>().ShowPopup(trophyCount);
+					break;
+				case 4:
+					wdtFourRewards.GetComponent<UIRewardPopupController>().ShowPopup(trophyCount);
 					break;
 			}
 		}
