@@ -50,6 +50,12 @@ namespace Cynora.ProjectZ
 		/// <param name="bow">Bow.</param>
 		public void UpdateStatelayout(Bow bow)
 		{
+			int bowIndex = Loadout.Instance.OwnedBows.IndexOf(bow);
+			if(bowIndex >= 0)
+			{
+				selectedBowIndex = bowIndex;
+			}
+
 			// A bow that is neither current nor owned leaves the buttons as they were.
 			if(Loadout.Instance.CurrentBow == bow)
 			{
