@@ -380,8 +380,8 @@ namespace Cynora.ProjectZ
             {
                 wdtActivationTimer.gameObject.SetActive(true);
                 TimeSpan timeSpan = TimeSpan.FromSeconds(activationTime);
-                // Hours are not shown, so 3700 seconds reads "1m : 40s".
-                lbActivationTime.text = string.Format("{0:D1}m : {1:D2}s", timeSpan.Minutes, timeSpan.Seconds);
+                // Hours are counted in the minutes, so 3700 seconds reads "61m : 40s".
+                lbActivationTime.text = string.Format("{0:D1}m : {1:D2}s", (int) timeSpan.TotalMinutes, timeSpan.Seconds);
             }
             else
             {
@@ -475,7 +475,7 @@ namespace Cynora.ProjectZ
             while (time > 0)
             {
                 TimeSpan timeSpan = TimeSpan.FromSeconds(time);
-                lbActivationTime.text = string.Format("{0:D1}m : {1:D2}s", timeSpan.Minutes, timeSpan.Seconds);
+                lbActivationTime.text = string.Format("{0:D1}m : {1:D2}s", (int) timeSpan.TotalMinutes, timeSpan.Seconds);
 
                 yield return new WaitForSeconds(1);
 
