@@ -175,6 +175,8 @@ namespace Cynora.ProjectZ
         private void OnRadarDeactivated()
         {
             showOffScreenIndicator = false;
+            ResetPool();
+            CleanPool();
         }
 
         /// <summary>
