@@ -53,6 +53,8 @@ namespace Cynora.ProjectZ
 
         private ZombieLegacyLocomotionController locomotionController;
 
+        private Coroutine inTransitionCoroutine;
+
         public float AnimationSpeed {
             get {
                 return animationSpeed;
@@ -166,7 +168,9 @@ namespace Cynora.ProjectZ
         }
 
         protected void TransitionToAnimationState(ZombieLegacyAnimationTransition transition) {
-            StopCoroutine ("SetInTransitionForTime");
+            if (inTransitionCoroutine != null) {
+                StopCoroutine (inTransitionCoroutine);
+            }
 
             PreviousState = CurrentState;
             CurrentState = transition.NextState;
@@ -176,7 +180,7 @@ namespace Cynora.ProjectZ
             if (PreviousState == ZombieAnimationState.LocomotionIdle && CurrentState == ZombieAnimationState.LocomotionMove) {
                 InTransition = false;
             } else {
-                StartCoroutine(SetInTransitionForTime(transition.Duration));
+                inTransitionCoroutine = StartCoroutine(SetInTransitionForTime(transition.Duration));
             }
 
             PlayCurrentAnimation(transition.Mode);
