@@ -113,8 +113,11 @@ namespace Cynora.Timers
         /// </remarks>
         public void Stop()
         {
+            if (this.State == TimerState.Running)
+            {
+                elapsedTime += Convert.ToSingle((DateTime.Now - lastSavedDate).TotalSeconds);
+            }
             this.State = TimerState.Expired;
-            elapsedTime += Convert.ToSingle((DateTime.Now - lastSavedDate).TotalSeconds);
             StopTimerStateCoroutine();
             // Clearing the reference makes a later StopTimerStateCoroutine do nothing.
             timerStateCoroutine = null;
