@@ -19,6 +19,7 @@ namespace Cynora.Timers
 
         private string name;
         private IDictionary<int, Timer> storedTimers = new Dictionary<int, Timer>();
+        private Coroutine periodicWriteCoroutine;
         private static char[] separator = new[] { '|' };
         /// <summary>
         /// Static, so every store shares one persistent store.
@@ -31,7 +32,7 @@ namespace Cynora.Timers
             RetrieveTimersFromStore();
             // Every stored timer is rewritten once a second, so saved state lags by up to about
             // one second.
-            UnityPersistentSingleton<CoroutineScheduler>.Instance.StartCoroutine(WriteAllTimersToStorePeriodically());
+            periodicWriteCoroutine = UnityPersistentSingleton<CoroutineScheduler>.Instance.StartCoroutine(WriteAllTimersToStorePeriodically());
         }
 
         public int Count { get { return storedTimers.Count;} }
@@ -65,7 +66,7 @@ namespace Cynora.Timers
         /// </summary>
         public void RemoveAll()
         {
-            UnityPersistentSingleton<CoroutineScheduler>.Instance.StopAllCoroutines();
+            UnityPersistentSingleton<CoroutineScheduler>.Instance.StopCoroutine(periodicWriteCoroutine);
             // Remove(int) deletes only the stored key and leaves the dictionary unchanged, so
             // enumerating Keys here is allowed. Clear runs afterwards.
             foreach (int id in storedTimers.Keys)
@@ -73,6 +74,7 @@ namespace Cynora.Timers
                 Remove(id);
             }
             storedTimers.Clear();
+            periodicWriteCoroutine = UnityPersistentSingleton<CoroutineScheduler>.Instance.StartCoroutine(WriteAllTimersToStorePeriodically());
         }
 
         /// <summary>
