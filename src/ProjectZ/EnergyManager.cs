@@ -286,6 +286,7 @@ namespace Cynora.ProjectZ
         {
             Messenger.RemoveListener("AppPausing", OnAppPausing);
             Messenger.RemoveListener("AppResuming", OnAppResuming);
+            Messenger.RemoveListener("LevelUp", OnLevelUp);
         }
     }
 }
