@@ -56,7 +56,6 @@ namespace Cynora.ProjectZ {
             Messenger.Broadcast<string>("ScreenEnabled", ScreenCode.StarterPackScreen.FriendlyName);
             Messenger.AddListener("StarterPackPurchased", OnStarterPackPurchased);
             Messenger.AddListener("StarterPackExpired", OnStarterPackExpired);
-            Messenger.AddListener("StarterPackPurchased", OnStarterPackPurchased);
         }
 
         private void LoadStarterPack(LimitedDurationPack starterPack) {
@@ -104,6 +103,7 @@ namespace Cynora.ProjectZ {
 
             Messenger.Broadcast<string>("ScreenDisabled", ScreenCode.StarterPackScreen.FriendlyName);
             Messenger.RemoveListener("StarterPackPurchased", OnStarterPackPurchased);
+            Messenger.RemoveListener("StarterPackExpired", OnStarterPackExpired);
         }
 	}
 }
