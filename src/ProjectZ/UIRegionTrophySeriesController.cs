@@ -361,12 +361,12 @@ namespace Cynora.ProjectZ
 		
 		private void ShowCheckMarkAnimtion(UISprite sprite)
 		{
-			TweenPosition retoo = sprite.GetComponent<TweenPosition>();
+			TweenPosition checkMarkTween = sprite.GetComponent<TweenPosition>();
 
-			retoo.ResetToBeginning();
-			retoo.gameObject.SetActive(true);
+			checkMarkTween.ResetToBeginning();
+			checkMarkTween.gameObject.SetActive(true);
 
-			retoo.PlayForward();
+			checkMarkTween.PlayForward();
 		}
 		
 		private void ShowQuestSelectionAnimation(UITexture txrIcon, int height, int width)
