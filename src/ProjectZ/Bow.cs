@@ -172,7 +172,7 @@ namespace Cynora.ProjectZ
 			if (model == null)
 			{
 				IAssetBundleRef assetBundle = Wendy.Instance.GetAssetBundleRef(AssetBundleId.Characters);
-				model = (GameObject) Object.Instantiate(assetBundle.LoadAsset<GameObject>(modelPath));
+				model = Object.Instantiate(assetBundle.LoadAsset<GameObject>(modelPath));
 				Wendy.Instance.ReleaseAssetBundleRef(assetBundle);
 			}
 
