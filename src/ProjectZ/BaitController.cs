@@ -244,7 +244,8 @@ namespace Cynora.ProjectZ
         private void LookTowardsZombies()
         {
             // early out if no zombies detected
-            if (outerZombies.Count + innerZombies.Count == 0)
+            int zombieCount = outerZombies.Count + innerZombies.Count;
+            if (zombieCount == 0)
                 return;
 
             // get the total distance to all zombies
@@ -264,7 +265,7 @@ namespace Cynora.ProjectZ
                 float dirAngle = Mathf.Atan2(target.x, target.z) * 180 / Mathf.PI;
 
                 // calculate weight to give zombie
-                float weight = outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
+                float weight = zombieCount == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
 
                 // calculate weighted angle
                 directionAngle += weight * dirAngle;
@@ -276,14 +277,14 @@ namespace Cynora.ProjectZ
                 float dirAngle = Mathf.Atan2(target.x, target.z) * 180 / Mathf.PI;
 
                 // calculate weight to give zombie
-                float weight = outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
+                float weight = zombieCount == 1 ? 1f : zombieDistanceSum - Vector3.Distance(transform.position, zombie.position);
 
                 // calculate weighted angle
                 directionAngle += weight * dirAngle;
             }
 
             // normalize weighted angle
-            directionAngle /= outerZombies.Count + innerZombies.Count == 1 ? 1f : zombieDistanceSum * (outerZombies.Count + innerZombies.Count - 1);
+            directionAngle /= zombieCount == 1 ? 1f : zombieDistanceSum * (zombieCount - 1);
 
             // Damped over 0.25 s so the head turn eases rather than jumping each frame.
             animator.SetFloat("Direction", directionAngle, 0.25f, Time.deltaTime);
