@@ -18,13 +18,10 @@ namespace Cynora.ProjectZ
 
 		public void ShowPopup(int trophies)
 		{
-			availableRewards = new Dictionary<TimedEvents.EventRewardType, object>();
 			lbTrophies.text = trophies.ToString();
 
 			OnlineArenaManager OnlineArenaManagerInstance = Behaviours.UnityPersistentSingleton<OnlineArenaManager>.Instance;
 
-			// This replaces the field with the reward's own dictionary, so the fresh dictionary
-			// above only drops the reference to the previous set.
 			availableRewards = OnlineArenaManagerInstance.OnlineArenaRewardManagerInstance.GetRewardForTrophy(trophies).AvailableRewards;
 
 			ShowRewards();
