@@ -125,10 +125,7 @@ namespace ProjectZ.Tests
             Assert.DoesNotContain("com.cynora.flurry.FlurryBridge.startSession(YOUR_FLURRY_ANDROID_LIVE_KEY)", EngineHost.AndroidCalls);
             Assert.Equal(new[] { "MATBinding.Init YOUR_MAT_ADVERTISER_ID YOUR_MAT_CONVERSION_KEY", "MATBinding.MeasureSession" }, MATBinding.Log.Calls);
 
-            Game.Restart(folder);
-            PlayerPrefs.SetInt("currentTutorial", (int)TutorialState.Done);
-            EngineHost.LoadFirstScene(Program.FirstScene);
-            EngineHost.RunFor(0.5f);
+            Game.LaunchToUIScene(folder);
             foreach (string call in new[] { "com.cynora.flurry.FlurryBridge.startSession(YOUR_FLURRY_ANDROID_LIVE_KEY)", "com.cynora.flurry.FlurryBridge.trackSessionStartedEvent()" })
                 Assert.Contains(call, EngineHost.AndroidCalls);
         }
