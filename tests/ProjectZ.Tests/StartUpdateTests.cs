@@ -19,11 +19,14 @@ namespace ProjectZ.Tests
     {
         private const string UpdateText = "Please update to the latest version to continue enjoying Dead Among Us";
 
-        // Runs frames (a little real time each, as downloads run in the background) until done.
+        // Runs frames (a little real time each, as downloads run in the background) until done, or
+        // until both real and game time reach the limit (a stalled test process still gets the
+        // game time that the downloads' own timeouts count).
         private static bool RunUntil(Func<bool> done, double seconds = 20)
         {
             var clock = Stopwatch.StartNew();
-            while (clock.Elapsed.TotalSeconds < seconds)
+            float gameStart = Time.time;
+            while (clock.Elapsed.TotalSeconds < seconds || Time.time - gameStart < seconds)
             {
                 EngineHost.Frame();
                 if (done()) return true;
