@@ -242,13 +242,10 @@ namespace Cynora.ProjectZ
 				rootController.panGameOverScreen.gameObject.SetActive (false);
 				rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 			} else if (isMissionSuccessful && mission.Region.Number == 1 && mission.Series.Type == SeriesType.ContractKillingSeries && mission.Number == 6) {
+				rootController.panGameOverScreen.gameObject.SetActive (false);
+				rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 				if (StarterPackManager.Instance.State == StarterPackState.InActive) {
-					rootController.panGameOverScreen.gameObject.SetActive (false);
-					rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 					Behaviours.UnityPersistentSingleton<UIRootController>.Instance.panStarterPackScreen.gameObject.SetActive (true);
-				} else {
-					rootController.panGameOverScreen.gameObject.SetActive (false);
-					rootController.panLevelSelectionScreen.gameObject.SetActive (true);
 				}
 			} else if (mission.Region.Number == 1 && mission.Number == 1 && mission.Series.Type == SeriesType.TrophySeries) {
 				rootController.panGameOverScreen.gameObject.SetActive (false);
