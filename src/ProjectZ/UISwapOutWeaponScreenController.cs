@@ -70,6 +70,7 @@ namespace Cynora.ProjectZ
 		private void OnEnable()
 		{	
 			ownedBows = Loadout.Instance.OwnedBows;
+			PopulateScrollView();
 
 			selectedBowIndex = 0;
 
@@ -78,8 +79,7 @@ namespace Cynora.ProjectZ
 
 			uiBowWindowPreviewController.SetLabels(lbWeaponName, lbCapacityValue, lbPowerValue, lbSightValue, lbStabilityValue);
 
-			// Assumes the grid already holds a child with UIWeaponShopBowSelectController, and
-			// shows the first one.
+			// Shows the grid's first entry, the first owned bow's.
 			gridBowComponents.gameObject.transform.GetChild(0).GetComponent<UIWeaponShopBowSelectController>().ShowBow(true);
 		}
 
@@ -88,9 +88,24 @@ namespace Cynora.ProjectZ
 			DepopulateScrollView();
 		}
 		
+		/// <summary>
+		/// Adds a grid entry for each owned bow, in the owned bows' order, that shows its bow in this
+		/// screen's preview.
+		/// </summary>
 		private void PopulateScrollView()
 		{
-			
+			foreach(Bow bow in ownedBows)
+			{
+				UISprite uiSpriteButton = NGUITools.AddSprite(gridBowComponents.gameObject, atlas, bow.Id);
+				AddComponentsToSprite(uiSpriteButton);
+
+				UIWeaponShopBowSelectController bowSelectController = uiSpriteButton.GetComponent<UIWeaponShopBowSelectController>();
+				bowSelectController.bow = bow;
+				bowSelectController.uiBowWindowPreviewController = uiBowWindowPreviewController;
+				bowSelectController.uiSwapOutWIndowController = this;
+				bowSelectController.currentWindow = CurrentWindow.WeaponSwapWindow;
+			}
+			gridBowComponents.repositionNow = true;
 		}
 		
 		/// <summary>

@@ -74,6 +74,22 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
+        public void TheWeaponSwapScreenListsTheOwnedBowsEachTimeItOpens()
+        {
+            UIRootController root = Start("hunter-bow", "recurve-bow");
+            var swap = root.panWeaponSwapScreen.GetComponent<UISwapOutWeaponScreenController>();
+            foreach (int opening in new[] { 1, 2 })
+            {
+                root.panWeaponSwapScreen.gameObject.SetActive(true);
+                EngineHost.Frame();
+                Assert.Equal(Loadout.Instance.OwnedBows, Enumerable.Range(0, swap.gridBowComponents.transform.childCount)
+                    .Select(i => swap.gridBowComponents.transform.GetChild(i).GetComponent<UIWeaponShopBowSelectController>().bow));
+                root.panWeaponSwapScreen.gameObject.SetActive(false);
+                EngineHost.Frame();
+            }
+        }
+
+        [Fact]
         public void AnotherOwnedBowChosenInTheShopBecomesTheCurrentOneAfterARestartToo()
         {
             Start("hunter-bow", "compound-bow");
