@@ -83,8 +83,12 @@ namespace Cynora.Timers
         /// <param name="timer">The timer to delete.</param>
         public void Remove(Timer timer)
         {
-            Remove(timer.Id);
-            storedTimers.Remove(timer.Id);
+            // A timer the full store already evicted is not held: nothing is left to remove.
+            if (storedTimers.ContainsKey(timer.Id))
+            {
+                Remove(timer.Id);
+                storedTimers.Remove(timer.Id);
+            }
         }
 
         public void OnAppPause()

@@ -44,6 +44,27 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
+        public void ATimerTheFullExpiredStoreDroppedIsClearedLikeTheOthers()
+        {
+            string data = Game.NewDataFolder();
+            TimerManager manager = StartGame(data);
+            var timers = new List<Timer>();
+            // One more than the store keeps: the last expiry drops the oldest from the store.
+            for (int i = 0; i < 101; i++)
+            {
+                Timer timer = Timer.BuildTimer(60f, TimerCategory.InGame);
+                manager.RegisterTimer(timer);
+                timer.Stop();
+                timers.Add(timer);
+            }
+            EngineHost.RunFor(0.2f);
+            Assert.Equal(101, expired.Count);
+
+            timers.ForEach(manager.ClearTimer);
+            Assert.Empty(StartGame(data).GetAllTimers());
+        }
+
+        [Fact]
         public void AGlobalTimerThatRunsOutWhileClosedIsReportedOnceAfterTheRestart()
         {
             string data = Game.NewDataFolder();
