@@ -132,9 +132,9 @@ namespace Cynora.ProjectZ
 			SetFadeOutIconsAlpha();
 			SetFadeInIconsAlpha();
 			
-			// Background taps stay off until the sequence reaches Done or the unlock widget is
-			// dismissed.
-			txrBg.GetComponent<BoxCollider>().enabled = false;
+			// Before a mission a background tap starts it. After one, background taps stay off until
+			// the sequence reaches Done or the unlock widget is dismissed.
+			txrBg.GetComponent<BoxCollider>().enabled = screenState == TrophySeriesScreenState.PreMission;
 			
 			lbRegionNumber.text = mission.Region.Number.ToString();
 			

@@ -141,6 +141,20 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
+        public void AStarQuestPlayedFromItsRegionMapOpensTheTrophyScreenWhoseBackgroundTapStartsIt()
+        {
+            UIRootController root = ToLevelSelection();
+            Game.Touch("press regionMap1 OnClick", "press regionMap1 OnBtnTrophySeriesPress", "press panLevelSelectionScreen OnBtnPlayMissionPress");
+
+            var trophyScreen = root.panTrophySeriesScreen.GetComponent<UIRegionTrophySeriesController>();
+            Assert.True(trophyScreen.gameObject.activeSelf);
+            Assert.True(trophyScreen.txrBg.GetComponent<BoxCollider>().enabled);
+            Game.Touch("press panTrophySeriesScreen OnClick");
+            EngineHost.RunFor(2f);
+            Assert.Equal(City(0).TrophySeries.GetNextMission().Scene.Name, Application.loadedLevelName);
+        }
+
+        [Fact]
         public void SettingsAndOptionsKeepWhatIsChangedAndCreditsAndStoryOpenAndClose()
         {
             UIRootController root = Game.LaunchToUIScene();
