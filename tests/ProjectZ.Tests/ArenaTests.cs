@@ -216,6 +216,13 @@ namespace ProjectZ.Tests
         }
 
         [Fact]
+        public void AnEnergyEntryOfARewardTableIsAnEnergyReward()
+        {
+            var rewards = new Cynora.ProjectZ.TimedEvents.Rewards(new System.Collections.Hashtable { { "energy", 2 } });
+            Assert.Equal(2, rewards.AvailableRewards[Cynora.ProjectZ.TimedEvents.EventRewardType.Energy]);
+        }
+
+        [Fact]
         public void OnlineArenaTestLogsTheBundledTiersAndRewards()
         {
             var logs = new List<string>();

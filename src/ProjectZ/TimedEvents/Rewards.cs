@@ -65,6 +65,9 @@ namespace Cynora.ProjectZ.TimedEvents
 				case POWERUP_FATAL:
 				rewardType = EventRewardType.PowerupFatal;
 				break;
+				case ENERGY:
+				rewardType = EventRewardType.Energy;
+				break;
 				case BOW:
 				rewardType = EventRewardType.Bow;
 				break;
