@@ -6,9 +6,14 @@ namespace Cynora.Social
 	public class SocialNativeBridge
 	{
 		/// <summary>
-		/// Every static call below is forwarded to this single Android implementation instance.
+		/// Every static call below is forwarded to this single implementation instance: the iOS
+		/// one on an iOS device, the Android one elsewhere.
 		/// </summary>
+		#if UNITY_IOS && !UNITY_EDITOR
+		private static SocialNativeBridgeIOSImpl impl = new SocialNativeBridgeIOSImpl();
+		#else
 		private static SocialNativeBridgeAndroidImpl impl = new SocialNativeBridgeAndroidImpl();
+		#endif
 
 		public static void SharePost (string message)
 		{		
