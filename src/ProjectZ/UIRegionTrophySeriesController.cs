@@ -305,7 +305,7 @@ namespace Cynora.ProjectZ
 					{
 						// mission.Number without -1 is the next mission's 0-based slot. For
 						// example, after mission 2, slot 2 holds mission 3.
-						txrMissionFadeInIcons[mission.Number].mainTexture = assetBundle.LoadAsset<Texture>(questIconMapper.GetStartQuestCompletedIcon(mission.Region.TrophySeries.GetNextMission()));
+						txrMissionFadeInIcons[mission.Number].mainTexture = assetBundle.LoadAsset<Texture>(questIconMapper.GetStarQuestUnlockedIcon(mission.Region.TrophySeries.GetNextMission()));
 						
 						FadeInIcon(txrMissionFadeInIcons[mission.Number]);
 					}
