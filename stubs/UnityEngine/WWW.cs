@@ -19,6 +19,8 @@ namespace UnityEngine
         private volatile bool done;
         private volatile float received;
         private byte[] data = new byte[0];
+        // As in Unity, a request is not done in the frame that made it, however fast it failed.
+        private readonly int frameMade = Time.frameCount;
 
         public WWW(string url) : this(url, (WWWForm)null) { }
 
@@ -29,7 +31,7 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return done; } }
+        public bool isDone { get { return done && Time.frameCount > frameMade; } }
         public float progress { get { return done ? 1f : received; } }
         public string error { get; private set; }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
@@ -37,7 +39,7 @@ namespace UnityEngine
         // Images are not decoded: a blank texture named after the address.
         public Texture2D texture { get { return new Texture2D { name = url }; } }
 
-        bool IWaitable.Done { get { return done; } }
+        bool IWaitable.Done { get { return isDone; } }
 
         public void Dispose() { cancel.Cancel(); }
 
